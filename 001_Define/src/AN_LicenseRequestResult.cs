@@ -1,0 +1,18 @@
+/*
+ * Lists license check outcomes: three results followed by seven error codes, valued 0 to 9 by
+ * order.
+ */
+using UnityEngine;
+public enum AN_LicenseRequestResult
+{
+	RESULT_LICENSED,
+	RESULT_RETRY,
+	RESULT_NOT_LICENSED,
+	ERROR_CHECK_IN_PROGRESS,
+	ERROR_INVALID_PACKAGE_NAME,
+	ERROR_INVALID_PUBLIC_KEY,
+	ERROR_MISSING_PERMISSION,
+	ERROR_NON_MATCHING_UID,
+	ERROR_NOT_MARKET_MANAGED,
+	ERROR_UNKNOWN
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using Define;
+
+public class COM_ProfileMyInfo : GameBehaviour {
+
+    private void Init(InfoRule.UserProfile profile) 
+    {
+        
+    }
+
+}

@@ -1,0 +1,12 @@
+/*
+ * Log levels ordered from VERBOSE to ERROR, so comparing their numbers follows that order.
+ */
+using UnityEngine;
+
+public enum GPLogLevel 
+{
+	VERBOSE,
+	INFO,
+	WARNING,
+	ERROR
+}
