@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Define;
+using GameRule = Define.GameRule;
 using Holoville.HOTween;
 using System;
 using System.Reflection;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Define;
+using UIRule = Define.UIRule;
 
 public class ButtonManager : MonoBehaviour {
 	

@@ -1,4 +1,3 @@
-using CommonUtils;
 using UnityEngine;
 
 public class COM_FriendSlot : MonoBehaviour

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Protocol;
+using InfoRule = Define.InfoRule;
 using System;
 using Helper;
 

@@ -23,7 +23,7 @@ public class COM_List_SlotMachine : MonoBehaviour
         this.Cell.SetEvent( eventType, 0 );
 
         this.lblExplain.text = ISingleton<LanguageTable>.Inst.Get( string.Format( "slot:desc_{0:0000}", db.id ) );
-		DB_CharInfo info = Main.Inst.gameManager.UserMgr.Get();
+		Define.InfoRule.UserInfo info = Main.Inst.gameManager.UserMgr.Get();
 
         int userLevel = info.level;
 

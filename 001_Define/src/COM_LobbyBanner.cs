@@ -1,5 +1,6 @@
 using UnityEngine;
 using Define;
+using InfoRule = Define.InfoRule;
 
 public class COM_LobbyBanner : MonoBehaviour
 {
@@ -123,7 +124,7 @@ public class COM_LobbyBanner : MonoBehaviour
 					break;
 			}
 
-			IconBand.gameObject.SetActive(bannerInfo.bandType == InfoRule.SlotBannerInfo.BandType.None ? false : true) ;
+			IconBand.gameObject.SetActive(bannerInfo.bandType == InfoRule.SlotBannerInfo.BandType._normal ? false : true) ;
 			IconBand.MakePixelPerfect();
 		}
 

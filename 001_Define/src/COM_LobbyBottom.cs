@@ -90,7 +90,7 @@ public class COM_LobbyBottom : GameBehaviour
 		{
 			Define.InfoRule.StoreInfo info = Main.Inst.storeManager.GetStoreInfo();
 			string storeLabel;
-			if(info.eventType == Define.InfoRule.StoreEventType.chips)
+			if(info.eventType == Define.InfoRule.StoreEventType.chip)
 			{
 				storeLabel = string.Format("X {0} CHIP", info.eventAmount);
 				

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Define;
+using InfoRule = Define.InfoRule;
 using Lobby.LuckyBox;
 
 public class COM_LobbyContents : GameBehaviour

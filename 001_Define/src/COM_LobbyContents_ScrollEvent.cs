@@ -1,5 +1,6 @@
 using UnityEngine;
 using Define;
+using InfoRule = Define.InfoRule;
 
 public class COM_LobbyContents_ScrollEvent : UIScrollViewEx_Event
 {

@@ -25,12 +25,12 @@ public class COM_LobbyLuckBoxEffect : GameBehaviour
     {
         switch(param.netData.key)
         {
-            case Define.Api.GET_LUCKY_SPIN_RESULT:
+            case NETCMD.GetLuckySpinResult:
             {
                 effectParticle.SetActive(false);
                 break;
             }
-            case Define.Api.OPEN_LUCKY_BOX:
+            case NETCMD.OpenLuckyBox:
             case "openluckyboxbyticket":
             {
                 effectParticle.SetActive(Main.Inst.gameManager.UserMgr.AvailableOpenLuckyBox());

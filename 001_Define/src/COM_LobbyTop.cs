@@ -18,7 +18,7 @@ public class COM_LobbyTop : GameBehaviour
 	{
 		Debug.Log("OnClick_Mailbox");
 		if (messageWndPrefab == null) {
-			AssetBundleManager.getAssetAsync<GameObject>(this, "AssetBundles/Lobby_Common/UI/Popup/Popup_Message", "Popup_Message", Define.Asset.LOBBY_COMMON, (GameObject prefab) => {
+			AssetBundleManager.getAssetAsync<GameObject>(this, "AssetBundles/Lobby_Common/UI/Popup/Popup_Message", "Popup_Message", Define.AssetBundle.LobbyCommon, (GameObject prefab) => {
 				ShowPopupMessage(prefab);
 			});
 		} else {
@@ -59,14 +59,14 @@ public class COM_LobbyTop : GameBehaviour
 	
 	public override void OnReceiveNetwork(Param param)
 	{
-		if( param.netData.key == Define.Api.AUTH_LOGIN || param.netData.key == Define.Api.LOBBY_ENTRANCE)
+		if( param.netData.key == NETCMD.AuthLogin || param.netData.key == NETCMD.LobbyEntrance)
 		{
 			int		messageCount		= Main.Inst.gameManager.UserMgr.Get().characterMessageBoxCount;
 			
 			IconNewMail.gameObject.SetActive(messageCount > 0 ? true : false);
 			IconNewMission.gameObject.SetActive(Exist_EventMission());
 		}
-		else if( param.netData.key == Define.Api.GET_MESSAGE
+		else if( param.netData.key == NETCMD.GetMessageList
 		     	|| param.netData.key == "receivemessages")
 		{
 			JSONArray	arr			= param.netData.N["characterInfo"]["characterMessageBox"].AsArray;

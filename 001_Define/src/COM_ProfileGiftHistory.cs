@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Define;
+using InfoRule = Define.InfoRule;
 using System;
 
 public class COM_ProfileGiftHistory : GameBehaviour {

@@ -1,5 +1,7 @@
 using UnityEngine;
 using Define;
+using UIRule = Define.UIRule;
+using InfoRule = Define.InfoRule;
 using System;
 
 public class COM_ProfileOtherInfo : GameBehaviour {

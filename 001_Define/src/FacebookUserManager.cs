@@ -1,5 +1,6 @@
 using UnityEngine;
 using Define;
+using InfoRule = Define.InfoRule;
 using System.Collections.Generic;
 
 public class FacebookUserManager

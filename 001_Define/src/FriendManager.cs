@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Define;
+using UIRule = Define.UIRule;
+using InfoRule = Define.InfoRule;
 
 public class FriendManager
 { 
@@ -72,7 +74,7 @@ public class FriendManager
 		return listFriend;
 	}
 
-	public bool Invite_Friend (string inviteCode, string characterId)
+	public bool Invite_Friend (string inviteCode, string characterId = null)
 	{
 		int lv = Main.Inst.gameManager.UserMgr.Get().vipOrigin;
 		DB_VipTier vipTierItem = ISingleton<DBManager>.Inst.GetTable("vip_tier").Mapping<DB_VipTier> (DBTools.VipTier2ID (lv)); 

@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Define;
+using UIRule = Define.UIRule;
+using InfoRule = Define.InfoRule;
 using System;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BinaryLib;
 
 public class GamePauseController : MonoBehaviour 
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Define;
+using UIRule = Define.UIRule;
 
 
 public class GiftshopItemController : GameBehaviour

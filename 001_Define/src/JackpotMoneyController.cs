@@ -26,7 +26,7 @@ public class JackpotMoneyController : MonoBehaviour
         }
 		
 		DB_Slot dbSlot = ISingleton<DBManager>.Inst.GetTable("slot").Mapping<DB_Slot>((int)Main.Inst.gameManager.currentSlotID);
-		if( dbSlot.event_type == (int)e_SlotEventType.SevenEvent )
+		if( dbSlot.event_type == (int)Define.GameRule.SLOT_TYPE.SLOT777 )
 		{
 			slotType777 = true;
 		}

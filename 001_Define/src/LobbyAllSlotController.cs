@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Helper;
-using Garrorel;
+using GameRule = Define.GameRule;
 using System.Collections.Generic;
 using Define;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using Helper;
-using Garrorel;
 using Define;
 
 public class LobbyDailySpinResultController : MonoBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Holoville.HOTween;
-using SOLNOTRO.Util;
 
 public class LobbyLuckySlotPlayController : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using Holoville.HOTween;
 using Define;
-using SOLNOTRO.Primitive;
+using InfoRule = Define.InfoRule;
 
 public class LobbyMainAllSlotBannerController : GameBehaviour
 {

@@ -1,7 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using Define;
-using SOLNOTRO.Primitive;
+using InfoRule = Define.InfoRule;
+using GameRule = Define.GameRule;
 
 public class LobbyMainAllSlotController : GameBehaviour
 {

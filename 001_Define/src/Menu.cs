@@ -4,7 +4,6 @@ using Helper;
 using Define.InfoRule;
 using Define.UIRule;
 using Define.GameRule;
-using Define.MessageRule;
 
 public class Menu
 {

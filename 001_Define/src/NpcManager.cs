@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Define;
-using Common;
-using Common.BM;
+using InfoRule = Define.InfoRule;
+using GameCommon;
 using Boomlagoon.JSON;
 using Helper;
 

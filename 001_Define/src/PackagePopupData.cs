@@ -1,7 +1,8 @@
 using Boomlagoon.JSON;
 using UnityEngine;
 using Define;
-using Common;
+using InfoRule = Define.InfoRule;
+using GameCommon;
 using Helper;
 using System;
 

@@ -372,7 +372,7 @@ public class PopupGiftShop : MonoBehaviour
                         strDescription = ISingleton<LanguageTable>.Inst.Get( isChip?"popup:not_enough_chip":"popup:not_enough_ticket"),
                         callbackConfirm = ()=>{
                             Helper.LoadingAttacher.ATTACH(null);
-                            Main.Inst.storeManager.SetPopupStore(Define.UIRule.POPUPSTOREVIP_TYPE.STORE, true, isChip?Define.UIRule.STORE_TYPE.CHIP:Define.UIRule.STORE_TYPE.TICKET );
+                            Main.Inst.storeManager.SetPopupStore(Define.UIRule.POPUPSTOREVIP_TYPE.STORE, true, isChip?Define.UIRule.STORE_TYPE.CHIPS:Define.UIRule.STORE_TYPE.TICKET );
                             NetSender.Inst.Request_StoreList();
                         },
                         callbackAfterClose = ()=>{

@@ -63,7 +63,7 @@ public class PopupLevelUpController : MonoBehaviour
         this.level = level;
         lbLevel.text = level.ToString();
 
-        if( rewardType == Define.UIRule.LEVELUP_REWARD_TYPE.Chip )
+        if( rewardType == Define.UIRule.LEVELUP_REWARD_TYPE.CHIP )
         {
           spReward.spriteName = "LevelUP_Chip";
 

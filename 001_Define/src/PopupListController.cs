@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Define;
+using UIRule = Define.UIRule;
 public class PopupListController : MonoBehaviour
 {
 	UISprite background;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using Define;
-using GameStationSDK;
+using InfoRule = Define.InfoRule;
 using Helper;
 
 public class PopupProfileController: COM_PopupWindow {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using GameStationSDK;
+using InfoRule = Define.InfoRule;
 
 using Define;
 using ExitGames.Client.Photon;

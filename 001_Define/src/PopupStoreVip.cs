@@ -1,4 +1,6 @@
 using Define;
+using UIRule = Define.UIRule;
+using InfoRule = Define.InfoRule;
 using Helper;
 using System;
 using UnityEngine;

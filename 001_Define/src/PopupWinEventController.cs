@@ -1,4 +1,5 @@
 using Define;
+using GameRule = Define.GameRule;
 using System;
 using UnityEngine;
 

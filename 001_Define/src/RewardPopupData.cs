@@ -1,7 +1,7 @@
 using UnityEngine;
 using Define;
 
-using Common;
+using GameCommon;
 
 public class RewardPopupData : SimplePopupData
 {

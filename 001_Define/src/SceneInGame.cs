@@ -44,7 +44,7 @@ public class SceneInGame : IBaseScene
 
         COM_LobbyAudio.DEATTACH();
 
-        Helper.TouchPointer.INIT();
+        TouchPointer.INIT();
 
         if (SceneInGame.isCanceledScene == false)
         {

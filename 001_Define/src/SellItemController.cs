@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Define;
+using UIRule = Define.UIRule;
+using InfoRule = Define.InfoRule;
 
 /// <summary>
 /// 아이템 저장소 - 아이템 정보 보여주는 컴포넌트
@@ -208,7 +210,7 @@ public class SellItemController : MonoBehaviour
     {
         if (type == 1 && storeInfo.eventType == InfoRule.StoreEventType.ticket)
             return;
-        else if (type == 2 && storeInfo.eventType == InfoRule.StoreEventType.none)
+        else if (type == 2 && storeInfo.eventType == InfoRule.StoreEventType.chip)
             return;
 
         // 이벤트 타입에 맞는 정보 설정

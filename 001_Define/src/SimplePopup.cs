@@ -178,7 +178,7 @@ public class SimplePopup : GameBehaviour
 				
 			// Show popup!
 			ShowPopup (popupPrefab, popupData, option);
-		}, isNeedHeartProgress:true);
+		}, showIndicator:true);
 	}
 
 	public static bool Show(object param)
@@ -200,7 +200,7 @@ public class SimplePopup : GameBehaviour
 			
 			// Show popup!
 			ShowPopup (popupPrefab, popupData, data.option);
-		}, isNeedHeartProgress:true);
+		}, showIndicator:true);
 
 		return true;
 	}

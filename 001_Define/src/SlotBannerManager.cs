@@ -33,9 +33,9 @@ public class SlotBannerManager
 				SlotBannerInfo bInfo = 
 					new SlotBannerInfo(N_bannerDetail[didex]["bannerLinkSlotId"].AsInt,
 						N_bannerDetail[didex]["bannerImage"].Value,
-						((N_bannerDetail[didex]["bannerSize"] == "2x2") ? SlotBannerInfo.BannerSize.E_2X2 : SlotBannerInfo.BannerSize.E_4X2),
-						(string.IsNullOrEmpty(N_bannerDetail[didex]["bannerBand"].Value) ? SlotBannerInfo.BandType.None : (SlotBannerInfo.BandType)Enum.Parse(typeof(SlotBannerInfo.BandType), ("_"+N_bannerDetail[didex]["bannerBand"].Value))),
-						(string.IsNullOrEmpty(N_bannerDetail[didex]["bannerEventType"].Value) ? SlotBannerInfo.EventType.None : (SlotBannerInfo.EventType)Enum.Parse(typeof(SlotBannerInfo.EventType), N_bannerDetail[didex]["bannerEventType"].Value)),
+						((N_bannerDetail[didex]["bannerSize"] == "2x2") ? SlotBannerInfo.BannerSize.Big : SlotBannerInfo.BannerSize.Small),
+						(string.IsNullOrEmpty(N_bannerDetail[didex]["bannerBand"].Value) ? SlotBannerInfo.BandType._normal : (SlotBannerInfo.BandType)Enum.Parse(typeof(SlotBannerInfo.BandType), ("_"+N_bannerDetail[didex]["bannerBand"].Value))),
+						(string.IsNullOrEmpty(N_bannerDetail[didex]["bannerEventType"].Value) ? SlotBannerInfo.EventType.none : (SlotBannerInfo.EventType)Enum.Parse(typeof(SlotBannerInfo.EventType), N_bannerDetail[didex]["bannerEventType"].Value)),
 						N_bannerDetail[didex]["bannerEventAmount"].AsInt,
 						Util.toLong(N_bannerDetail[didex]["bannerEventEnd"].Value)
 						);

@@ -119,7 +119,7 @@ public class SlotIdleTimer : MonoBehaviour
         }
 
         // 슬롯 동작중일때는 체크하지 않음 
-        if(Main.Inst.slotManager.slotState == eSlotState.IDLE)
+        if(Main.Inst.slotManager.slotState == Define.GameRule.SLOT_STATE.READY)
              fIdleTime += Time.deltaTime;
     }
 

@@ -203,7 +203,7 @@ public class SlotMachineManager
             }
             else if (symbolArray[i].symbol_type == 6)
             {
-                if (slotData.wild_type == (int)WILD_TYPE.ONEbyTHREE_MOVE || slotData.wild_type == (int)WILD_TYPE.ONEbyTHREE)
+                if (slotData.wild_type == (int)WILD_TYPE.ONEbyTHREE_MOVE || slotData.wild_type == (int)WILD_TYPE.ONEbyTHREE_NONEMOVE)
                     wildSymbolID = symbolArray[i].id;
                 else
                     continue;
@@ -1615,7 +1615,7 @@ public class SlotMachineManager
             Main.Inst.uiManager.ResetBetLists();
     }
 
-    public void CheckMyItem(string senderId, bool resetUI = true)
+    public void CheckMyItem(string senderId = null, bool resetUI = true)
     {        
         UserInfo userInfo = Main.Inst.gameManager.UserMgr.Get();
 

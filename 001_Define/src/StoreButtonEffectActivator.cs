@@ -29,7 +29,7 @@ public class StoreButtonEffectActivator : MonoBehaviour {
             if (Main.Inst.slotManager == null)
                 break;
 
-            effect.SetActive(Main.Inst.slotManager.slotState == Define.GameRule.SLOT_STATE.WAIT && Main.Inst.gameManager.UserMgr.GetCurrentChip() < Main.Inst.slotManager.GetBetValue() * Main.Inst.slotManager.GetLineCount());
+            effect.SetActive(Main.Inst.slotManager.slotState == Define.GameRule.SLOT_STATE.READY && Main.Inst.gameManager.UserMgr.GetCurrentChip() < Main.Inst.slotManager.GetBetValue() * Main.Inst.slotManager.GetLineCount());
         }        
     }
 }

@@ -1,4 +1,3 @@
-using belteZa;
 using System.Collections.Generic;
 using Define;
 

@@ -155,7 +155,7 @@ public class StorePanel : MonoBehaviour
 		foreach (SellItemController item in this.listSellItem)
 		{
 			// Every kind except CHIP belongs to the ticket tab, which mirrors this test.
-			if (item.type == POPUP_STORE_KIND.CHIP)
+			if (item.type == (int)Define.InfoRule.SHOP_TYPE.CHIP)
 			{
 				item.gameObject.SetActive(true);
 			}
@@ -175,7 +175,7 @@ public class StorePanel : MonoBehaviour
 		
 		foreach (SellItemController item in this.listSellItem)
 		{
-			if (item.type == POPUP_STORE_KIND.CHIP)
+			if (item.type == (int)Define.InfoRule.SHOP_TYPE.CHIP)
 			{
 				item.gameObject.SetActive(false);
 			}

@@ -42,11 +42,11 @@ public class TileController : MonoBehaviour
 			}
 
 			// scatter이고 현재 슬롯의 event_type이 1이 아니라면 무시.
-			if (symbolTable.symbol_type == (int)Define.Symbol.DisplayType.Scatter && TableSlot.event_type != 1) continue;
+			if (symbolTable.symbol_type == (int)Define.GameRule.SYMBOL_TYPE.SCATTER && TableSlot.event_type != 1) continue;
 			// wild이고 wild type이 1이 아니면 무시
-			else if (symbolTable.symbol_type == (int)Define.Symbol.DisplayType.WILD && TableSlot.wild_type != 1) continue;
+			else if (symbolTable.symbol_type == (int)Define.GameRule.SYMBOL_TYPE.WILD && TableSlot.wild_type != 1) continue;
 			// event이고 wild type이 1이나 0이면 무시
-			else if (symbolTable.symbol_type == (int)Define.Symbol.DisplayType.EVENT && TableSlot.wild_type <= 1) continue;
+			else if (symbolTable.symbol_type == (int)Define.GameRule.SYMBOL_TYPE.WILD1X3 && TableSlot.wild_type <= 1) continue;
 
 			// 여기서 모든 에셋들을 로드하고 인스턴시에이트 해버림
 			// 이 당에 넣어줘야 나중에 애니메이션을 실행할수 있다.
@@ -85,25 +85,25 @@ public class TileController : MonoBehaviour
 		
 		switch(type)
 		{
-		case (int)Define.Symbol.DisplayType.NORMAL:
+		case (int)Define.GameRule.SYMBOL_TYPE.NORMAL:
 			{
 				WildNode.gameObject.SetActive(false);
 				ScatterNode.gameObject.SetActive(false);
 			}
 			break;
-		case (int)Define.Symbol.DisplayType.WILD:
+		case (int)Define.GameRule.SYMBOL_TYPE.WILD:
 			{
 				WildNode.gameObject.SetActive(true);
 				ScatterNode.gameObject.SetActive(false);
 			}
 			break;
-		case (int)Define.Symbol.DisplayType.EVENT:
+		case (int)Define.GameRule.SYMBOL_TYPE.WILD1X3:
 			{
 				WildNode.gameObject.SetActive(false);
 				ScatterNode.gameObject.SetActive(false);
 			}
 			break;
-		case (int)Define.Symbol.DisplayType.Scatter:
+		case (int)Define.GameRule.SYMBOL_TYPE.SCATTER:
 			{
 				WildNode.gameObject.SetActive(false);
 				ScatterNode.gameObject.SetActive(true);

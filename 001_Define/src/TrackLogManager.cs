@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AF;
 
 public class TrackLogManager : ISingleton<TrackLogManager>
 {

@@ -1,5 +1,5 @@
 using System;
-using Protocol;
+using InfoRule = Define.InfoRule;
 using Define;
 using Helper;
 using UnityEngine;

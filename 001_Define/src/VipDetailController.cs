@@ -40,7 +40,7 @@ public class VipDetailController : MonoBehaviour
 	{
 		Init();
 
-		if(vipTier > (int)Define.VipTier.LIMIT && vipTier != (int)Define.VipTier.GUEST)
+		if(vipTier > Define.Constant.MaxVipLv && vipTier != Define.Constant.VipExperience)
 		{
 			Debug.LogError("Vip tier error! : " + vipTier);
 			return;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Define;
+using UIRule = Define.UIRule;
 using Assets.Plugins.Drop3DEffects.Scripts;
 
 public class WinChipEffectController : MonoBehaviour

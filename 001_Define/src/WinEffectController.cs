@@ -1,5 +1,6 @@
 using UnityEngine;
 using Define;
+using GameRule = Define.GameRule;
 
 public class WinEffectController : MonoBehaviour
 {

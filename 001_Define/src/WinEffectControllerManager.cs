@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Define;
+using GameRule = Define.GameRule;
 
 public class WinEffectControllerManager : MonoBehaviour
 {

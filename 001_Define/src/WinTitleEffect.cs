@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Define;
+using GameRule = Define.GameRule;
 
 public class WinTitleEffect : WinEffectController
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GalraLin.Common;
+using GalraLin.Internal;
 using GalraLin.SDK;
 
 namespace GalraLin

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GalraLin.Common;
-using GalraLin.Dependency;
 using GalraLin.SDK;
 
 namespace LorraVio {

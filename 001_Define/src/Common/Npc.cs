@@ -4,7 +4,7 @@ using UnityEngine;
 using Define;
 using Helper;
 
-namespace Common
+namespace GameCommon
 {
     public class Npc : MonoBehaviour
     {

@@ -40,6 +40,7 @@ namespace Define
 		{
 			DAY_TYPE = 0,
 			ONLY_HOUR,
+			DEFAULT_TYPE = DAY_TYPE,
 		};
 
 		public enum TimeDisplayType
@@ -47,7 +48,8 @@ namespace Define
 			HourMinSec = 0,
 			HourMin,
 			MinSec,
-			AutoHourMin = 3
+			AutoHourMin = 3,
+			Format_Default = HourMinSec
 		};
 	}
 
@@ -89,7 +91,7 @@ namespace Define
     {
         private const string InGameCommon       = "InGame_Common";
         private const string GameCommon         = "Game_Common";
-        private const string LobbyCommon        = "Lobby_Common";
+        public const string LobbyCommon         = "Lobby_Common";
 
         public static readonly Data PopupInvite         = new Data(@"AssetBundles/InGame_Common/UI/PopupInvite", "PopupInvite", InGameCommon);
         public static readonly Data InviteeFriendListItem  = new Data(@"AssetBundles/InGame_Common/UI/InviteFriendListItem", "InviteFriendListItem", InGameCommon);        
@@ -129,6 +131,20 @@ namespace Define
                 this.bundleName = bundleName;
             }
         }
+    }
+
+    // OnUpdatedUserInfo's value: 8 after a spin (NetReceiver), none for profile changes
+    public enum UpdateEvent
+    {
+        BasicInfo = 0,
+        ExpChanged = 8
+    }
+
+    // The nine VIP benefit rows of VipDetailController, numbered from 1
+    public enum VipDetail
+    {
+        ROOM_CREATE = 1,
+        MAX = 9
     }
 
     public static class Lock

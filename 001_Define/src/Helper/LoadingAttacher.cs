@@ -94,7 +94,7 @@ namespace Helper
             }
         }
 
-        public static bool ATTACH(GameObject obj)
+        public static bool ATTACH(GameObject obj = null)
         {
             Transform tr = null;
             int dp = 0;
@@ -230,7 +230,7 @@ namespace Helper
             return true;
         }
 
-        public static void DEATTACH(GameObject obj)
+        public static void DEATTACH(GameObject obj = null)
         {
             // Only the null (root) form resumes the back-button controller, matching the pause
             // from ATTACH(null); it resumes even when no overlay exists.

@@ -47,7 +47,7 @@ namespace Lobby
         /// <param name="param"></param>
         public override void OnReceiveNetwork (Param param)
         {
-            if (param.netData.key == Define.Api.LOBBY_ENTRANCE)
+            if (param.netData.key == NETCMD.LobbyEntrance)
             {
                 List<PopupData> arr = popupChecker.GetNewList(param.netData.N["notices"].AsArray);
 

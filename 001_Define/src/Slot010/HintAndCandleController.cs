@@ -1,4 +1,5 @@
 using Define;
+using GameRule = Define.GameRule;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -212,8 +213,8 @@ namespace Slot010
 
         void PlayAudio(int forecastId)
         {
-            var audioType = (AUDIO_TYPE)(forecastId + ((int)AUDIO_TYPE.WIN1 - 1));
-            if (AUDIO_TYPE.WIN1 <= audioType && audioType <= AUDIO_TYPE.WIN3)
+            var audioType = (AUDIO_TYPE)(forecastId + ((int)AUDIO_TYPE.HINT1 - 1));
+            if (AUDIO_TYPE.HINT1 <= audioType && audioType <= AUDIO_TYPE.HINT3)
             {
                 GameBehaviour.Trigger("OnPlayAudio", audioType);
             }

@@ -3,6 +3,8 @@ using System.Threading;
 using GalraLin.Internal;
 using GalraLin.SDK;
 using System.Diagnostics;
+using UnityEngine;
+using Valrinor.Base;
 
 namespace GalraLin.Common {
   public class NZDebug : NZSingleton<NZDebug> {

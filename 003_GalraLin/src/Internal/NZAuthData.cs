@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 using GalraLin.SDK;
 using GalraLin.Common;
+using PlayerPrefs = UnityEngine.PlayerPrefs;
 
 namespace GalraLin.Internal
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using GalraLin.Common;
 using GalraLin.SDK;
 using GalraLin.SDK.Internal;
-using GalraLin.SDK.NZGameServer;
+using static GalraLin.SDK.NZGameServer;
 
 namespace GalraLin.Internal
 {
@@ -81,7 +81,7 @@ namespace GalraLin.Internal
             session.Open(serverAddress + "?prereq=" + reqString, (NZResult result) => { 
                 callback(result);
                 if (connectionListener != null) {
-                    connectionListener(result.isSuccess ? NZGameServerConnectionState.Connected : NZGameServerConnectionState.Failed, result);
+                    connectionListener(result.isSuccess ? NZGameServerConnectionState.Connected : NZGameServerConnectionState.ConnectionFailed, result);
                 } 
             });
         }

@@ -4,7 +4,7 @@ using System.Net.Security;
 using GalraLin.Common;
 using GalraLin.SDK;
 using GalraLin.SDK.Internal;
-using Valrinor.Base.WebSocketSharp;
+using WebSocketSharp;
 
 namespace GalraLin.Internal
 {
@@ -61,15 +61,15 @@ namespace GalraLin.Internal
             }
 
             NZDebug.Verbose("WebSocket::ConnectAsync : begin");
-            ws.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
+            ws.SslConfiguration.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
             {
                 return sslPolicyErrors == SslPolicyErrors.None;
             };
             ws.Log.Level = LogLevel.Trace;
-            ws.Log.SetOutput((data, message) =>
+            ws.Log.Output = (data, message) =>
             {
                 NZDebug.Verbose(data.Message);
-            });
+            };
             ws.ConnectAsync();
         }
 
@@ -142,7 +142,7 @@ namespace GalraLin.Internal
             }
         }
 
-        private void OnMessage(object sender, Valrinor.Base.WebSocketSharp.MessageEventArgs messageEventArgs)
+        private void OnMessage(object sender, WebSocketSharp.MessageEventArgs messageEventArgs)
         {
             NZDebug.Debug("NZSessionConnection::OnMessage : " + messageEventArgs.Data);
             string message = messageEventArgs.Data;

@@ -2,7 +2,7 @@ using System;
 using System.Timers;
 using System.Collections.Generic;
 using GalraLin.SDK;
-using GalraLin.Protocol;
+using GalraLin.Common;
 
 namespace GalraLin.Internal {
   public sealed class NZTransaction {

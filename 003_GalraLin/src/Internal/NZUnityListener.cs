@@ -1,5 +1,4 @@
 using System.Timers;
-using GalraLin.Protocol;
 using GalraLin.SDK;
 using GalraLin.Common;
 

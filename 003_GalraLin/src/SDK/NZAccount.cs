@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GalraLin.Internal;
 using GalraLin.Common;
+using PlayerPrefs = UnityEngine.PlayerPrefs;
 
 namespace GalraLin.SDK
 {

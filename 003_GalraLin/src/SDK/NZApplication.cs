@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using GalraLin;
-using GalraLin.Enumerable;
 using GalraLin.Common;
 using GalraLin.SDK;
 using GalraLin.Internal;
-using GalraLin.Exception;
 
 namespace GalraLin.SDK
 {

@@ -1,8 +1,6 @@
 using System;
 using GalraLin.Common;
 using GalraLin.Internal;
-using GalraLin.Enumerable;
-using GalraLin.Exception;
 
 namespace GalraLin.SDK
 {

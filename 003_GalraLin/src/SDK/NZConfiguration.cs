@@ -252,9 +252,9 @@ namespace GalraLin.SDK
 				NZDebug.Verbose (sharedData);
 				var sharedDataDic = NZJson.JsonToObject<Dictionary<string, object>> (sharedData);
 				_dictionary = (Dictionary<string, object>)(sharedDataDic ["configuration"]);
-				this [keyInfodeskUrl] = InfodeskUrl (serverZone, serverType);
-				this [keySessionUrl] = SessionUrl (serverZone, serverType);
-				this [keyOpenApiUrl] = OpenApiUrl (serverZone, serverType);
+				this [keyInfodeskUrl] = infodeskUrl ?? InfodeskUrl (serverZone, serverType);
+				this [keySessionUrl] = sessionUrl ?? SessionUrl (serverZone, serverType);
+				this [keyOpenApiUrl] = openApiUrl ?? OpenApiUrl (serverZone, serverType);
 				NZDebug.logLevel = (NZDebugLevel)Enum.Parse (typeof(NZDebugLevel), (string)this [keyDebugLevel]);
 			} catch (Exception e) {
 				NZDebug.Exception (e);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalraLin.Common;
 using GalraLin.Internal;
 using GalraLin.SDK;
-using GalraLin.Enumerable;
 
 namespace GalraLin.SDK
 {

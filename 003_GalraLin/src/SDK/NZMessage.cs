@@ -39,7 +39,7 @@ namespace GalraLin.SDK
 /// }
 /// </code>
 /// <seealso cref="GalraLin.SDK.NZPromotion"/>
-public sealed class NZMessage : GalraLin.NZObject<string, object>
+public sealed class NZMessage : GalraLin.SDK.NZObject<string, object>
 {
 	///////////////////////////////////////////////////////////////////////////
 	#region Member variables

@@ -13,7 +13,7 @@ namespace GalraLin.SDK
 /// 
 /// Use NZPromotion.Apply to receive rewards scheduled by console-side.
 /// </summary>
-public sealed class NZPromotion : GalraLin.NZObject<string, object>
+public sealed class NZPromotion : GalraLin.SDK.NZObject<string, object>
 {
 	private static readonly string keySequence = "seq";	//!< sequence field 접근을 위한 키
 	private static readonly string keyName = "name";	//!< name field 접근을 위한 키

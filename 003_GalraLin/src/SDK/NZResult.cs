@@ -112,6 +112,14 @@ namespace GalraLin.SDK
             public const int MessageBoxIdNotFound = 463;
 		}
 
+		public static class Code
+		{
+			public const int Success = NZResultCode.Success;
+			public const int Unauthorized = NZResultCode.NotAuthorized;
+			public const int IllegalArgument = NZResultCode.InvalidParameter;
+			public const int MalformedResponse = NZResultCode.ServerInvalidResponse;
+		}
+
 		public int code
 		{
 			get

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalraLin.Common;
-using GalraLin.Exception;
 
 namespace GalraLin.SDK
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GalraLin.Common;
-using GalraLin.Dependency;
 using GalraLin.SDK;
 
 namespace LorraVio.SDK

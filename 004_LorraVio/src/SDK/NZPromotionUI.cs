@@ -36,7 +36,7 @@ namespace LorraVio.SDK
 
 				StartCoroutine(LoadImage(promotion.landscapeImageUrl));
 
-				if(promotion.applyType == NZPromotion.NZPromotionApplyType.Auto)
+				if(promotion.applyType == NZPromotion.NZPromotionApplyType.Show)
 				{
 					promotion.Apply(delegate(NZResult _) { });				
 				}
@@ -176,7 +176,7 @@ namespace LorraVio.SDK
 		[ResponseId("deepLinkUrl")]
 		public static void ShowStartingPromotionPopups(Action<NZResult, string> callback)
 		{			
-			NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.STARTING, delegate(NZResult result, List<NZPromotion> promotions) 
+			NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.Starting, delegate(NZResult result, List<NZPromotion> promotions) 
 			{	
 				if(result.isSuccess && promotions.Count > 0)
 				{

@@ -11,7 +11,9 @@ namespace Define.GameRule
         THREE_MATCH,
         SYMBOL,
         SOCIAL,
-        FREESPINS
+        FREESPINS,
+        FREESPIN = THREE_MATCH,     // the slot table's event_type 1: scatter free spins (TileController, PopupPayout)
+        CHOICE = 5
     }
 
     public enum GAME_STATE
@@ -33,7 +35,10 @@ namespace Define.GameRule
         MINI_JACKPOT,
         MINOR_JACKPOT,
         MAJOR_JACKPOT,
-        MEGA_JACKPOT
+        MEGA_JACKPOT,
+        NOT_WIN = NONE,
+        NICE = BIGWIN,              // from here on a win stops auto spin and has its own title
+        BONUSHEROES = MEGA_JACKPOT  // the highest grade the score table may give (a result over 10 is no grade)
     }
 
     public enum OTHEREFFECT_TYPE
@@ -68,6 +73,12 @@ namespace Define.GameRule
         ROLLING,
         EVENT,
         MISSION_ACHIEVEMENT
+    }
+
+    // DB_Slot.line_type
+    public enum LINE_TYPE
+    {
+        BASIC = 1               // 9 LINE
     }
 
     public enum SLOT_TYPE
@@ -108,7 +119,8 @@ namespace Define.GameRule
         CANDLE,
         WIN,
         BIGWIN,
-        JACKPOT
+        JACKPOT,
+        G3 = WIN                // grade 3
     }
 
     public enum WIN_TYPE

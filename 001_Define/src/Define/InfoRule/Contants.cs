@@ -11,7 +11,8 @@ namespace Define.InfoRule
         Male,
         Female,
         Other,
-        None
+        None,
+        Undefined       // characterSex sent empty
     }
 
     public enum StoreEventType
@@ -59,6 +60,13 @@ namespace Define.InfoRule
         LOCATION_SEX_AGE,
         LANGUAGE,
         INVENTORY
+    }
+
+    // DB_Item.type / CharacterItem.type
+    public enum ItemType
+    {
+        Time = 1,
+        Gift = 6        // the gift item that pays chip_gift (GiftItemController treats type 6 apart)
     }
 
     public enum ZINNYLOG_MODECODE

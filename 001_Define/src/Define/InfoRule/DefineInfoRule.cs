@@ -3,8 +3,8 @@
  * arguments. UserProfile gathers a player's full profile, including the last played table, owned
  * costume items, the inventory dictionary and recent gifts. SimpleUserInfo is the shorter summary.
  * SlotInfo and SlotBannerInfo describe lobby entries with a band label and an event bonus, and
- * SlotBannerInfoPage groups banners into a fixed-length array. AllSlot is a catalog entry holding
- * unlock limits, bet and line settings.
+ * SlotBannerInfoPage groups banners into a fixed-length array. LobbyAllSlot is a catalog entry holding
+ * unlock limits, bet and line settings and its lobby banner.
  */
 using System.Collections.Generic;
 
@@ -184,7 +184,7 @@ namespace Define.InfoRule
         /// <summary>
         /// Stores every argument as given and does no range or null checks.
         /// </summary>
-        public SlotBannerInfo(int slotId, string image, BannerSize bannerSize, BandType bandType, EventType eventType, int eventAmount, long endEventTS)
+        public SlotBannerInfo(int slotId, string image, BannerSize bannerSize, BandType bandType, EventType eventType, int eventAmount = 0, long endEventTS = 0)
         {
             this.slotId = slotId;
             this.image = image;
@@ -214,11 +214,11 @@ namespace Define.InfoRule
     /// Has no constructor, so every field keeps its default until assigned. Pairs such as isVip and
     /// limitVip are separate fields, and the code does not keep them consistent.
     /// </summary>
-    public class AllSlot
+    public class LobbyAllSlot
     {
         public int id;
         public string name;
-        public bool isEvent;
+        public int eventType;
         public int limitLevel;
         public bool isVip;
         public int limitVip;
@@ -235,5 +235,17 @@ namespace Define.InfoRule
         public string payoutId;
         public int themeId;
         public string image;
+        public string image_2x2;
+        public int orderby;
+        public int jackpot;
+        public int allSlotDisplay;
+        public string bannerSize;
+        public int isBanner;
+        public string bannerBand;
+        public string bannerEventPeriodType;
+        public long bannerEventStart;
+        public long bannerEventEnd;
+        public string bannerEventType;
+        public int bannerEventAmount;
     }
 } //end of namespace

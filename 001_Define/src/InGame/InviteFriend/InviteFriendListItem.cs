@@ -1,4 +1,4 @@
-using SocialNetwork_UI;
+using InfoRule = Define.InfoRule;
 using Holoville.HOTween;
 using UnityEngine;
 using System;

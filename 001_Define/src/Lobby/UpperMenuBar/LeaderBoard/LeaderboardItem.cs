@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core;
 using SimpleJSON;
 
 namespace Lobby.UpperMenuBar.LeaderBoard

@@ -1,7 +1,4 @@
-using App;
-using Core;
 using Lobby.UpperMenuBar.LeaderBoard;
-using Lobby.UpperMenuBar.LeaderBoard.Row;
 using SimpleJSON;
 using UnityEngine;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text;
+using Define.Extension;
 
 namespace Lobby.UpperMenuBar.LeaderBoard
 {

@@ -71,7 +71,7 @@ namespace Lobby.UpperMenuBar.Message
                         owner.SendMessage("Hide");
                         slotId = data[strRewardId].AsInt;
                         Main.Inst.popupScheduler.ShowNow(PopupScheduler.PopupType.OtherPopup, PopupFreeSpin.OPEN,
-                            new PopupFreeSpin.FreeSpinParam(data[strRewardId].AsInt, data[strRewardCount].AsInt, owner: null, onlyValue: false, uniqueKey:Id));
+                            new PopupFreeSpin.FreeSpinParam(data[strRewardId].AsInt, data[strRewardCount].AsInt, callback: null, isDaily: false, messageId: Id));
                         break;
 
                 }
