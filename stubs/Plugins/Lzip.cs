@@ -3,6 +3,7 @@
 using System;
 using System.IO.Compression;
 
+#pragma warning disable CS8981 // the plug-in's own lower-case class name
 public class lzip
 {
 	public static int decompress_File(string zipArchive, string outPath, int[] progress, byte[] FileBuffer = null, int[] proc = null)

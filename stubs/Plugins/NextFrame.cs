@@ -13,6 +13,8 @@ internal class NextFrame : MonoBehaviour
 	{
 		if (runner == null)
 		{
+			// A new runner means a fresh engine: what was queued for the old one is dropped.
+			queue.Clear();
 			GameObject go = new GameObject("PluginStandInFrames");
 			DontDestroyOnLoad(go);
 			runner = go.AddComponent<NextFrame>();

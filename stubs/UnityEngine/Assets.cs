@@ -16,15 +16,20 @@ namespace UnityEngine
 
 		internal static void ClearCache() { lock (s_Cache) s_Cache.Clear(); }
 
+		// path + any extension under one of the roots; names match ignoring case, as in the engine.
 		static string FindFile(string path)
 		{
+			var parts = path.Replace('\\', '/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0) return null;
 			foreach (var root in Application.resourceRoots)
 			{
-				var full = Path.Combine(root, path);
-				var dir = Path.GetDirectoryName(full);
-				if (!Directory.Exists(dir)) continue;
-				foreach (var f in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
-					if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && !f.EndsWith(".meta")) return f;
+				string dir = root;
+				for (int i = 0; i < parts.Length - 1 && dir != null; i++)
+					dir = Directory.Exists(dir) ? Array.Find(Directory.GetDirectories(dir), d => string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase)) : null;
+				if (dir == null || !Directory.Exists(dir)) continue;
+				var f = Array.Find(Directory.GetFiles(dir), x => !x.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)
+					&& string.Equals(Path.GetFileNameWithoutExtension(x), parts[parts.Length - 1], StringComparison.OrdinalIgnoreCase));
+				if (f != null) return f;
 			}
 			return null;
 		}

@@ -45,7 +45,7 @@ namespace UnityEngine
 		internal static int mainThreadId;
 		static readonly object s_Skip = new object();
 
-		internal sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float time, rate; }
+		internal sealed partial class InvokeEntry { public MonoBehaviour owner; public string method; public float time, rate; }
 
 		// ---- messages ----
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using Valrinor.Internal;
-using WebSocketSharp;
 
 using Valrinor.SDK.Internal;
 

@@ -61,7 +61,7 @@ namespace GalraLin.Internal
             }
 
             NZDebug.Verbose("WebSocket::ConnectAsync : begin");
-            ws.SslConfiguration.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
+            if (ws.IsSecure) ws.SslConfiguration.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
             {
                 return sslPolicyErrors == SslPolicyErrors.None;
             };
@@ -70,7 +70,7 @@ namespace GalraLin.Internal
             {
                 NZDebug.Verbose(data.Message);
             };
-            ws.ConnectAsync();
+            System.Threading.Tasks.Task.Run(ws.Connect); // the package's ConnectAsync needs Delegate.BeginInvoke, which .NET lacks
         }
 
         private void OnClose(object sender, CloseEventArgs e)
@@ -84,7 +84,7 @@ namespace GalraLin.Internal
             if (ws != null)
             {
                 NZDebug.Debug("WebSocket::CloseSessionAsync : " + ws.Url);
-                ws.CloseAsync();
+                System.Threading.Tasks.Task.Run(ws.Close);
             }
 
             ws = null;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Threading;
 using Valrinor.Base;
-using Valrinor.Base.WebSocketSharp;
-using Valrinor.Base.WebSocketSharp.Server;
+using WebSocketSharp;
+using WebSocketSharp.Server;
 using System.Diagnostics;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
@@ -213,7 +213,7 @@ namespace Valrinor.SDK.Internal
             });
         }
 
-        public class NZNativeSession : WebSocketService
+        public class NZNativeSession : WebSocketBehavior
         {
             private InterfaceBrokerWebsocket parent { get; set; }
             private bool isAuthorized { get; set; }

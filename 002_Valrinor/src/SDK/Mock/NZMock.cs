@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Linq;
 using System.Reflection;
 using Valrinor.Base;
-using Valrinor.SDK.Broker;
 using Valrinor.SDK.Internal.Broker;
 
 namespace Valrinor.SDK.Mock

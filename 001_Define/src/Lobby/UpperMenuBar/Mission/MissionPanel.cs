@@ -64,7 +64,7 @@ namespace Lobby.UpperMenuBar.Mission {
                 }
             }
             catch(Exception e) {
-                global::Debug.LogWarning(e.ToString());
+                Debug.LogWarning(e.ToString());
             }
         }
 
@@ -131,7 +131,7 @@ namespace Lobby.UpperMenuBar.Mission {
                     grid.Reposition();
 
                 } catch (Exception e) {
-                    global::Debug.LogWarning(e.ToString());
+                    Debug.LogWarning(e.ToString());
                 }
 
 
@@ -361,7 +361,7 @@ namespace Lobby.UpperMenuBar.Mission {
                     missionItemPrefab = obj;
                     InitList();
                 } catch (Exception e) {
-                    global::Debug.LogWarning(e.ToString());
+                    Debug.LogWarning(e.ToString());
                 }
             }, true);
         }
@@ -461,7 +461,7 @@ namespace Lobby.UpperMenuBar.Mission {
             scrollView.ResetPosition();
 
             } catch(Exception e) {
-                global::Debug.LogWarning(e.ToString());
+                Debug.LogWarning(e.ToString());
             }
 
             yield return null;

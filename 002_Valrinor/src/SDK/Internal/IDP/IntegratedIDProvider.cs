@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Reflection;
 using Valrinor.Base;
-using Valrinor.SDK.IDP;
 
 namespace Valrinor.SDK.Internal.IDP
 {
