@@ -471,7 +471,7 @@ public class ProfileController : GameBehaviour
 		}
 	}
 
-	public static void SHOW(Type type, string characterId, bool popupWithOther = false, GameObject parent = null)
+	public static void SHOW(Type type, string characterId = null, bool popupWithOther = false, GameObject parent = null)
 	{
 		if(FindObjectOfType<ProfileController>() != null) return;
 

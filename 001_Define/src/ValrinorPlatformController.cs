@@ -3,7 +3,7 @@ using System;
 using Helper;
 using Facebook.Unity;
 using Valrinor.SDK;
-using Valrinor.SDK.NZMessage;
+using static Valrinor.SDK.NZMessage;
 using System.Collections.Generic;
 
 public class ValrinorPlatformController : GameBehaviour

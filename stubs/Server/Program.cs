@@ -1,7 +1,7 @@
 /*
  * Stand-in server: it stands in for the game server and the platform servers (infodesk, open API, session
  * WebSocket), which can't be had. One ASP.NET Core app on 127.0.0.1, plain in-memory state.
- *   Server --port 5080 [--data <table dir>]     (port 0 = pick a free port; the chosen URL is printed)
+ *   Server --port 18090 [--data <table dir>]     (port 0 = pick a free port; the chosen URL is printed)
  * In-process (tests): using (var s = Server.StandIn.Start(0, null)) { ... s.BaseUrl ... }
  * Paths served: see Platform.cs (platform part) and GameServer.cs (game part).
  */
@@ -24,7 +24,7 @@ namespace Server
 	{
 		public static void Main(string[] args)
 		{
-			int port = 5080;
+			int port = 18090;
 			string dataDir = null;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{

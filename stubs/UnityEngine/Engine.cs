@@ -13,6 +13,9 @@ namespace UnityEngine
 		/// <summary>Registers the builder of a scene; LoadLevel/LoadScene(name) calls it after clearing the old scene.</summary>
 		public static void RegisterScene(string name, Action build) { Engine.scenes[name] = build; }
 
+		/// <summary>Registers what a missing prefab's root holds; a placeholder asset of that name gets it when loaded.</summary>
+		public static void RegisterPrefab(string name, Action<GameObject> build) { Engine.prefabs[name] = build; }
+
 		/// <summary>Loads a scene now (inside a frame it is deferred to the frame's end, as the engine does).</summary>
 		public static void LoadScene(string name) { Engine.LoadScene(name, null); }
 
@@ -38,6 +41,7 @@ namespace UnityEngine
 		internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		internal static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
 		internal static string activeScene = "";
 		static string s_PendingScene;
 		static readonly List<AsyncOperation> s_PendingSceneOps = new List<AsyncOperation>();
@@ -184,6 +188,8 @@ namespace UnityEngine
 		{
 			var go = new GameObject(name, true);
 			go.m_Placeholder = true;
+			Action<GameObject> build;
+			if (prefabs.TryGetValue(name, out build)) build(go);
 			return go;
 		}
 
@@ -549,7 +555,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			lock (destroyQueue) destroyQueue.Clear();
-			if (!keepScenes) scenes.Clear();
+			if (!keepScenes) { scenes.Clear(); prefabs.Clear(); }
 			activeScene = "";
 			s_PendingScene = null;
 			s_PendingSceneOps.Clear();

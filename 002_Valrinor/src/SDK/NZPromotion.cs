@@ -22,7 +22,8 @@ namespace Valrinor.SDK {
 		{
 			Starting,
 			Ending,
-			Hidden
+			Hidden,
+			STARTING = Starting // the name the game uses; declared after Starting so the value still prints as Starting
 		}
 
 		public enum NZPromotionApplyType

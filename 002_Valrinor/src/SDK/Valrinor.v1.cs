@@ -544,6 +544,23 @@ namespace Valrinor.SDK
 		}
 		#endregion
 
+		// Sends an SDK event (crash, failed API call) as an event log; skipped until the broker and its main-thread queue are up.
+		internal static void WriteBasicLog(string eventCode, string zone, string game, Dictionary<string, object> spec)
+		{
+			if (InterfaceBroker.impl == null || NZApplication.asyncManager == null)
+				return;
+
+			InterfaceBroker.RequestAsync(
+				"Valrinor://LogBucket.sendEventLog",
+				() => new Dictionary<string, object> {
+					{ "eventId", eventCode },
+					{ "eventData", new Dictionary<string, object> { { "zone", zone }, { "game", game }, { "spec", spec } } }
+				},
+				null,
+				null
+			);
+		}
+
         #endregion
 
     }

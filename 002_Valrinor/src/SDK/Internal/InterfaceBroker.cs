@@ -189,6 +189,16 @@ namespace Valrinor.SDK.Internal
             return RequestAsync<T>(uri, initializer, responseHandler, exceptionHandler, callback: null);
         }
 
+        public static Future<NZResult<T>> Request<T>(string uri, Func<Dictionary<string, object>> parameters, Func<int, string, Dictionary<string, object>, T> transform)
+        {
+            return RequestAsync<T>(uri, parameters, transform, null, callback: null);
+        }
+
+        public static Future<NZResult> Request(string uri, Func<Dictionary<string, object>> initializer)
+        {
+            return RequestAsync(uri, initializer, responseHandler: null, exceptionHandler: null, callback: null);
+        }
+
         /// <summary>
         /// initializer runs at once on the calling thread to build the arguments. The response
         /// lambda fills one shared result: code and description are copied first, then

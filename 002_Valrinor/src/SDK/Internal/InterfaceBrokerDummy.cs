@@ -5,6 +5,7 @@
  * public statics shared process-wide, so callers can set them before making requests.
  */
 using System.Collections.Generic;
+using Valrinor.Base;
 
 namespace Valrinor.SDK.Internal
 {

@@ -1,0 +1,2 @@
+// Lets the tests reach GalraLin's internal rules (token expiry, persisted account, configuration).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
