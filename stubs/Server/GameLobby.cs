@@ -1,6 +1,6 @@
 /*
  * Stand-in game server, lobby area: what the lobby asks for on entry (recent data, friend requests, friends,
- * message count, profiles, store list).
+ * message count, profiles, store list). Profiles name the table the player sits at now (GameSocial.ProfileOf).
  */
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -16,7 +16,7 @@ namespace Server
 			foreach (var invite in r.Account.TableInvites)
 			{
 				Account friend;
-				if (!r.Server.Accounts.TryGetValue(invite.FriendCharacterId, out friend))
+				if (!r.Server.Accounts.TryGetValue(invite.FriendCharacterId, out friend) || !GameSlot.TableExists(r.Server, invite.TableId))
 					continue;
 				invites.Add(new JsonObject
 				{
@@ -28,6 +28,7 @@ namespace Server
 					},
 				});
 			}
+			r.Account.TableInvites.Clear();   // each invitation reaches the player once
 			return new JsonObject { ["tableInvite"] = invites };
 		}
 
@@ -38,7 +39,7 @@ namespace Server
 			{
 				Account other;
 				if (r.Server.Accounts.TryGetValue(id, out other))
-					list.Add(other.Profile(r.Account));
+					list.Add(GameSocial.ProfileOf(r.Server, other, r.Account));
 			}
 			return list;
 		}
@@ -68,7 +69,7 @@ namespace Server
 			Account target;
 			if (!long.TryParse(r.Str("characterID"), out id) || !r.Server.Accounts.TryGetValue(id, out target))
 				return new JsonObject { ["characterID"] = "null" };
-			return new JsonObject { ["characterID"] = target.CharacterId.ToString(), ["characterInfo"] = target.Profile(r.Account) };
+			return new JsonObject { ["characterID"] = target.CharacterId.ToString(), ["characterInfo"] = GameSocial.ProfileOf(r.Server, target, r.Account) };
 		}
 
 		[GameCommand("getstore")]

@@ -57,6 +57,7 @@ namespace Server
 			account.LastAccess = account.CurrentAccess;
 			account.CurrentAccess = GameServer.Now();
 			account.LastActivity = account.CurrentAccess;
+			GameLobbyJobs.OnLogin(server, account);
 			var result = new JsonObject { ["characterInfo"] = account.CharacterInfo(), ["characterMission"] = new JsonArray(), ["characterArchivement"] = new JsonArray() };
 			account.IsNew = false;
 			return result;
@@ -109,6 +110,7 @@ namespace Server
 				["characterArchivement"] = new JsonArray(),
 			};
 			GameLobby.AddStore(r.Server, result);
+			GameLobbyJobs.OnLobbyEntrance(r, result);
 			return result;
 		}
 

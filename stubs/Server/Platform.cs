@@ -9,7 +9,8 @@
  *                 ["<uri>",{"txNo":n},{"status":200,"desc":"OK","content":{...}}] for every URI in the table below.
  * The infodesk appOption.gameServerAddr is this server's own game part (http://127.0.0.1:<port>, GameServer.cs).
  * useGameFramework must stay false: gameServerAddr is the game's HTTP address, not a game-server WebSocket.
- * Plain in-memory state: players by IDP id, device tokens, ZATs, message boxes, used coupons, leaderboard scores.
+ * Plain in-memory state: players by IDP id, device tokens, ZATs, message boxes, used coupons, applied promotions,
+ * leaderboard scores. A message put in a box is also pushed (push://v2/online/onMessage) to that player's open sessions.
  */
 using System;
 using System.Collections.Generic;
@@ -37,6 +38,7 @@ namespace Server
 			public string PlayerId, IdpCode, IdpId;
 			public JsonObject CustomProperty = new JsonObject(), Agreement = new JsonObject(), RankProperty = new JsonObject();
 			public HashSet<string> UsedCoupons = new HashSet<string>();
+			public HashSet<long> AppliedPromotions = new HashSet<long>();
 			public List<JsonObject> Messages = new List<JsonObject>();
 		}
 
@@ -55,13 +57,17 @@ namespace Server
 		readonly Dictionary<string, KeyValuePair<string, long>> zats = new Dictionary<string, KeyValuePair<string, long>>();
 		readonly Dictionary<string, Dictionary<string, long>> boards = new Dictionary<string, Dictionary<string, long>>();
 		readonly Dictionary<string, Func<JsonObject, Reply>> handlers;
+		// open sessions by the player signed in on them
+		readonly Dictionary<WebSocket, string> sessions = new Dictionary<WebSocket, string>();
+		readonly Dictionary<WebSocket, SemaphoreSlim> sending = new Dictionary<WebSocket, SemaphoreSlim>();
+		// the app's promotions: seq 1 a starting popup (applied on click, reward by message), seq 2 the ending popup
+		static readonly JsonObject StartingPromotion = Promotion(1, "Welcome bonus", "CLICK"), EndingPromotion = Promotion(2, "See you soon", "NONE");
 		long nextPlayerId = 100001, nextMessageId = 1;
 
 		public Platform(StandIn standIn)
 		{
 			this.standIn = standIn;
 			Func<JsonObject, Reply> accept = b => Ok(null);
-			Func<JsonObject, Reply> noPromotions = b => Ok(new JsonObject { ["promotions"] = new JsonArray() });
 			handlers = new Dictionary<string, Func<JsonObject, Reply>>
 			{
 				["infodesk://v2/getAppClient"] = b => Ok(Infodesk(Js.Str(b["appVer"]))),
@@ -86,10 +92,10 @@ namespace Server
 				["delivery://v2/message/getUnreadMessageCount"] = GetUnreadCount,
 				["delivery://v2/message/markAsRead"] = b => SetMessageState(b, "Read"),
 				["delivery://v2/message/deleteMessages"] = b => SetMessageState(b, "Deleted"),
-				["promotion://v2/getStartingPopupPromotions"] = noPromotions,
-				["promotion://v2/getHiddenPromotions"] = noPromotions,
-				["promotion://v2/getEndingPopupPromotion"] = b => Ok(new JsonObject()),
-				["promotion://v2/applyPromotion"] = b => Fail(404, "no such promotion"),
+				["promotion://v2/getStartingPopupPromotions"] = b => Ok(new JsonObject { ["promotions"] = new JsonArray(StartingPromotion.DeepClone()) }),
+				["promotion://v2/getHiddenPromotions"] = b => Ok(new JsonObject { ["promotions"] = new JsonArray() }),
+				["promotion://v2/getEndingPopupPromotion"] = b => Ok(new JsonObject { ["promotion"] = EndingPromotion.DeepClone() }),
+				["promotion://v2/applyPromotion"] = ApplyPromotion,
 				["log://v2/writePlayerLogForApp"] = accept,
 				["log://v3/app/writeEventLog"] = accept,
 				["log://v3/app/writeActionLog"] = accept,
@@ -117,7 +123,7 @@ namespace Server
 				["verRecent"] = string.IsNullOrEmpty(appVer) ? "1.0.0" : appVer,
 				["svcStatus"] = "open",
 				["marketUrl"] = "",
-				["notices"] = new JsonArray(),
+				["notices"] = new JsonArray(new JsonObject { ["noticeId"] = "1", ["msg"] = "Welcome to the stand-in server", ["link"] = "", ["displayRule"] = "Once", ["actionOnClose"] = "None" }),
 				["appOption"] = new JsonObject
 				{
 					["gameServerAddr"] = baseUrl,
@@ -169,6 +175,9 @@ namespace Server
 			}
 			Console.WriteLine("[server] session opened");
 			using var ws = await ctx.WebSockets.AcceptWebSocketAsync();
+			var gate = new SemaphoreSlim(1, 1);
+			lock (sync)
+				sending[ws] = gate;
 			var buffer = new byte[16384];
 			var message = new List<byte>();
 			try
@@ -184,20 +193,41 @@ namespace Server
 					message.AddRange(new ArraySegment<byte>(buffer, 0, received.Count));
 					if (!received.EndOfMessage)
 						continue;
-					string reply = HandleFrame(Encoding.UTF8.GetString(message.ToArray()));
+					string reply = HandleFrame(Encoding.UTF8.GetString(message.ToArray()), ws);
 					message.Clear();
 					if (reply != null)
-						await ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(reply)), WebSocketMessageType.Text, true, CancellationToken.None);
+						await Send(ws, gate, reply);
 				}
 			}
 			catch (Exception e) when (e is WebSocketException || e is OperationCanceledException || e is System.IO.IOException)
 			{
 			}
+			lock (sync)
+			{
+				sessions.Remove(ws);
+				sending.Remove(ws);
+			}
 			Console.WriteLine("[server] session closed");
 		}
 
+		static async Task Send(WebSocket ws, SemaphoreSlim gate, string text)
+		{
+			await gate.WaitAsync();
+			try { await ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(text)), WebSocketMessageType.Text, true, CancellationToken.None); }
+			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException) { }
+			finally { gate.Release(); }
+		}
+
+		// Sends a push frame to every open session of the player (called under the lock).
+		void Push(Player p, JsonObject body)
+		{
+			string frame = new JsonArray("push://v2/online/onMessage", new JsonObject(), body).ToJsonString();
+			foreach (var session in sessions.Where(x => x.Value == p.PlayerId).Select(x => x.Key).ToList())
+				_ = Send(session, sending[session], frame);
+		}
+
 		// One frame [uri, header, body] in, the answer frame out (null when the frame is not a request).
-		internal string HandleFrame(string text)
+		internal string HandleFrame(string text, WebSocket ws = null)
 		{
 			JsonArray frame;
 			try { frame = JsonNode.Parse(text) as JsonArray; }
@@ -218,7 +248,13 @@ namespace Server
 				reply = Fail(404, "unknown uri " + uri);
 			else
 				lock (sync)
+				{
 					reply = handler(body);
+					// a sign-in on this session: pushes for that player come here
+					var signedIn = reply.Status == 200 && reply.Content != null ? reply.Content["player"] as JsonObject : null;
+					if (ws != null && signedIn != null && uri.StartsWith("auth://"))
+						sessions[ws] = Js.Str(signedIn["playerId"]);
+				}
 
 			var answerBody = new JsonObject { ["status"] = reply.Status, ["desc"] = reply.Desc };
 			if (reply.Content != null)
@@ -414,6 +450,7 @@ namespace Server
 				["expiredTime"] = now + 30L * 24 * 3600 * 1000,
 				["resourceMap"] = new JsonObject(),
 			});
+			Push(p, new JsonObject { ["messageId"] = (nextMessageId - 1).ToString(), ["messageBoxId"] = "Inbox", ["title"] = title });
 		}
 
 		static string StateOf(JsonObject m)
@@ -471,6 +508,26 @@ namespace Server
 				if (state == "Read")
 					m["confirmedTime"] = NowMs();
 			}
+			return Ok(null);
+		}
+
+		// ---- promotions
+
+		static JsonObject Promotion(long seq, string name, string applyType)
+		{
+			return new JsonObject { ["seq"] = seq, ["name"] = name, ["beginTime"] = 0, ["endTime"] = 4102444800000, ["linkUrl"] = "", ["applyType"] = applyType };
+		}
+
+		Reply ApplyPromotion(JsonObject b)
+		{
+			Player p = PlayerOf(b, "playerId");
+			long seq = Js.Long(b["seq"]);
+			if (p == null)
+				return Fail(404, "no such player");
+			if (seq != Js.Long(StartingPromotion["seq"]))
+				return Fail(404, "no such promotion");
+			if (p.AppliedPromotions.Add(seq))
+				AddMessage(p, Js.Str(StartingPromotion["name"]), "Promotion reward", "1", 1);
 			return Ok(null);
 		}
 

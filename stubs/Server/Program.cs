@@ -79,6 +79,8 @@ namespace Server
 				return Game.HandleCommand(ctx, path == GameServer.VersionPath ? "version" : path.Substring("/game/".Length));
 			if (path == GameServer.TableZipPath)
 				return Game.HandleTableZip(ctx);
+			if (path.StartsWith(GameSocial.PhotoPath))
+				return GameSocial.HandlePhoto(Game, ctx, path.Substring(GameSocial.PhotoPath.Length));
 			if (path.StartsWith("/bundles/"))
 				return Game.HandleBundle(ctx, path.Substring("/bundles/".Length));
 			if (path == Platform.InfodeskPath)
