@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Valrinor.SDK;
-using Valrinor.SDK.Internal;
 using Xunit;
 using static Tests.SdkServer;
 
@@ -43,7 +42,9 @@ namespace Tests
 			Assert.True(restarted.isSuccess && restarted.content);
 
 			Assert.True(Wait<NZResult>(cb => NZApplication.Pause(cb)).isSuccess);
-			Assert.True(NZApplication.Pause().isSuccess);
+			var pause = System.Threading.Tasks.Task.Run(() => NZApplication.Pause());   // the blocking form, off the main thread
+			Until(() => pause.IsCompleted);
+			Assert.True(pause.Result.isSuccess);
 			Assert.True(Wait<NZResult>(cb => NZApplication.Resume(cb)).isSuccess);
 			Assert.True(NZAuth.isAuthorized);
 		}
@@ -201,12 +202,6 @@ namespace Tests
 			Assert.False(string.IsNullOrEmpty(NZSystem.deviceModel));
 			Assert.False(string.IsNullOrEmpty(NZSystem.networkType));
 			Assert.True(NZSystem.isNetworkConnected);
-		}
-
-		// A URI through the same broker, for implementation calls the facade does not offer.
-		static NZResult<Dictionary<string, object>> Raw(string call, Dictionary<string, object> args)
-		{
-			return Wait<NZResult<Dictionary<string, object>>>(cb => InterfaceBroker.RequestAsync("Valrinor://" + call, () => args, (code, description, content) => content, null, cb));
 		}
 
 		// The player's answer to an SDK popup (the engine stand-in draws no GUI): what its button would call.

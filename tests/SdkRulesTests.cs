@@ -2,10 +2,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
 using GalraLin;
 using GalraLin.Internal;
 using GalraLin.SDK;
 using Xunit;
+using static Tests.SdkServer;
 
 namespace Tests
 {
@@ -96,6 +103,90 @@ namespace Tests
 			Assert.Equal(200L, value["status"]);
 			Assert.Equal(3L, ((Dictionary<string, object>)((List<object>)value["promotions"])[0])["seq"]);
 			Assert.Null(GalraLin.Common.NZJson.JsonToObject<Dictionary<string, object>>("not json"));
+		}
+	}
+
+	// Rules the facade's calls rest on, run against the stand-in server (or a session that misbehaves on purpose).
+	public class SdkSessionRulesTests : IClassFixture<SdkServer>
+	{
+		readonly SdkServer sdk;
+		public SdkSessionRulesTests(SdkServer sdk) { this.sdk = sdk; }
+
+		[Fact]
+		public void ARefreshedTokenReplacesTheOldOneAndARefusedRefreshSignsOut()
+		{
+			sdk.SignIn();
+			var core = NZCore.instance;
+			var old = core.authData.valrinorAccessToken;
+			Assert.True(Wait<NZResult>(cb => core.RefreshZAT(cb)).isSuccess);
+			Assert.NotEqual(old, Valrinor.SDK.NZAuth.valrinorAccessToken);
+
+			core.authData.valrinorAccessToken = old;   // the server dropped it at the refresh
+			Assert.Equal(401, Wait<NZResult>(cb => core.RefreshZAT(cb)).code);
+			Assert.False(Valrinor.SDK.NZAuth.isAuthorized);
+			Assert.Null(NZAuthData.LoadFromPersistentStorage());
+		}
+
+		[Fact]
+		public void AReplyCompletesOnlyTheTransactionOfItsTxNoAndASilentRequestTimesOut()
+		{
+			sdk.FreshDevice();
+			Wait<Valrinor.SDK.NZResult<bool>>(cb => Valrinor.SDK.NZApplication.Start(cb));
+			NZCore.instance.infodesk["sdk"] = new Dictionary<string, object> { { "sessionTimeout", 300L } };   // ms, as the infodesk gives it
+			var listener = new HttpListener();
+			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			_ = Task.Run(() => MisbehavingSession(listener));
+			var connection = new NZSessionConnection();
+			try {
+				Assert.True(Wait<NZResult>(cb => connection.Open("ws://127.0.0.1:" + port + "/", cb)).isSuccess);
+				var answers = new List<Dictionary<string, object>>();
+				connection.Send(new NZSessionRequest("test://echo", new Dictionary<string, object> { { "n", 7 } }), (result, content) => answers.Add(content));
+				Until(() => answers.Count > 0);
+				Assert.Equal(7L, answers[0]["n"]);
+
+				var silent = Wait<NZResult>(cb => connection.Send(new NZSessionRequest("test://silent", new Dictionary<string, object>()), (result, content) => cb(result)));
+				Assert.Equal((int)GalraLin.SDK.Internal.NZPlatformErrorCode.Timeout, silent.code);
+				Assert.Single(answers);
+			} finally {
+				connection.Close();
+				listener.Stop();
+			}
+		}
+
+		// Each request is answered first under another txNo, then under its own; "test://silent" gets no answer.
+		static async Task MisbehavingSession(HttpListener listener)
+		{
+			var ws = (await (await listener.GetContextAsync()).AcceptWebSocketAsync(null)).WebSocket;
+			var buffer = new byte[4096];
+			while (ws.State == WebSocketState.Open) {
+				var got = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+				if (got.MessageType == WebSocketMessageType.Close) break;
+				var frame = JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, got.Count)).AsArray();
+				if ((string)frame[0] == "test://silent") continue;
+				long txNo = (long)frame[1]["txNo"];
+				foreach (var no in new[] { txNo + 1, txNo }) {
+					var reply = new JsonArray((string)frame[0], new JsonObject { ["txNo"] = no }, new JsonObject { ["status"] = 200, ["desc"] = "OK", ["content"] = new JsonObject { ["n"] = no == txNo ? frame[2]["n"].DeepClone() : -1 } });
+					await ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(reply.ToJsonString())), WebSocketMessageType.Text, true, CancellationToken.None);
+				}
+			}
+		}
+
+		[Fact]
+		public void TheNativeBrokerBindsArgumentsByParameterNameAndEnumName()
+		{
+			sdk.SignIn();
+			// a key that names no parameter leaves it unset; the name's case does not matter
+			Assert.Equal(4000, Raw("Coupon.useCoupon", new Dictionary<string, object> { { "code", Server.Platform.CouponCode } }).code);
+			Assert.True(Raw("Coupon.useCoupon", new Dictionary<string, object> { { "COUPONCODE", Server.Platform.CouponCode } }).isSuccess);
+			// enum parameters take their value's name
+			Assert.True(Raw("Promotion.loadPromotions", new Dictionary<string, object> { { "promotionType", "Hidden" } }).isSuccess);
+			Assert.Equal(4000, Raw("Promotion.loadPromotions", new Dictionary<string, object> { { "promotionType", "Ending" } }).code);
+			Assert.Equal(Valrinor.SDK.NZResult.NZResultCode.ClientException, Raw("Promotion.loadPromotions", new Dictionary<string, object> { { "promotionType", "Weekly" } }).code);
 		}
 	}
 }

@@ -31,7 +31,8 @@ namespace Tests
 		{
 			Application.persistentDataPath = Path.Combine(dir, Guid.NewGuid().ToString("N"));
 			Valrinor.Base.NZAsyncManager.mainThreadId = Thread.CurrentThread.ManagedThreadId;
-			NZApplication.Initialize();
+			if (UnityEngine.Object.FindObjectOfType<NZApplication>() == null)
+				NZApplication.Initialize();
 			// the broker's frame object is gone after an engine reset by another test: the broker starts again
 			var native = typeof(InterfaceBrokerNative).GetNestedType("InterfaceBrokerNativeObject", System.Reflection.BindingFlags.NonPublic);
 			if (InterfaceBroker.impl is InterfaceBrokerNative && UnityEngine.Object.FindObjectOfType(native) == null)
@@ -40,8 +41,16 @@ namespace Tests
 			GalraLin.SDK.NZApplication.SetConfiguration(new Dictionary<string, object> {
 				{ "infodeskUrl", Server.BaseUrl + "/infodesk" }, { "sessionUrl", "ws" + Server.BaseUrl.Substring(4) + "/session" },
 				{ "openApiUrl", Server.BaseUrl + "/openapi" } });
+			SignOut();
+		}
+
+		// Ends a sign-in left in the SDK (its server may be gone: the logout reconnects to the one set now).
+		static void SignOut()
+		{
 			var core = GalraLin.Internal.NZCore.instance;
-			if (core.isAuthorized) Wait<GalraLin.SDK.NZResult>(cb => core.Logout(cb));
+			if (!core.isAuthorized) return;
+			core.CloseSession();
+			Wait<GalraLin.SDK.NZResult>(cb => core.Logout(cb));
 		}
 
 		// Starts a call and pumps frames until its callback comes.
@@ -64,6 +73,12 @@ namespace Tests
 			}
 		}
 
+		// A URI through the same broker, for implementation calls the facade does not offer.
+		public static NZResult<Dictionary<string, object>> Raw(string call, Dictionary<string, object> args)
+		{
+			return Wait<NZResult<Dictionary<string, object>>>(cb => InterfaceBroker.RequestAsync("Valrinor://" + call, () => args, (code, description, content) => content, null, cb));
+		}
+
 		// A new player on a fresh device (a sign-in service account of its own).
 		public void SignIn()
 		{
@@ -75,6 +90,7 @@ namespace Tests
 
 		public void Dispose()
 		{
+			SignOut();
 			Application.resourceRoots.Remove(dir);
 			Server.Stop();
 			try { Directory.Delete(dir, true); } catch (IOException) { }

@@ -21,6 +21,8 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace Server
 {
@@ -175,6 +177,8 @@ namespace Server
 			}
 			Console.WriteLine("[server] session opened");
 			using var ws = await ctx.WebSockets.AcceptWebSocketAsync();
+			// a stopping server ends its open sessions at once
+			var stopping = ctx.RequestServices.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping;
 			var gate = new SemaphoreSlim(1, 1);
 			lock (sync)
 				sending[ws] = gate;
@@ -184,7 +188,7 @@ namespace Server
 			{
 				while (ws.State == WebSocketState.Open)
 				{
-					var received = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+					var received = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), stopping);
 					if (received.MessageType == WebSocketMessageType.Close)
 					{
 						await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Valrinor.Base;
 using Valrinor.Internal;
 using Valrinor.SDK.Internal;
@@ -376,7 +377,7 @@ namespace Valrinor.SDK
         {
             return InterfaceBroker.Request("Valrinor://Leaderboard.saveRankingProperties", () => new Dictionary<string, object>
             {
-                { "properties", properties },
+                { "properties", properties.ToDictionary(x => x.Key, x => (object)x.Value) }, // the implementation takes string-to-object properties
             }, null).Acquire(true);
         }
 

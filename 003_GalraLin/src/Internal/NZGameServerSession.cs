@@ -77,7 +77,7 @@ namespace GalraLin.Internal
             });
             req.transactionNo = 12345678;
             string reqString = req.EncodedRequestString();
-            session = new NZSessionConnection(true);
+            if (session == null) session = new NZSessionConnection(true); // keeps the listeners registered before
             session.Open(serverAddress + "?prereq=" + reqString, (NZResult result) => { 
                 callback(result);
                 if (connectionListener != null) {
@@ -151,6 +151,7 @@ namespace GalraLin.Internal
         public void RegisterGameServerMessageListener(Action<string, Dictionary<string, object>> listener)
         {
             NZDebug.Verbose("NZGameServerSession::RegisterGameServerMessageListener");
+            if (session == null) session = new NZSessionConnection(true); // the connection's listeners, before it connects
             session.AddOnlinePushListener(listener);
         }
         public void UnregisterGameServerMessageListener(Action<string, Dictionary<string, object>> listener)

@@ -13,15 +13,15 @@ namespace GalraLin.SDK
         /// <summary>
         /// SendLog
         /// </summary>
-        public static void SendLog(string code, string tag1, string tag2, Dictionary<string, object> body, Action<NZResult> callback)
+        public static void SendLog(string code, string tag1, string tag2, Dictionary<string, object> logBody, Action<NZResult> callback)
         {
             if (NZCore.instance.AssertCallback(NZCore.instance.isAuthorized, new NZResult(NZStatusCode.UnauthorizedAccess), callback)) return;
 
             if (NZCore.instance.AssertCallback(!string.IsNullOrEmpty(code), new NZResult(NZStatusCode.InvalidArguments, "code is invalid"), callback)) return;
 
-            if (NZCore.instance.AssertCallback(body != null, new NZResult(NZStatusCode.InvalidArguments, "body is invalid"), callback)) return;
+            if (NZCore.instance.AssertCallback(logBody != null, new NZResult(NZStatusCode.InvalidArguments, "body is invalid"), callback)) return;
 
-            NZSessionRequest request = NZSessionRequest.LogRequest(code, tag1, tag2, body);
+            NZSessionRequest request = NZSessionRequest.LogRequest(code, tag1, tag2, logBody);
             NZCore.instance.SendRequest(request, (result, content) =>
             {
                 try

@@ -21,6 +21,7 @@ public class NZPush
 	/// <returns>
 	///   <c>true</c> if is on the option; otherwise, <c>false</c>.
 	/// </returns>
+	[ResponseId("enable")]
 	public static bool IsEnablePush(string pushOption)
 	{
 		if (!states.ContainsKey(pushOption)) return false;

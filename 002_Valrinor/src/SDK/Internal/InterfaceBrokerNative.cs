@@ -217,7 +217,10 @@ namespace Valrinor.SDK.Internal
                     {
                         try
                         {
-                            metod.Invoke(null, parameters);
+                            var returned = metod.Invoke(null, parameters);
+                            // a call without a callback (Pause, IsEnablePush) answers at once, with what it returns
+                            if (metod.GetParameters().Length == 0 || metod.GetParameters().Last().Name != "callback")
+                                callback(NZRawResult.CreateFromRawData(NZResult.NZResultCode.Success, "", new Dictionary<string, object>() { { GetResponseKey(metod), returned } }));
                             return;
                         }
                         catch (Exception e)
@@ -230,7 +233,8 @@ namespace Valrinor.SDK.Internal
                     {
                         if (metod.DeclaringType.IsSubclassOf(typeof(GalraLin.SDK.NZObject<string, object>)))
                         {
-                            var invokeInstance = metod.DeclaringType.GetConstructor(new Type[] { typeof(Dictionary<string, object>) }).Invoke(new object[] { req.content });
+                            // the record the call is made on comes under its class name (Promotion.apply: "promotion"); its constructor is internal
+                            var invokeInstance = metod.DeclaringType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(Dictionary<string, object>) }, null).Invoke(new object[] { req.content[uri.Host.Split('.')[0]] });
                             var invokeResult = metod.Invoke(invokeInstance, parameters);
                             return;
                         }
@@ -267,7 +271,8 @@ namespace Valrinor.SDK.Internal
                         var refineKey = GetResponseKey(prop);
 
                         callbackResultParameter[refineKey] = result;
-                        var raw = NZRawResult.CreateFromRawData(NZResult.NZResultCode.Success, "", callbackResultParameter);
+                        // as for callback results: the facade reads what its JSON gives (ints, typed arrays)
+                        var raw = NZRawResult.CreateFromRawData(NZResult.NZResultCode.Success, "", Base.NZJson.JsonToObject<Dictionary<string, object>>(Base.NZJson.ObjectToJson(callbackResultParameter)));
 
                         callback(raw);
 
@@ -348,11 +353,11 @@ namespace Valrinor.SDK.Internal
                     var result = (GalraLin.SDK.NZResult)(object)x;
 
                     Base.NZDebug.Verbose(x.ToString());
-                    Base.NZDebug.Verbose(y.ToString());
+                    Base.NZDebug.Verbose(y == null ? "null" : y.ToString()); // a refused call may answer without content
 
 					Dictionary<string, object> response = null;
 
-					if (y.GetType().IsSubclassOf(typeof(GalraLin.SDK.NZObject<string, object>)))
+					if (y != null && y.GetType().IsSubclassOf(typeof(GalraLin.SDK.NZObject<string, object>)))
 					{
 						Base.NZDebug.Verbose("ResponseType : NZObject");
 
@@ -366,7 +371,7 @@ namespace Valrinor.SDK.Internal
 							{ responseKey, response }
 						};
 					}
-					else if (y.GetType().IsGenericType && y.GetType().GetGenericArguments()[0].IsSubclassOf(typeof(GalraLin.SDK.NZObject<string, object>)))
+					else if (y != null && y.GetType().IsGenericType && y.GetType().GetGenericArguments()[0].IsSubclassOf(typeof(GalraLin.SDK.NZObject<string, object>)))
 					{
 						Base.NZDebug.Verbose("ResponseType : List<NZObject>");
 						List<object> res = new List<object>();
@@ -389,7 +394,7 @@ namespace Valrinor.SDK.Internal
 							{ responseKey, y }
 						};
 						else
-							response = Base.NZJson.JsonToObject<Dictionary<string, object>>(Base.NZJson.ObjectToJson(y));
+							response = Base.NZJson.JsonToObject<Dictionary<string, object>>(Base.NZJson.ObjectToJson(y)) ?? new Dictionary<string, object>();
 					}
 
 					foreach (var keyPair in response)

@@ -36,7 +36,7 @@ namespace Valrinor.SDK.Mock
             NZDebug.Debug("NZMock::Register : " + uri);
             if (mocks == null)
                 NZMock.Initialize();
-            mocks[uri] = () => { return new NZResult<object>() { content = value }; };
+            mocks[uri] = () => { return new NZResult<object>() { content = value() }; };
         }
 
         internal static void Register(string uri, Func<NZResult<object>> value)
@@ -89,10 +89,11 @@ namespace Valrinor.SDK.Mock
             {
                 string propertyName = property.Name;
 
+                // the URI names the class without its NZ prefix, as the facade's own calls do
                 if (propertyName.StartsWith("is"))
-                    return "Valrinor://" + typeof(T).Name + "." + propertyName;
+                    return "Valrinor://" + typeof(T).Name.Substring(2) + "." + propertyName;
                 else
-                    return "Valrinor://" + typeof(T).Name + ".get" + propertyName.Substring(0, 1).ToUpper() + propertyName.Substring(1);
+                    return "Valrinor://" + typeof(T).Name.Substring(2) + ".get" + propertyName.Substring(0, 1).ToUpper() + propertyName.Substring(1);
             }
         }
 
