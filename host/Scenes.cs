@@ -36,15 +36,17 @@ public static class Scenes
 		Scene("SlotScene", typeof(SceneInGameLoader));
 	}
 
-	static void Scene(string name, params Type[] rootScripts)
+	// The scene's root script sits on its "UI Root"; each other scene object gets a root of its own.
+	static void Scene(string name, Type rootScript, params Type[] sceneObjects)
 	{
 		EngineHost.RegisterScene(name, () =>
 		{
 			Debug.Log("[host] scene " + name);
 			var uiRoot = EngineHost.CreatePlaceholder("UI Root");
 			uiRoot.AddComponent<UIRoot>();
-			foreach (var script in rootScripts)
-				uiRoot.AddComponent(script);
+			uiRoot.AddComponent(rootScript);
+			foreach (var script in sceneObjects)
+				EngineHost.CreatePlaceholder(script.Name).AddComponent(script);
 		});
 	}
 

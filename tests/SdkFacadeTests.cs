@@ -32,6 +32,7 @@ namespace Tests
 			Assert.True(Wait<NZResult>(cb => NZAuth.Logout(cb)).isSuccess);
 			Assert.False(NZAuth.isAuthorized);
 		}
+
 		[Fact]
 		public void ARestartSignsInAgainAndPauseResumeKeepTheSession()
 		{
@@ -58,6 +59,9 @@ namespace Tests
 			Assert.True(Wait<NZResult>(cb => NZAuth.Authorize(facebook, cb)).isSuccess);
 			Assert.Equal(NZIdpAccount.NZIdpCode.Facebook, NZAuth.idpAccount.idpCode);
 			Assert.StartsWith("zat-", NZAuth.valrinorAccessToken);
+#pragma warning disable 618
+			Assert.Equal(NZAuth.valrinorAccessToken, NZAuth.accessToken);
+#pragma warning restore 618
 
 			Assert.True(Wait<NZResult>(cb => NZAuth.Unauthorize(cb)).isSuccess);
 			Assert.False(NZAuth.isAuthorized);
@@ -204,12 +208,14 @@ namespace Tests
 			Assert.True(NZSystem.isNetworkConnected);
 		}
 
-		// The player's answer to an SDK popup (the engine stand-in draws no GUI): what its button would call.
+		// The player's answer to an SDK popup (the engine stand-in draws no GUI): what its button does.
 		static void Press(string popup, params object[] answer)
 		{
 			var type = typeof(LorraVio.Tag).Assembly.GetTypes().Single(x => x.Name == popup);
 			Until(() => UnityEngine.Object.FindObjectOfType(type) != null && type.GetProperty("callback").GetValue(UnityEngine.Object.FindObjectOfType(type)) != null);
-			((Delegate)type.GetProperty("callback").GetValue(UnityEngine.Object.FindObjectOfType(type))).DynamicInvoke(answer);
+			var ui = (UnityEngine.Component)UnityEngine.Object.FindObjectOfType(type);
+			((Delegate)type.GetProperty("callback").GetValue(ui)).DynamicInvoke(answer);
+			UnityEngine.Object.Destroy(ui.gameObject);
 		}
 	}
 }

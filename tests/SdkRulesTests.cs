@@ -132,6 +132,7 @@ namespace Tests
 		{
 			sdk.FreshDevice();
 			Wait<Valrinor.SDK.NZResult<bool>>(cb => Valrinor.SDK.NZApplication.Start(cb));
+			var sdkOptions = NZCore.instance.infodesk["sdk"];
 			NZCore.instance.infodesk["sdk"] = new Dictionary<string, object> { { "sessionTimeout", 300L } };   // ms, as the infodesk gives it
 			var listener = new HttpListener();
 			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
@@ -155,6 +156,7 @@ namespace Tests
 			} finally {
 				connection.Close();
 				listener.Stop();
+				NZCore.instance.infodesk["sdk"] = sdkOptions;
 			}
 		}
 

@@ -44,13 +44,12 @@ namespace Tests
 			SignOut();
 		}
 
-		// Ends a sign-in left in the SDK (its server may be gone: the logout reconnects to the one set now).
+		// Drops a sign-in that an earlier test left in the SDK, as a new start of the program would.
 		static void SignOut()
 		{
 			var core = GalraLin.Internal.NZCore.instance;
-			if (!core.isAuthorized) return;
 			core.CloseSession();
-			Wait<GalraLin.SDK.NZResult>(cb => core.Logout(cb));
+			typeof(GalraLin.Internal.NZCore).GetMethod("RemoveAuthData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(core, new object[] { false });
 		}
 
 		// Starts a call and pumps frames until its callback comes.

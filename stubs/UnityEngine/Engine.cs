@@ -164,6 +164,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			var mb = c as MonoBehaviour;
 			if (mb != null) behaviours.Add(mb);
+			InitSerializedFields(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
 			if (mb != null) Refresh(mb);
 			return c;
@@ -204,6 +205,18 @@ namespace UnityEngine
 		{
 			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+		}
+
+		// As the engine deserializes a new component: its inspector arrays and lists are empty, never null.
+		internal static void InitSerializedFields(Component c)
+		{
+			for (var t = c.GetType(); t != null && IsProjectType(t); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsInspectorField(f) || f.GetValue(c) != null) continue;
+					if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+				}
 		}
 
 		[ThreadStatic] static int s_FillDepth;

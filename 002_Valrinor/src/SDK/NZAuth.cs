@@ -91,7 +91,7 @@ namespace Valrinor.SDK
                     },
                     delegate (int code, string description, Dictionary<string, object> contents)
                     {
-                        return (string)contents["accessToken"];
+                        return (string)contents["valrinorAccessToken"]; // the same answer as valrinorAccessToken's
                     },
                     null
                     ).Acquire(false).content;
