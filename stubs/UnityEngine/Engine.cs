@@ -245,7 +245,8 @@ namespace UnityEngine
 							if (existing != null) { f.SetValue(c, existing); continue; }
 						}
 						if (!isGo && ft != typeof(Transform) && !CanAdd(ft)) continue;
-						var child = NewPlaceholder(f.Name, c.transform);
+						// under a holder of its own, so that switching the field's parent off leaves the component's object on
+						var child = NewPlaceholder(f.Name, NewPlaceholder(f.Name, c.transform).m_Transform);
 						if (isGo) f.SetValue(c, child);
 						else if (ft == typeof(Transform)) f.SetValue(c, child.m_Transform);
 						else f.SetValue(c, child.GetComponent(ft));
