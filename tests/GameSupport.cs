@@ -1,0 +1,64 @@
+// Test support for the game's jobs: the stand-in server on a free port, the host's scene table, a fresh device,
+// and the guest login that most jobs start from.
+using System;
+using UnityEngine;
+
+namespace Tests
+{
+	public class GameTest : IDisposable
+	{
+		protected readonly SdkServer sdk = new SdkServer();
+
+		public GameTest()
+		{
+			EngineHost.Reset();
+			Scenes.Register();
+			sdk.FreshDevice();
+		}
+
+		public virtual void Dispose()
+		{
+			EngineHost.Reset();
+			sdk.Dispose();
+		}
+
+		protected static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+		protected static bool? LoginButtons()
+		{
+			var login = UnityEngine.Object.FindObjectOfType<SceneLogin>();
+			return login == null ? (bool?)null : login.containerButtons.gameObject.activeSelf;
+		}
+
+		// Clicks as the host does, once something active holds the handler.
+		protected static void Click(string handler, params object[] args)
+		{
+			SdkServer.Until(() => Scenes.Click(handler, args));
+		}
+
+		// Starts the program and waits on Login until the platform has started and the login buttons show.
+		protected static void StartToLogin()
+		{
+			EngineHost.LoadScene(Scenes.First);
+			SdkServer.Until(() => Scene == "Login" && LoginButtons() == false);
+			SdkServer.Until(() => LoginButtons() == true);
+		}
+
+		protected static void WaitLobby()
+		{
+			SdkServer.Until(() => Scene == "Lobby" && SceneLobbyV2.Inst != null);
+		}
+
+		protected void GuestLoginToLobby()
+		{
+			StartToLogin();
+			Click("SceneLogin.OnClick_GuestLogin");
+			WaitLobby();
+		}
+
+		protected static Define.InfoRule.UserInfo User { get { return Main.Inst.gameManager.UserMgr.Get(); } }
+
+		// The server's account of the player signed in on the client.
+		protected Server.Account Account { get { return sdk.Server.Game.Accounts[long.Parse(User.characterId)]; } }
+	}
+}
