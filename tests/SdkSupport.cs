@@ -30,6 +30,13 @@ namespace Tests
 		public void FreshDevice()
 		{
 			Application.persistentDataPath = Path.Combine(dir, Guid.NewGuid().ToString("N"));
+			Facebook.Unity.FB.LogOut();
+			Restart();
+		}
+
+		// The SDK as a new start of the program finds it on this device: set to this server, nothing signed in but what was saved.
+		public void Restart()
+		{
 			Valrinor.Base.NZAsyncManager.mainThreadId = Thread.CurrentThread.ManagedThreadId;
 			if (UnityEngine.Object.FindObjectOfType<NZApplication>() == null)
 				NZApplication.Initialize();
@@ -49,6 +56,7 @@ namespace Tests
 		{
 			var core = GalraLin.Internal.NZCore.instance;
 			core.CloseSession();
+			NZAuth.unityAccount = null;
 			typeof(GalraLin.Internal.NZCore).GetMethod("RemoveAuthData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(core, new object[] { false });
 		}
 

@@ -69,6 +69,8 @@ namespace Valrinor.SDK.Internal
                     while (!hasValue) {
                         System.Threading.Monitor.Wait(m, 50);
                         NZApplication.asyncManager.FlushQueuedActions();
+                        // with the desktop broker GalraLin's answers also wait for the main thread, which waits here
+                        if (NZAsyncManager.isMainThread && InterfaceBroker.impl is InterfaceBrokerNative) GalraLin.Internal.NZLifecycleListener.Notify(GalraLin.Internal.NZLifecycleEvent.Update);
                     }
                 }
             }
