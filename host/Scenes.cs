@@ -54,6 +54,11 @@ public static class Scenes
 	// would on a click. Returns false when nothing active holds it.
 	public static bool Click(string handler, params object[] args)
 	{
+		return EngineHost.Input(() => ClickNow(handler, args));
+	}
+
+	static bool ClickNow(string handler, object[] args)
+	{
 		int dot = handler.LastIndexOf('.');
 		var type = typeof(SceneInit).Assembly.GetType(handler.Substring(0, dot));
 		if (type == null)

@@ -1,4 +1,5 @@
 // Start jobs through the host's scene table, against the stand-in server started in the test.
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -13,6 +14,54 @@ namespace Tests
 
 			Assert.Equal(Account.Chips, User.chip);
 			Assert.True(User.chip > 0);
+		}
+
+		void FacebookLoginToLobby()
+		{
+			StartToLogin();
+			Click("SceneLogin.OnClick_FacebookLogin");
+			WaitLobby();
+		}
+
+		[Fact]
+		public void FacebookLoginReachesTheLobby()
+		{
+			FacebookLoginToLobby();
+
+			Assert.Equal("facebook", Account.AccessType);
+			Assert.Equal(Account.Chips, User.chip);
+		}
+
+		[Fact]
+		public void AReturningFacebookPlayerReachesTheLobbyWithoutAClick()
+		{
+			FacebookLoginToLobby();
+			var id = User.characterId;
+
+			// a new start of the program on the same device: only what was saved stays
+			EngineHost.Reset();
+			Scenes.Register();
+			sdk.Restart();
+			EngineHost.LoadScene(Scenes.First);
+			WaitLobby();
+
+			Assert.Equal(id, User.characterId);
+		}
+
+		[Fact]
+		public void WithNoServerTheNetworkErrorPopupLeadsBackToLogin()
+		{
+			sdk.Server.Stop();
+			EngineHost.LoadScene(Scenes.First);
+			SdkServer.Until(() => Object.FindObjectOfType<PopupSelect>() != null);
+			EngineHost.Frame();
+			var popup = Object.FindObjectOfType<PopupSelect>();
+			Assert.EndsWith("(CODE: 1001)", popup.transform.Find("Window/DescLabel").GetComponent<UILabel>().text);
+			Assert.False(LoginButtons());
+
+			var login = Object.FindObjectOfType<SceneLogin>();
+			Click("PopupSelect.OnClickConfirm");
+			SdkServer.Until(() => Scene == "Login" && Object.FindObjectOfType<SceneLogin>() != login);
 		}
 	}
 }
