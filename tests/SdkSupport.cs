@@ -18,6 +18,9 @@ namespace Tests
 
 		public SdkServer()
 		{
+			// the server shares this process's thread pool with the SDK, whose session check blocks pool threads on a ping:
+			// enough threads that the ping, answered and read on pool threads too, is not starved (else the SDK reopens its session)
+			ThreadPool.SetMinThreads(32, 32);
 			var root = AppContext.BaseDirectory;
 			while (!Directory.Exists(Path.Combine(root, "002_Valrinor"))) root = Path.GetDirectoryName(root);
 			var json = File.ReadAllText(Path.Combine(root, "002_Valrinor/Resources/Valrinor/ValrinorSharedData.json"));
