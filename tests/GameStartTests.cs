@@ -38,14 +38,34 @@ namespace Tests
 			FacebookLoginToLobby();
 			var id = User.characterId;
 
-			// a new start of the program on the same device: only what was saved stays
-			EngineHost.Reset();
-			Scenes.Register();
-			sdk.Restart();
+			Restart();
 			EngineHost.LoadScene(Scenes.First);
 			WaitLobby();
 
 			Assert.Equal(id, User.characterId);
+		}
+
+		[Fact]
+		public void AReturningGuestGetsTheButtonsAndOneClickReachesTheSameCharacter()
+		{
+			GuestLoginToLobby();
+			var id = User.characterId;
+
+			// the platform signs the saved device account in again at start, but only a Facebook account goes on to the
+			// game login without a click (SceneLogin.StartGame); the click then needs no new platform sign-in
+			Restart();
+			GuestLoginToLobby();
+
+			Assert.Equal(id, User.characterId);
+			Assert.Single(sdk.Server.Game.Accounts);
+		}
+
+		// A new start of the program on the same device: only what was saved stays.
+		void Restart()
+		{
+			EngineHost.Reset();
+			Scenes.Register();
+			sdk.Restart();
 		}
 
 		[Fact]
