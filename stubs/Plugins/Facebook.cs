@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity), a sign-in service: it answers as a signed-in local test user with
-// no friends. FB.Init calls back at once; a log-in succeeds with that user's token; the Graph API answers /me and an empty
+// no friends. FB.Init calls back at once (signed in again when a sign-in was kept on the device); a log-in succeeds with that user's token; the Graph API answers /me and an empty
 // /me/friends; a share dialog answers cancelled. Results come back at once, through the caller's delegate.
 using System;
 using System.Collections.Generic;
@@ -52,6 +52,7 @@ namespace Facebook.Unity
 		// The local test user the stand-in signs in as.
 		const string TestUserId = "100000000000001";
 		const string TestUserName = "Local Test User";
+		const string SavedUser = "FacebookStandIn.user";
 
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -59,17 +60,20 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete)
 		{
 			IsInitialized = true;
+			// the sign-in stays on the device between starts, as the SDK keeps it
+			if (UnityEngine.PlayerPrefs.HasKey(SavedUser)) AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + TestUserId, TestUserId);
 			if (onInitComplete != null) onInitComplete();
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
 			AccessToken.CurrentAccessToken = new AccessToken("local-test-token-" + TestUserId, TestUserId);
+			UnityEngine.PlayerPrefs.SetString(SavedUser, TestUserId);
 			string raw = "{\"user_id\":\"" + TestUserId + "\",\"access_token\":\"" + AccessToken.CurrentAccessToken.TokenString + "\"}";
 			if (callback != null) callback(new Result { RawResult = raw, AccessToken = AccessToken.CurrentAccessToken });
 		}
 
-		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+		public static void LogOut() { AccessToken.CurrentAccessToken = null; UnityEngine.PlayerPrefs.DeleteKey(SavedUser); }
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
