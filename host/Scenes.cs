@@ -32,19 +32,67 @@ public static class Scenes
 		Scene(First, typeof(SceneInit));
 		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
-		Scene("Lobby", typeof(SceneLobbyV2));
-		Scene("SlotScene", typeof(SceneInGameLoader));
+		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots);
+		// the loading screen's root has a name of its own: the in-game prefabs bring the "UI Root" that UIManager finds
+		Scene("SlotScene", typeof(SceneInGameLoader), loader => loader.name = "Loading Root");
+		// the win chips' camera (WinChipEffectController.INIT, lobby and slot)
+		EngineHost.RegisterPrefab("CameraWinChip", go => go.AddComponent<WinChipEffectController>());
+		// the in-game prefabs: the slot's root script, and the in-game UI root's bottom panel, menu, back button and bet list
+		EngineHost.RegisterPrefab("InGame_Slot", go =>
+		{
+			go.AddComponent<SceneInGame>();
+			var slot = Child(go, "Slot").AddComponent<SlotController>();
+			// the spin stick: its slotCont is the SlotController above it
+			Child(slot.gameObject, "SpinStick").AddComponent<SpinController>().spinContType = Define.UIRule.SPINCONTROLLER_TYPE.STICK;
+		});
+		EngineHost.RegisterPrefab("UI Root", go =>
+		{
+			go.AddComponent<IngameBottomPanelController>();
+			go.AddComponent<IngameMenuController>();
+			go.AddComponent<ButtonManager>();
+			var bet = Child(go, "BetButton");
+			bet.AddComponent<UIButtonAdapter>().id = Define.UIRule.INGAME_BUTTON_TYPE.BET;
+			bet.AddComponent<PopupListController>().uiType = Define.UIRule.INGAME_BUTTON_TYPE.BET;
+		});
 	}
 
-	// The scene's root script sits on its "UI Root"; each other scene object gets a root of its own.
-	static void Scene(string name, Type rootScript, params Type[] sceneObjects)
+	// The lobby's slot list (LobbyMainAllSlotController): its banner prefab of the normal size holds two banners
+	// (AddSlot_Normal), and its table option panel three toggles, public, invite-only and friends-only (SetSlotOption).
+	static void LobbySlots(Component lobby)
+	{
+		var slots = ((SceneLobbyV2)lobby).lobbyMainAllSlotController;
+		slots.prefabBannerNormal.SetActive(false);   // a prefab, not a scene object: the code switches its copies on
+		for (int i = 0; i < 2; i++)
+			Child(slots.prefabBannerNormal, "Banner" + i).AddComponent<LobbyMainAllSlotBannerController>();
+		slots.toggleSlot = new[] { "TogglePublic", "ToggleInvite", "ToggleFriend" }.Select(name =>
+		{
+			var toggle = Child(slots.panelSlotOption, name).AddComponent<UIToggle>();
+			toggle.onChange.Add(new EventDelegate(slots.OnClick_SlotOption));
+			return toggle;
+		}).ToArray();
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		var child = EngineHost.CreatePlaceholder(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	static void Scene(string name, Type rootScript, params Type[] sceneObjects) { Scene(name, rootScript, null, sceneObjects); }
+
+	// The scene's root script sits on its "UI Root" (then `fill` gives it what its missing prefabs hold); each other
+	// scene object gets a root of its own.
+	static void Scene(string name, Type rootScript, Action<Component> fill, params Type[] sceneObjects)
 	{
 		EngineHost.RegisterScene(name, () =>
 		{
 			Debug.Log("[host] scene " + name);
 			var uiRoot = EngineHost.CreatePlaceholder("UI Root");
 			uiRoot.AddComponent<UIRoot>();
-			uiRoot.AddComponent(rootScript);
+			var root = uiRoot.AddComponent(rootScript);
+			if (fill != null)
+				fill(root);
 			foreach (var script in sceneObjects)
 				EngineHost.CreatePlaceholder(script.Name).AddComponent(script);
 		});

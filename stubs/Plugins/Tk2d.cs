@@ -41,7 +41,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 public class tk2dCameraSettings
 {
-	public float orthographicPixelsPerMeter;
+	public float orthographicPixelsPerMeter = 20f;   // a camera has a scale (the slot's reels divide by it); 20: SlotController.pixelPerMeter's default
 }
 
 public class tk2dCamera : MonoBehaviour

@@ -50,6 +50,8 @@ namespace Server
 			public readonly Dictionary<long, long> DailyFreeSpinDay = new Dictionary<long, long>();
 			public long Seq;
 			public int NextTableId = 1;
+			public readonly List<JsonObject[]> Spins = new List<JsonObject[]>();   // {request body, answer}
+			public int[] NextGrid;
 		}
 
 		static readonly ConditionalWeakTable<GameServer, State> states = new ConditionalWeakTable<GameServer, State>();
@@ -96,6 +98,10 @@ namespace Server
 		// ---- for the other command files
 
 		public static bool TableExists(GameServer server, string tableId) { return FindTable(server, tableId) != null; }
+
+		// for tests: the spins answered ({request body, answer}), and a grid the next spin shows (its 0 cells drawn)
+		public static List<JsonObject[]> Spins(GameServer server) { return StateOf(server).Spins; }
+		public static void SetNextGrid(GameServer server, int[] grid) { StateOf(server).NextGrid = grid; }
 
 		// one tableInfo.tableGiftInfo entry (itemId -1 = a like), shown once to each player at the table
 		public static void AddGift(GameServer server, string tableId, int itemId, long senderId, IEnumerable<long> receiverIds)
@@ -342,9 +348,11 @@ namespace Server
 			// the grid
 			var symbols = server.TableRows("symbol").Where(s => GameServer.Int(s, "symbol_group") == GameServer.Int(slot, "symbol_group")).ToList();
 			var wilds = new HashSet<int>(symbols.Where(s => GameServer.Int(s, "symbol_type") == WildType).Select(s => GameServer.Int(s, "id")));
-			var grid = new int[15];
+			var grid = StateOf(server).NextGrid ?? new int[15];
+			StateOf(server).NextGrid = null;
 			for (int i = 0; i < grid.Length; i++)
-				grid[i] = GameServer.Int(symbols[random.Next(symbols.Count)], "id");
+				if (grid[i] == 0)   // 0: drawn
+					grid[i] = GameServer.Int(symbols[random.Next(symbols.Count)], "id");
 
 			// the played lines, left to right
 			string payoutId;
@@ -429,7 +437,7 @@ namespace Server
 			var info = account.CharacterInfo();
 			info["characterLevelUp"] = levelUpGift != null ? "true" : "false";
 			info["characterLevelUpGiftItem"] = levelUpGift ?? new JsonObject { ["type"] = "ticket", ["typeCnt"] = 0, ["itemId"] = 0, ["itemCnt"] = 0 };
-			return new JsonObject
+			var answer = new JsonObject
 			{
 				["characterSpinResult"] = new JsonObject
 				{
@@ -449,6 +457,8 @@ namespace Server
 				["characterMission"] = new JsonArray(),
 				["characterArchivement"] = new JsonArray(),
 			};
+			state.Spins.Add(new[] { r.Body, answer });
+			return answer;
 		}
 
 		// adds the xp; on reaching the next user_level row(s) raises the level, pays their reward_ticket and one

@@ -65,13 +65,15 @@ public class UI2DSprite : UIBasicSprite
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ResizeHeight }
+	public enum Overflow { ShrinkContent, ResizeHeight }
 
 	public string text { get; set; } = "";
 	public bool multiLine { get; set; } = true;
 	public bool applyGradient { get; set; }
 	public int fontSize { get; set; } = 16;
 	public Overflow overflowMethod { get; set; }
+	// ResizeHeight: one fontSize-high row per text line
+	public new int height { get { return overflowMethod == Overflow.ResizeHeight ? fontSize * (text ?? "").Split('\n').Length : base.height; } set { base.height = value; } }
 }
 
 public class UIDrawCall : MonoBehaviour

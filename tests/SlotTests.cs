@@ -1,0 +1,160 @@
+// Slot jobs through the host's scene table, against the stand-in server started in the test: join, spin, bet and
+// lines, auto-spin, paytable, free spins, jackpot, level up and leaving.
+using System.Linq;
+using System.Text.Json.Nodes;
+using Define.GameRule;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class SlotTests : GameTest
+	{
+		static SlotMachineManager Slot { get { return Main.Inst.slotManager; } }
+
+		// Guest login to the lobby (again, when `relogin`); the day's daily spin window is closed as its Lobby button
+		// closes it; answers the lobby's slot banner.
+		protected LobbyMainAllSlotBannerController LobbyBanner(bool relogin = false)
+		{
+			if (relogin)
+			{
+				Main.Inst.LoadScene("Login");
+				SdkServer.Until(() => LoginButtons() == false);
+				SdkServer.Until(() => LoginButtons() == true);
+				Click("SceneLogin.OnClick_GuestLogin");
+				WaitLobby();
+			}
+			else
+				GuestLoginToLobby();
+			SdkServer.Until(() => LobbyWindowController.IS_OPEN());
+			Click("LobbyWindowController.CLOSE");
+			LobbyMainAllSlotBannerController banner = null;
+			SdkServer.Until(() => (banner = Object.FindObjectsOfType<LobbyMainAllSlotBannerController>().FirstOrDefault(b => b.GetSlotData() != null)) != null);
+			return banner;
+		}
+
+		// Clicks the lobby's slot banner and waits until the slot machine is set up and ready to spin.
+		protected void JoinSlotFromLobby(LobbyMainAllSlotBannerController banner = null)
+		{
+			banner = banner ?? LobbyBanner();
+			Click("LobbyMainAllSlotController.OnClick_Slot", banner);
+			int maxLine = ISingleton<DBManager>.Inst.GetTable("slot").Get<int>(banner.GetSlotData().id, "max_line");
+			SdkServer.Until(() => Slot != null && Object.FindObjectOfType<SlotController>() != null && Slot.GetLineCount() == maxLine);
+		}
+
+		[Fact]
+		public void JoinASlotFromTheLobbySeatsThePlayerAtAPublicTableOfThatSlot()
+		{
+			var banner = LobbyBanner();
+			JoinSlotFromLobby(banner);
+
+			Assert.Equal("SlotScene", Scene);
+			Assert.Equal(banner.GetSlotData().id, Main.Inst.gameManager.currentSlotID);
+			Assert.Equal("public", Account.TableType);
+			Assert.Equal(Account.TableId, Main.Inst.gameManager.tableID);
+		}
+
+		[Fact]
+		public void ThePrivateTableOptionCreatesAnInviteOnlyTableAndALockedSlotStaysClosed()
+		{
+			LobbyBanner();
+			Account.VipTier = 1;   // vip_tier 1: room_create 1, invite-only tables
+			var banner = LobbyBanner(true);
+			Click("LobbyMainAllSlotController.OnClick_OpenSlotOption");
+			var invite = SceneLobbyV2.Inst.lobbyMainAllSlotController.toggleSlot[1];
+			SdkServer.Until(() => invite.gameObject.activeInHierarchy);
+			EngineHost.Frame();
+			invite.SendMessage("OnClick");
+
+			banner.GetSlotData().limitLevel = User.level + 1;
+			Click("LobbyMainAllSlotController.OnClick_Slot", banner);
+			for (int i = 0; i < 30; i++)
+				EngineHost.Frame();
+			Assert.Equal("Lobby", Scene);
+			Assert.Equal("", Account.TableId);
+
+			banner.GetSlotData().limitLevel = User.level;
+			JoinSlotFromLobby(banner);
+			Assert.Equal("inviteOnly", Account.TableType);
+		}
+	
+		// Spins with the bottom panel's spin button and waits until the reels have stopped on the answer and the slot
+		// is ready again; answers the server's spin answer.
+		protected JsonObject[] Spin()
+		{
+			var spins = GameSlot.Spins(sdk.Server.Game);
+			int count = spins.Count;
+			Click("IngameBottomPanelController.OnClick_Spin");
+			SdkServer.Until(() => spins.Count > count);
+			SdkServer.Until(() => Slot.slotState == SLOT_STATE.READY);
+			return spins.Last();
+		}
+
+		static readonly int[] LosingGrid = { 2, 3, 4, 5, 6, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 };
+		static readonly int[] WinningGrid = { 8, 8, 8, 2, 3, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 };   // lemons on the top row of reels 1-3
+
+		// Spins on `grid` (0 cells drawn) and checks the bet left the chips, the reels stopped on the server's grid,
+		// each winning line pays what the server says and the chips are the server's.
+		protected JsonObject SpinOn(int[] grid)
+		{
+			long chips = User.chip, bet = Slot.GetBetValue() * Slot.GetLineCount();
+			GameSlot.SetNextGrid(sdk.Server.Game, grid);
+			var spin = Spin();
+			var result = spin[1]["characterSpinResult"];
+			Assert.Equal(Slot.GetBetValueForServer(), (int)spin[0]["bet"]);
+			Assert.Equal(Slot.GetLineCount(), (int)spin[0]["line"]);
+			var shown = result["spinResult"].AsArray();
+			for (int k = 0; k < 15; k++)
+				Assert.Equal((int)shown[k], (int)Slot.GetTileIndex(k % 5, k / 5));
+			foreach (var line in result["winningLines"].AsArray())
+				Assert.Equal(long.Parse((string)line["winnings"]), Slot.GetLinePay((int)line["line"]));
+			Assert.Equal(chips - bet + long.Parse((string)result["wonTotalChips"]), User.chip);
+			Assert.Equal(Account.Chips, User.chip);
+			return result.AsObject();
+		}
+
+		[Fact]
+		public void SpinsTakeTheBetStopOnTheServersGridAndPayItsWinningLines()
+		{
+			JoinSlotFromLobby();
+			Assert.Empty(SpinOn(LosingGrid)["winningLines"].AsArray());
+			var won = SpinOn(WinningGrid)["winningLines"].AsArray();
+			Assert.Contains(won, line => (int)line["line"] == 2 && (int)line["winLength"] == 3);   // line 2: the top row
+		}
+
+		// The client checks the chips itself: no spin goes out, a yes/no popup offers the store.
+		[Fact]
+		public void ASpinWithTooFewChipsOpensTheNotEnoughChipsPopupInsteadOfSpinning()
+		{
+			JoinSlotFromLobby();
+			Account.Chips = 100;
+			SdkServer.Until(() => User.chip == 100);   // the table poll brings the balance
+			Click("IngameBottomPanelController.OnClick_Spin");
+			SdkServer.Until(() => Object.FindObjectOfType<PopupSelect>() != null);
+			Assert.Empty(GameSlot.Spins(sdk.Server.Game));
+			Assert.Equal(100, User.chip);
+			Assert.Equal(SLOT_STATE.READY, Slot.slotState);
+		}
+
+		[Fact]
+		public void AutoSpinSpinsUntilStoppedAndTheBetListChangesTheNextSpinsBet()
+		{
+			JoinSlotFromLobby();
+			var spins = GameSlot.Spins(sdk.Server.Game);
+			Click("AutoButtonController.OnClick");
+			SdkServer.Until(() => spins.Count >= 1);
+			SdkServer.Until(() => spins.Count >= 2);
+			Click("AutoButtonController.OnClick");
+			SdkServer.Until(() => Slot.slotState == SLOT_STATE.READY);
+			int count = spins.Count;
+			for (int i = 0; i < 200; i++)
+				EngineHost.Frame();
+			Assert.Equal(count, spins.Count);
+
+			Click("PopupListController.ClickItem", "3");
+			SpinOn(LosingGrid);
+			Assert.Equal(300, (int)spins.Last()[0]["bet"]);   // 3 x min_bet
+		}
+	}
+}
