@@ -156,5 +156,68 @@ namespace Tests
 			SpinOn(LosingGrid);
 			Assert.Equal(300, (int)spins.Last()[0]["bet"]);   // 3 x min_bet
 		}
+	
+		[Fact]
+		public void ThePaytableShowsTheSlotsSymbolsWithThePayoutTablesScores()
+		{
+			JoinSlotFromLobby();
+			Click("IngameMenuController.OnPayout");
+			var payout = Object.FindObjectOfType<PopupPayout>();
+			SdkServer.Until(() => payout.gameObject.activeInHierarchy && payout.transform.Find("Window/Scroll View/UIGrid/Payout/PayoutPage/Bg/Symbol01/Sprite").childCount > 1);
+			// Symbol01 is the Seven (symbol_num 1, id 2): 3, 4 and 5 of a kind from payout_006
+			var rows = payout.transform.Find("Window/Scroll View/UIGrid/Payout/PayoutPage/Bg/Symbol01/Sprite").GetComponentsInChildren<UILabel>()
+				.Where(l => l.name.EndsWith("(Clone)")).Select(l => l.text + ":" + l.transform.Find("Label").GetComponent<UILabel>().text);
+			var table = ISingleton<DBManager>.Inst.GetTable("payout_006").MappingArray<DB_PayoutTable>().Where(d => d.symbol_id == 2).Select(d => d.match_num + ":" + d.score);
+			Assert.Equal(table, rows);
+		}
+
+		[Fact]
+		public void FiveWildsOnALineWinTheJackpotAndTheTablePollBringsTheNewJackpot()
+		{
+			JoinSlotFromLobby();
+			long jackpot = sdk.Server.Game.Jackpots[6] + Slot.GetBetValue() * Slot.GetLineCount() / 100;   // with the spin's 1%
+			var result = SpinOn(new[] { 1, 1, 1, 1, 1, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 });
+			Assert.Equal("jackpot", (string)result["winType"]);
+			Assert.Contains(result["winningLines"].AsArray(), line => (int)line["line"] == 2 && long.Parse((string)line["winnings"]) == jackpot);
+			SdkServer.Until(() => Main.Inst.gameManager.UpdateJackpot() == sdk.Server.Game.Jackpots[6]);
+			Assert.NotEqual(jackpot, Main.Inst.gameManager.UpdateJackpot());
+		}
+
+		// a popup's label (an inspector field of its own)
+		static string Label(Component popup, string field)
+		{
+			var f = popup.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			return ((UILabel)f.GetValue(popup)).text;
+		}
+
+		[Fact]
+		public void ASpinThatReachesTheNextLevelOpensTheLevelUpPopupWithItsReward()
+		{
+			JoinSlotFromLobby();
+			long tickets = Account.Ticket;
+			Account.Exp = ISingleton<DBManager>.Inst.GetTable("user_level").Get<int>(2, "exp") - 1;
+			GameSlot.SetNextGrid(sdk.Server.Game, LosingGrid);
+			Click("IngameBottomPanelController.OnClick_Spin");
+			PopupLevelUpController popup = null;
+			SdkServer.Until(() => (popup = Object.FindObjectOfType<PopupLevelUpController>()) != null);
+			int reward = ISingleton<DBManager>.Inst.GetTable("user_level").Get<int>(2, "reward_ticket");
+			Assert.Equal(2, Account.Level);
+			Assert.Equal(tickets + reward, Account.Ticket);
+			Assert.Equal("2", Label(popup, "lbLevel"));
+			Assert.Equal("+" + reward, Label(popup, "lbRewardCnt"));
+		}
+
+		[Fact]
+		public void TheBackButtonLeavesTheTableAndReturnsToTheLobby()
+		{
+			JoinSlotFromLobby();
+			Click("SceneInGame.OnClick_Lobby");
+			SdkServer.Until(() => Object.FindObjectOfType<PopupSelect>() != null);
+			EngineHost.Frame();
+			Click("PopupSelect.OnClickConfirm");
+			WaitLobby();
+			Assert.Equal("", Account.TableId);
+			Assert.Equal(0, Account.SlotId);
+		}
 	}
 }
