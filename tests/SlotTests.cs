@@ -219,5 +219,69 @@ namespace Tests
 			Assert.Equal("", Account.TableId);
 			Assert.Equal(0, Account.SlotId);
 		}
+	
+		[Fact]
+		public void ThreeLeadingWildsStartFreeSpinsThatSendFreespinAndCountDown()
+		{
+			JoinSlotFromLobby();
+			var spins = GameSlot.Spins(sdk.Server.Game);
+			GameSlot.SetNextGrid(sdk.Server.Game, new[] { 1, 1, 1, 2, 3, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 });
+			Click("IngameBottomPanelController.OnClick_Spin");
+			PopupEventFreespin popup = null;
+			SdkServer.Until(() => (popup = Object.FindObjectOfType<PopupEventFreespin>()) != null);
+			var result = spins[0][1]["characterSpinResult"];
+			Assert.Equal("freespins", (string)result["event"]["eventType"]);
+			int count = (int)result["event"]["eventReward"]["amount"];
+			Assert.Equal(count, Main.Inst.gameManager.freeSpinCount);
+
+			Click("PopupEventFreespin.OnClick_Exit");
+			popup.anim.Play("End");   // what the popup's animator controller does on IsClick
+			SdkServer.Until(() => spins.Count >= 2);
+			long chips = Account.Chips;
+			SdkServer.Until(() => spins.Count >= 3);
+			Assert.All(spins.Skip(1), spin => Assert.Equal(1, (int)spin[0]["freespin"]));
+			Assert.Equal(count - 2, Account.RemainFreeSpinCount);
+			Assert.Equal(chips + long.Parse((string)spins[2][1]["characterSpinResult"]["wonTotalChips"]), Account.Chips);   // no bet taken
+			SdkServer.Until(() => Main.Inst.gameManager.freeSpinCount == count - 2);
+		}
+	
+		// A VIP tier 2 player (vip_tier freespin 1) back in the lobby is offered the day's free spin.
+		PopupFreeSpin DailyFreeSpinOffer()
+		{
+			LobbyBanner();
+			Account.VipTier = 2;
+			LobbyBanner(true);
+			PopupFreeSpin offer = null;
+			SdkServer.Until(() => (offer = Object.FindObjectOfType<PopupFreeSpin>()) != null);
+			EngineHost.Frame();
+			return offer;
+		}
+
+		[Fact]
+		public void AcceptingTheDailyFreeSpinJoinsTheSlotAndSpinsItFree()
+		{
+			DailyFreeSpinOffer();
+			long chips = Account.Chips;
+			Click("PopupFreeSpin.OnClickConfirm");
+			var spins = GameSlot.Spins(sdk.Server.Game);
+			SdkServer.Until(() => spins.Count >= 1);
+			Assert.Equal("SlotScene", Scene);
+			Assert.Equal(1, (int)spins[0][0]["freespin"]);
+			Assert.Equal(0, Account.RemainFreeSpinCount);
+			Assert.Equal(chips + long.Parse((string)spins[0][1]["characterSpinResult"]["wonTotalChips"]), Account.Chips);
+		}
+
+		[Fact]
+		public void DecliningTheDailyFreeSpinStaysInTheLobbyWithoutFreeSpins()
+		{
+			DailyFreeSpinOffer();
+			Click("PopupFreeSpin.OnClick_Exit");
+			SdkServer.Until(() => GameSlot.DailyFreeSpinCount(sdk.Server.Game, Account) == 0);   // answered for the day
+			for (int i = 0; i < 30; i++)
+				EngineHost.Frame();
+			Assert.Equal("Lobby", Scene);
+			Assert.Equal(0, Account.RemainFreeSpinCount);
+			Assert.Null(Object.FindObjectOfType<PopupFreeSpin>());
+		}
 	}
 }

@@ -307,6 +307,16 @@ namespace Server
 			return tier == null ? 0 : GameServer.Int(tier, "freespin");
 		}
 
+		// lobbyentrance's dailyFreespin: the day's free spins offered on the first slot the player may open
+		public static JsonObject DailyFreeSpinOffer(GameServer server, Account account)
+		{
+			int count = DailyFreeSpinCount(server, account);
+			var slot = server.TableRows("slot").FirstOrDefault(s => account.Level >= GameServer.Int(s, "limit_level")
+				&& (GameServer.Int(s, "vip_is") == 0 || account.VipTier >= GameServer.Int(s, "limit_vip")));
+			int slotId = slot == null ? 0 : GameServer.Int(slot, "id");
+			return new JsonObject { ["isPopup"] = count > 0 && slotId > 0 ? 1 : 0, ["freespinSlotId"] = slotId, ["freespinCount"] = count };
+		}
+
 		[GameCommand("setdailyfreespin")]
 		static JsonObject DailyFreeSpin(GameRequest r)
 		{

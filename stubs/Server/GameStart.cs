@@ -97,7 +97,7 @@ namespace Server
 			{
 				["characterInfo"] = account.CharacterInfo(),
 				["care"] = new JsonObject { ["display"] = "N", ["type"] = "" },
-				["dailyFreespin"] = new JsonObject { ["isPopup"] = 0, ["freespinSlotId"] = 0, ["freespinCount"] = 0 },
+				["dailyFreespin"] = GameSlot.DailyFreeSpinOffer(r.Server, account),
 				["lobbyPlayers"] = new JsonArray(others.Select(a => (JsonNode)new JsonObject
 				{
 					["characterID"] = a.CharacterId.ToString(), ["inviteCode"] = a.InviteCode, ["characterName"] = a.Name,
