@@ -283,5 +283,46 @@ namespace Tests
 			Assert.Equal(0, Account.RemainFreeSpinCount);
 			Assert.Null(Object.FindObjectOfType<PopupFreeSpin>());
 		}
+	
+		// The rules the slot jobs rest on, in the game's own code: which row each reel of a winning line animates, how
+		// a run of free spins counts, and how score_compare grades a free-spin run's chips.
+		[Fact]
+		public void SlotRulesPaylineRowsFreeSpinCountAndScoreCompareGrades()
+		{
+			JoinSlotFromLobby();
+			var game = Main.Inst.gameManager;
+
+			// line n, reel k: the row of the payline's cell slot_k in the row-major 3x5 grid
+			var lines = ISingleton<DBManager>.Inst.GetTable("payline").MappingArray<DB_PayLineTable>().Where(l => l.type == 2).ToArray();
+			Assert.Equal(25, lines.Length);
+			for (int n = 0; n < lines.Length; n++)
+			{
+				int[] cells = { lines[n].slot_1, lines[n].slot_2, lines[n].slot_3, lines[n].slot_4, lines[n].slot_5 };
+				for (int k = 0; k < 5; k++)
+					Assert.Equal(cells[k] / 5, game.GetPayLinePosition(n, k));
+			}
+
+			// a run's count: each spin uses one (the request's freespin:1) until none is left, which ends the run
+			game.SetFreespinCount(2);
+			Assert.Equal(2, game.freeSpinTotalCount);
+			Assert.True(game.UseFreeSpin());
+			Assert.True(game.UseFreeSpin());
+			Assert.False(game.HasFreeSpin());
+			Assert.False(game.UseFreeSpin());
+			Assert.Equal(0, game.freeSpinTotalCount);
+
+			// grades in line bets (score_compare type 25): under 25 none, 25 WIN, 250 BIGWIN with share, 5000 and over EPIC_WIN
+			var grade = typeof(SlotMachineManager).GetMethod("GetNewGrade", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			long lineBet = Slot.GetBetValue();
+			foreach (var c in new[] { new { bets = 24L, got = false, to = NEW_WINGRADE.NONE, share = false }, new { bets = 25L, got = true, to = NEW_WINGRADE.WIN, share = false },
+				new { bets = 250L, got = true, to = NEW_WINGRADE.BIGWIN, share = true }, new { bets = 4999L, got = true, to = NEW_WINGRADE.SUPER_MEGAWIN, share = true },
+				new { bets = 100000L, got = true, to = NEW_WINGRADE.EPIC_WIN, share = true } })
+			{
+				var args = new object[] { c.bets * lineBet, null, null };
+				Assert.Equal(c.got, (bool)grade.Invoke(Slot, args));
+				Assert.Equal(c.to, (NEW_WINGRADE)args[1]);
+				Assert.Equal(c.share, (bool)args[2]);
+			}
+		}
 	}
 }
