@@ -45,6 +45,9 @@ public static class Scenes
 			// the spin stick: its slotCont is the SlotController above it
 			Child(slot.gameObject, "SpinStick").AddComponent<SpinController>().spinContType = Define.UIRule.SPINCONTROLLER_TYPE.STICK;
 		});
+		// the level-up popup's closing clip ends in OnFinishCloseAnim; the free-spin popup's tap (IsClick) leads to End
+		EngineHost.RegisterPrefab("Popup_LevelUp", go => Animation(go.AddComponent<PopupLevelUpController>(), null, "Popup_LevelUp3", "OnFinishCloseAnim"));
+		EngineHost.RegisterPrefab("Popup_EventFreeSpin", go => Animation(go.AddComponent<PopupEventFreespin>(), "IsClick", "End", null));
 		EngineHost.RegisterPrefab("UI Root", go =>
 		{
 			go.AddComponent<IngameBottomPanelController>();
@@ -70,6 +73,14 @@ public static class Scenes
 			toggle.onChange.Add(new EventDelegate(slots.OnClick_SlotOption));
 			return toggle;
 		}).ToArray();
+	}
+
+	static void Animation(Component popup, string param, string state, string method)
+	{
+		var animation = popup.gameObject.AddComponent<AnimatorStandIn>();
+		animation.param = param;
+		animation.state = state;
+		animation.method = method;
 	}
 
 	static GameObject Child(GameObject parent, string name)

@@ -121,6 +121,9 @@ namespace Tests
 			Assert.Empty(SpinOn(LosingGrid)["winningLines"].AsArray());
 			var won = SpinOn(WinningGrid)["winningLines"].AsArray();
 			Assert.Contains(won, line => (int)line["line"] == 2 && (int)line["winLength"] == 3);   // line 2: the top row
+			// lemons on all of reels 1-3: every line pays, a WIN (25 line bets) with its title; the next spin follows
+			Assert.Equal(1, (int)SpinOn(new[] { 8, 8, 8, 2, 3, 8, 8, 8, 4, 5, 8, 8, 8, 5, 6 })["effect"]);
+			SpinOn(LosingGrid);
 		}
 
 		// The client checks the chips itself: no spin goes out, a yes/no popup offers the store.
@@ -205,6 +208,9 @@ namespace Tests
 			Assert.Equal(tickets + reward, Account.Ticket);
 			Assert.Equal("2", Label(popup, "lbLevel"));
 			Assert.Equal("+" + reward, Label(popup, "lbRewardCnt"));
+
+			Click("PopupLevelUpController.OnClick_Exit");
+			SdkServer.Until(() => Object.FindObjectOfType<PopupLevelUpController>() == null && Slot.slotState == SLOT_STATE.READY);
 		}
 
 		[Fact]
@@ -235,7 +241,6 @@ namespace Tests
 			Assert.Equal(count, Main.Inst.gameManager.freeSpinCount);
 
 			Click("PopupEventFreespin.OnClick_Exit");
-			popup.anim.Play("End");   // what the popup's animator controller does on IsClick
 			SdkServer.Until(() => spins.Count >= 2);
 			long chips = Account.Chips;
 			SdkServer.Until(() => spins.Count >= 3);
