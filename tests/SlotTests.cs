@@ -145,8 +145,10 @@ namespace Tests
 		{
 			JoinSlotFromLobby();
 			var spins = GameSlot.Spins(sdk.Server.Game);
+			GameSlot.SetNextGrid(sdk.Server.Game, LosingGrid);
 			Click("AutoButtonController.OnClick");
 			SdkServer.Until(() => spins.Count >= 1);
+			GameSlot.SetNextGrid(sdk.Server.Game, LosingGrid);
 			SdkServer.Until(() => spins.Count >= 2);
 			Click("AutoButtonController.OnClick");
 			SdkServer.Until(() => Slot.slotState == SLOT_STATE.READY);
@@ -240,8 +242,10 @@ namespace Tests
 			int count = (int)result["event"]["eventReward"]["amount"];
 			Assert.Equal(count, Main.Inst.gameManager.freeSpinCount);
 
+			GameSlot.SetNextGrid(sdk.Server.Game, WinningGrid);
 			Click("PopupEventFreespin.OnClick_Exit");
 			SdkServer.Until(() => spins.Count >= 2);
+			GameSlot.SetNextGrid(sdk.Server.Game, WinningGrid);
 			long chips = Account.Chips;
 			SdkServer.Until(() => spins.Count >= 3);
 			Assert.All(spins.Skip(1), spin => Assert.Equal(1, (int)spin[0]["freespin"]));
