@@ -128,18 +128,25 @@ public static class Scenes
 		if (method == null)
 			return false;
 		var parameters = method.GetParameters();
+		// a component that the button hands in (NGUI's EventDelegate parameter) is the active one that holds that script
 		var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
-			: p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+			: p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType)
+			: typeof(Component).IsAssignableFrom(p.ParameterType) ? Active(p.ParameterType) : null).ToArray();
 		if (method.IsStatic)
 		{
 			method.Invoke(null, values);
 			return true;
 		}
-		var target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+		var target = Active(type);
 		if (target == null)
 			return false;
 		method.Invoke(target, values);
 		return true;
+	}
+
+	static Component Active(Type type)
+	{
+		return UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 	}
 
 	static object Convert(object value, Type type)
