@@ -65,9 +65,11 @@ public class UI2DSprite : UIBasicSprite
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ResizeHeight }
+	public enum Overflow { ShrinkContent, ResizeHeight }
 
-	public string text { get; set; } = "";
+	string mText = "";
+	// a ResizeHeight label grows a line's height (fontSize) per text line
+	public string text { get { return mText; } set { mText = value ?? ""; if (overflowMethod == Overflow.ResizeHeight) height = mText.Split('\n').Length * fontSize; } }
 	public bool multiLine { get; set; } = true;
 	public bool applyGradient { get; set; }
 	public int fontSize { get; set; } = 16;

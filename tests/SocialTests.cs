@@ -1,0 +1,55 @@
+// Social jobs (friends, mailbox, profiles, table invitations) through the host's scene table, with a second
+// account made on the stand-in server as the friend / gift receiver.
+using System.Linq;
+using Server;
+using Xunit;
+
+namespace Tests
+{
+	public class SocialTests : GameTest
+	{
+		Account Other(string name = "Friend")
+		{
+			lock (sdk.Server.Game.Sync)
+			{
+				var other = sdk.Server.Game.CreateAccount("guest", "other-" + name);
+				other.Name = name;
+				return other;
+			}
+		}
+
+		void MakeFriends(Account a, Account b)
+		{
+			lock (sdk.Server.Game.Sync)
+			{
+				a.Friends.Add(b.CharacterId);
+				b.Friends.Add(a.CharacterId);
+			}
+		}
+
+		// The lobby after a guest login, its daily spin window (a new account's) closed as its result popup would.
+		void Lobby()
+		{
+			GuestLoginToLobby();
+			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null || UnityEngine.Object.FindObjectOfType<LobbyDailySpinController>() != null);
+			LobbyWindowController.CLOSE();
+			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null);
+		}
+
+		static GameManager Game { get { return Main.Inst.gameManager; } }
+
+		[Fact]
+		public void FriendsListShowsTheServersFriends()
+		{
+			Lobby();
+			var friend = Other();
+			MakeFriends(Account, friend);
+
+			Click("SceneLobbyV2.OpenFriends");
+			SdkServer.Until(() => Game.FriendMgr.Count() == 1 && UnityEngine.Object.FindObjectOfType<COM_FriendSlot>() != null);
+
+			Assert.Equal(friend.CharacterId.ToString(), Game.FriendMgr.GetList()[0].characterId);
+			Assert.Equal("Friend", Game.FriendMgr.GetList()[0].name);
+		}
+	}
+}
