@@ -34,6 +34,9 @@ public static class Scenes
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
 		Scene("Lobby", typeof(SceneLobbyV2));
 		Scene("SlotScene", typeof(SceneInGameLoader));
+		// social popups whose root script nothing adds
+		EngineHost.RegisterPrefab("Popup_Friend_AddFriend", go => go.AddComponent<COM_PopupAddFriend>());
+		EngineHost.RegisterPrefab("Popup_Friend_Requests", go => go.AddComponent<COM_PopupFriendRequests>());
 	}
 
 	// The scene's root script sits on its "UI Root"; each other scene object gets a root of its own.

@@ -37,6 +37,21 @@ namespace Tests
 		}
 
 		static GameManager Game { get { return Main.Inst.gameManager; } }
+		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+		static string Text(string key) { return ISingleton<LanguageTable>.Inst.Get(key); }
+
+		// frames for `seconds` of game time
+		static void Wait(float seconds)
+		{
+			float end = UnityEngine.Time.time + seconds;
+			SdkServer.Until(() => UnityEngine.Time.time >= end);
+		}
+
+		void OpenFriends()
+		{
+			Click("SceneLobbyV2.OpenFriends");
+			SdkServer.Until(() => Find<LobbyFriendsController>() != null);
+		}
 
 		[Fact]
 		public void FriendsListShowsTheServersFriends()
@@ -50,6 +65,32 @@ namespace Tests
 
 			Assert.Equal(friend.CharacterId.ToString(), Game.FriendMgr.GetList()[0].characterId);
 			Assert.Equal("Friend", Game.FriendMgr.GetList()[0].name);
+		}
+	
+		[Fact]
+		public void AddFriendByCodeAsksTheCodesOwnerAndAnUnknownCodeShowsTheFailure()
+		{
+			Lobby();
+			var friend = Other();
+			OpenFriends();
+			Click("LobbyFriendsController.OnClick_AddFriends");
+			SdkServer.Until(() => Find<COM_PopupAddFriend>() != null);
+			var popup = Find<COM_PopupAddFriend>();
+
+			popup.inputFriendCode.value = "";   // an empty code sends nothing
+			Click("COM_PopupAddFriend.OnClick_Submit");
+			Assert.False(Helper.LockExecute.ISLOCK("addfriend"));
+
+			popup.inputFriendCode.value = "NOSUCHCODE";
+			Click("COM_PopupAddFriend.OnClick_Submit");
+			SdkServer.Until(() => popup.labelMessageError.text == Text("addfriend:fail_add"));
+
+			Wait(2f);   // the submit button's lock
+			popup.inputFriendCode.value = " " + friend.InviteCode + " ";
+			Click("COM_PopupAddFriend.OnClick_Submit");
+			SdkServer.Until(() => popup.labelMessageError.text == Text("addfriend:success_add"));
+			Assert.Contains(Account.CharacterId, friend.InviteRequests);
+			Assert.Equal("", popup.inputFriendCode.value);
 		}
 	}
 }
