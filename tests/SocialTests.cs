@@ -2,6 +2,7 @@
 // account made on the stand-in server as the friend / gift receiver.
 using System.Linq;
 using Server;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -31,20 +32,20 @@ namespace Tests
 		void Lobby()
 		{
 			GuestLoginToLobby();
-			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null || UnityEngine.Object.FindObjectOfType<LobbyDailySpinController>() != null);
+			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null || Object.FindObjectOfType<LobbyDailySpinController>() != null);
 			LobbyWindowController.CLOSE();
 			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null);
 		}
 
 		static GameManager Game { get { return Main.Inst.gameManager; } }
-		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+		static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 		static string Text(string key) { return ISingleton<LanguageTable>.Inst.Get(key); }
 
 		// frames for `seconds` of game time
 		static void Wait(float seconds)
 		{
-			float end = UnityEngine.Time.time + seconds;
-			SdkServer.Until(() => UnityEngine.Time.time >= end);
+			float end = Time.time + seconds;
+			SdkServer.Until(() => Time.time >= end);
 		}
 
 		void OpenFriends()
@@ -61,7 +62,7 @@ namespace Tests
 			MakeFriends(Account, friend);
 
 			Click("SceneLobbyV2.OpenFriends");
-			SdkServer.Until(() => Game.FriendMgr.Count() == 1 && UnityEngine.Object.FindObjectOfType<COM_FriendSlot>() != null);
+			SdkServer.Until(() => Game.FriendMgr.Count() == 1 && Object.FindObjectOfType<COM_FriendSlot>() != null);
 
 			Assert.Equal(friend.CharacterId.ToString(), Game.FriendMgr.GetList()[0].characterId);
 			Assert.Equal("Friend", Game.FriendMgr.GetList()[0].name);
@@ -91,6 +92,30 @@ namespace Tests
 			SdkServer.Until(() => popup.labelMessageError.text == Text("addfriend:success_add"));
 			Assert.Contains(Account.CharacterId, friend.InviteRequests);
 			Assert.Equal("", popup.inputFriendCode.value);
+		}
+	
+		[Fact]
+		public void FriendRequestsAcceptOneAndIgnoreTheOther()
+		{
+			Lobby();
+			Account asker = Other("Asker"), pest = Other("Pest");
+			lock (sdk.Server.Game.Sync)
+				Account.InviteRequests.AddRange(new[] { asker.CharacterId, pest.CharacterId });
+			OpenFriends();
+			Click("LobbyFriendsController.OnClick_FriendRequests");
+			SdkServer.Until(() => Object.FindObjectsOfType<COM_FriendListSlot>().Length == 2);
+			var rows = Object.FindObjectsOfType<COM_FriendListSlot>();
+			EngineHost.Frame();   // the rows' Start shows their buttons
+			rows.Single(r => r.FriendSlot.characterId == asker.CharacterId.ToString()).OnClick_Accept();
+			rows.Single(r => r.FriendSlot.characterId == pest.CharacterId.ToString()).OnClick_Ignore();
+
+			Click("COM_PopupFriendRequests.OnClick_Exit");
+			SdkServer.Until(() => Game.FriendMgr.Count() == 1);
+			Assert.Equal(asker.CharacterId.ToString(), Game.FriendMgr.GetList()[0].characterId);
+			Assert.Equal(new[] { asker.CharacterId }, Account.Friends);
+			Assert.Equal(new[] { Account.CharacterId }, asker.Friends);
+			Assert.Empty(Account.InviteRequests);
+			Assert.Empty(pest.Friends);
 		}
 	}
 }
