@@ -37,6 +37,25 @@ public static class Scenes
 		// social popups whose root script nothing adds
 		EngineHost.RegisterPrefab("Popup_Friend_AddFriend", go => go.AddComponent<COM_PopupAddFriend>());
 		EngineHost.RegisterPrefab("Popup_Friend_Requests", go => go.AddComponent<COM_PopupFriendRequests>());
+		EngineHost.RegisterPrefab("Prefab_Profile", go =>
+		{
+			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
+			Slots(other, "btnLike", 2);
+			Slots(other, "btnJoin", 2);
+			Slots(other, "btnFriend", 3);
+		});
+	}
+
+	static object Field(object holder, string name)
+	{
+		return holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(holder);
+	}
+
+	// An inspector array of objects that the code indexes up to count - 1: placeholder children of the holder.
+	static void Slots(Component holder, string name, int count)
+	{
+		var objects = Enumerable.Range(0, count).Select(i => holder.transform.Find(name + i).gameObject).ToArray();
+		holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(holder, objects);
 	}
 
 	// The scene's root script sits on its "UI Root"; each other scene object gets a root of its own.

@@ -48,6 +48,15 @@ namespace Tests
 			SdkServer.Until(() => Time.time >= end);
 		}
 
+		// a friend's profile, opened from the friends list
+		void OpenFriendsProfile(Account friend)
+		{
+			OpenFriends();
+			SdkServer.Until(() => Find<COM_FriendSlot>() != null);
+			Click("LobbyFriendsController.OnClick_FriendSlot", friend.CharacterId.ToString());
+			SdkServer.Until(() => Find<COM_ProfileOtherInfo>() != null && Find<COM_ProfileOtherInfo>().GetProfile() != null);
+		}
+
 		void OpenFriends()
 		{
 			Click("SceneLobbyV2.OpenFriends");
@@ -116,6 +125,22 @@ namespace Tests
 			Assert.Equal(new[] { Account.CharacterId }, asker.Friends);
 			Assert.Empty(Account.InviteRequests);
 			Assert.Empty(pest.Friends);
+		}
+	
+		[Fact]
+		public void RemoveFriendFromTheirProfile()
+		{
+			Lobby();
+			var friend = Other();
+			MakeFriends(Account, friend);
+			OpenFriendsProfile(friend);
+			Assert.True(Find<COM_ProfileOtherInfo>().GetProfile().isFriend);
+
+			Click("ProfileController.OnClick_RemoveFriend");
+			SdkServer.Until(() => Account.Friends.Count == 0 && Game.FriendMgr.Count() == 0);
+			Assert.Empty(friend.Friends);
+			SdkServer.Until(() => Find<COM_ProfileOtherInfo>().GetProfile().isFriend == false);   // the profile shows it again
+			Assert.True(Object.FindObjectsOfType<GameObject>().Single(o => o.name == "btnFriend0").activeSelf);   // "add friend" 
 		}
 	}
 }
