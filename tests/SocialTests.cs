@@ -57,6 +57,14 @@ namespace Tests
 			SdkServer.Until(() => Find<COM_ProfileOtherInfo>() != null && Find<COM_ProfileOtherInfo>().GetProfile() != null);
 		}
 
+		// answers the yes/no popup once it shows (its buttons are wired in its Start)
+		static void Answer(bool yes)
+		{
+			SdkServer.Until(() => Find<PopupSelect>() != null);
+			EngineHost.Frame();
+			Click(yes ? "PopupSelect.OnClickConfirm" : "PopupSelect.OnClickCancle");
+		}
+
 		void OpenFriends()
 		{
 			Click("SceneLobbyV2.OpenFriends");
@@ -141,6 +149,17 @@ namespace Tests
 			Assert.Empty(friend.Friends);
 			SdkServer.Until(() => Find<COM_ProfileOtherInfo>().GetProfile().isFriend == false);   // the profile shows it again
 			Assert.True(Object.FindObjectsOfType<GameObject>().Single(o => o.name == "btnFriend0").activeSelf);   // "add friend" 
+		}
+	
+		[Fact]
+		public void InviteFacebookFriendsAsAGuestOffersTheFacebookLinkFirst()
+		{
+			Lobby();
+			OpenFriends();
+			Click("LobbyFriendsController.OnClick_InviteFriends");
+			Assert.True(Helper.LockExecute.ISLOCK("facebookbutton"));
+			Answer(false);   // not now: the button works again
+			SdkServer.Until(() => !Helper.LockExecute.ISLOCK("facebookbutton") && Find<PopupSelect>() == null);
 		}
 	}
 }
