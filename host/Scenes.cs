@@ -32,11 +32,12 @@ public static class Scenes
 		Scene(First, typeof(SceneInit));
 		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
-		Scene("Lobby", typeof(SceneLobbyV2));
+		Scene("Lobby", typeof(SceneLobbyV2), typeof(COM_LobbyTop));
 		Scene("SlotScene", typeof(SceneInGameLoader));
 		// social popups whose root script nothing adds
 		EngineHost.RegisterPrefab("Popup_Friend_AddFriend", go => go.AddComponent<COM_PopupAddFriend>());
 		EngineHost.RegisterPrefab("Popup_Friend_Requests", go => go.AddComponent<COM_PopupFriendRequests>());
+		EngineHost.RegisterPrefab("Popup_Message", go => go.AddComponent<COM_PopupMessage>());
 		EngineHost.RegisterPrefab("Prefab_Profile", go =>
 		{
 			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;

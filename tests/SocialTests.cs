@@ -161,5 +161,33 @@ namespace Tests
 			Answer(false);   // not now: the button works again
 			SdkServer.Until(() => !Helper.LockExecute.ISLOCK("facebookbutton") && Find<PopupSelect>() == null);
 		}
+	
+		[Fact]
+		public void MailboxAcceptsOneMessageThenAllAndTheBadgeFollows()
+		{
+			Lobby();
+			var friend = Other();
+			lock (sdk.Server.Game.Sync)
+			{
+				GameSocial.AddMessage(sdk.Server.Game, Account, "gift", "gift", "chip", 0, 1000, friend.CharacterId);
+				GameSocial.AddMessage(sdk.Server.Game, Account, "notice", "Welcome back", "ticket", 0, 2, 0);
+			}
+			long chips = Account.Chips, tickets = Account.Ticket;
+			var top = Find<COM_LobbyTop>();
+
+			Click("COM_LobbyTop.OnClick_Mailbox");
+			SdkServer.Until(() => Object.FindObjectsOfType<Lobby.UpperMenuBar.Message.MessageItem>().Length == 2);
+			Assert.True(top.IconNewMail.gameObject.activeSelf);
+			var gift = Object.FindObjectsOfType<Lobby.UpperMenuBar.Message.MessageItem>().Single(m => m.reward.Type == Define.Common.RewardType.Chip);
+			gift.OnClickAccept();
+			SdkServer.Until(() => User.chip == chips + 1000);
+			Assert.Equal(chips + 1000, Account.Chips);
+			SdkServer.Until(() => Object.FindObjectsOfType<Lobby.UpperMenuBar.Message.MessageItem>().Length == 1);
+
+			Click("COM_PopupMessage.OnClickAcceptAll");
+			SdkServer.Until(() => User.ticket == tickets + 2);
+			Assert.Empty(Account.Messages);
+			SdkServer.Until(() => !top.IconNewMail.gameObject.activeSelf);
+		}
 	}
 }

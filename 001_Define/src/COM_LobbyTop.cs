@@ -28,7 +28,7 @@ public class COM_LobbyTop : GameBehaviour
 
 	void ShowPopupMessage (GameObject prefab)
 	{
-		Util.Instantiate(prefab, SceneLobby.Inst.LobbyMain.gameObject);
+		Util.Instantiate(prefab, SceneLobbyV2.Inst.LobbyMain.gameObject);
 	}
 	
 	public void OnClick_Achivement()

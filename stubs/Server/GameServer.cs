@@ -58,7 +58,7 @@ namespace Server
 	}
 
 	public sealed class CharacterItem { public int Id, Type; public long Expire; }
-	public sealed class RecentGift { public int ItemId; public long FromCharacterId; }
+	public sealed class RecentGift { public int ItemId; public long FromCharacterId; public string FromName, FromThumb; }
 	public sealed class TableInvite { public long FriendCharacterId; public int SlotId; public string TableId; }
 	public sealed class GameMessage
 	{
@@ -128,7 +128,7 @@ namespace Server
 				["characterVipExperienceExpirePopup"] = VipExperienceExpirePopup,
 				["enableVipExperiencePopup"] = EnableVipExperiencePopup,
 				["characterItem"] = new JsonArray(Items.Select(x => (JsonNode)new JsonObject { ["id"] = x.Id, ["type"] = x.Type, ["expire"] = x.Expire.ToString() }).ToArray()),
-				["recentGiftList"] = new JsonArray(RecentGifts.Select(x => (JsonNode)new JsonObject { ["itemId"] = x.ItemId, ["characterInfo"] = new JsonObject { ["characterID"] = x.FromCharacterId.ToString() } }).ToArray()),
+				["recentGiftList"] = new JsonArray(RecentGifts.Select(x => (JsonNode)new JsonObject { ["itemId"] = x.ItemId, ["characterInfo"] = new JsonObject { ["characterID"] = x.FromCharacterId.ToString(), ["characterName"] = x.FromName, ["characterThumb"] = x.FromThumb } }).ToArray()),
 				["characterInventory"] = Pairs(Inventory),
 				["characterLuckyBox"] = Pairs(LuckyBox),
 				["characterLuckyBoxTicketPrice"] = LuckyBoxTicketPrice,

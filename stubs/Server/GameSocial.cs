@@ -320,7 +320,7 @@ namespace Server
 					to.Items.RemoveAll(i => i.Expire <= now);
 					to.Items.Add(new CharacterItem { Id = itemId, Type = GameServer.Int(item, "type"), Expire = now + effect });
 				}
-				to.RecentGifts.Insert(0, new RecentGift { ItemId = itemId, FromCharacterId = me.CharacterId });
+				to.RecentGifts.Insert(0, new RecentGift { ItemId = itemId, FromCharacterId = me.CharacterId, FromName = me.Name, FromThumb = me.Thumb });
 				if (to.RecentGifts.Count > RecentGifts)
 					to.RecentGifts.RemoveAt(RecentGifts);
 				if (chipGift > 0 && to != me)

@@ -68,8 +68,13 @@ public class UILabel : UIWidget
 	public enum Overflow { ShrinkContent, ResizeHeight }
 
 	string mText = "";
-	// a ResizeHeight label grows a line's height (fontSize) per text line
-	public string text { get { return mText; } set { mText = value ?? ""; if (overflowMethod == Overflow.ResizeHeight) height = mText.Split('\n').Length * fontSize; } }
+
+	// A label that resizes its height grows one font size per line (Npc.Show pads its text until it is tall enough).
+	public string text
+	{
+		get { return mText; }
+		set { mText = value ?? ""; if (overflowMethod == Overflow.ResizeHeight) height = mText.Split('\n').Length * fontSize; }
+	}
 	public bool multiLine { get; set; } = true;
 	public bool applyGradient { get; set; }
 	public int fontSize { get; set; } = 16;
