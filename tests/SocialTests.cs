@@ -19,6 +19,13 @@ namespace Tests
 			}
 		}
 
+		// a command of the stand-in server sent as `who` (the other player's client)
+		string Send(Account who, string key, string body)
+		{
+			using (var http = new System.Net.Http.HttpClient())
+				return http.PostAsync(sdk.Server.BaseUrl + "/game/" + key + "?cid=" + who.CharacterId, new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result;
+		}
+
 		void MakeFriends(Account a, Account b)
 		{
 			lock (sdk.Server.Game.Sync)
@@ -188,6 +195,32 @@ namespace Tests
 			SdkServer.Until(() => User.ticket == tickets + 2);
 			Assert.Empty(Account.Messages);
 			SdkServer.Until(() => !top.IconNewMail.gameObject.activeSelf);
+		}
+	
+		[Fact]
+		public void ProfilesShowMineAndAFriendsWhomILikeAndWhoseTableIJoin()
+		{
+			Lobby();
+			var friend = Other();
+			MakeFriends(Account, friend);
+			Send(friend, "slotjoin", "{\"slotId\":\"6\"}");
+
+			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
+			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
+			Click("ProfileController.OnClick_Close");
+			SdkServer.Until(() => Find<ProfileController>() == null);
+
+			OpenFriendsProfile(friend);
+			var profile = Find<COM_ProfileOtherInfo>().GetProfile();
+			Assert.Equal(friend.TableId, profile.lastPlayTableInfo.tableId);
+			Click("ProfileController.OnClick_Like");
+			SdkServer.Until(() => Find<COM_ProfileOtherInfo>().GetProfile().likeCount == 1);
+			Assert.Equal(1, friend.Like);
+			Assert.True(Find<COM_ProfileOtherInfo>().GetProfile().remainLikeAgainTime > 0);   // once a day
+
+			Click("ProfileController.OnClick_Join");
+			SdkServer.Until(() => Account.TableId == friend.TableId);
+			SdkServer.Until(() => Scene == "SlotScene");
 		}
 	}
 }
