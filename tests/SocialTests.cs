@@ -222,5 +222,35 @@ namespace Tests
 			SdkServer.Until(() => Account.TableId == friend.TableId);
 			SdkServer.Until(() => Scene == "SlotScene");
 		}
+	
+		[Fact]
+		public void ProfileEditSavesNameAndSexAndUploadsAPhoto()
+		{
+			Lobby();
+			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
+			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
+			Click("ProfileController.OnClick_EditProfile");
+			SdkServer.Until(() => Find<COM_ProfileEdit>() != null);
+			EngineHost.Frame();   // its Start fills the fields
+			var edit = Find<COM_ProfileEdit>();
+
+			Click("COM_ProfileEdit.OnClick_Camera");
+			Click("COM_ProfileEdit.OnClick_SelectCamera");   // this machine's SDK grants no phone permission: the menu closes
+			SdkServer.Until(() => !edit.MenuCamera.activeSelf);
+			Click("COM_ProfileEdit._OnClick_SelectCamera");   // as granted: the photo picker's blank image, then the crop window
+			SdkServer.Until(() => Find<CameraEditController>() != null);
+			Click("CameraEditController.OnClick_Crop");
+			SdkServer.Until(() => Account.Thumb != "" && User.photo == Account.Thumb);
+			using (var http = new System.Net.Http.HttpClient())
+				Assert.NotEmpty(http.GetByteArrayAsync(Account.Thumb).Result);
+
+			edit.inputUserName.value = "Neo";
+			edit.OnSubmit_Input(edit.inputUserName);
+			Click("COM_ProfileEdit.OnClick_SelectSex_Female");
+			Click("ProfileController.OnClick_Back");   // saves, then shows my profile again
+			SdkServer.Until(() => User.name == "Neo" && Find<COM_ProfileMyInfo>() != null);
+			Assert.Equal("Neo", Account.Name);
+			Assert.Equal("Female", Account.Sex);
+		}
 	}
 }
