@@ -252,5 +252,66 @@ namespace Tests
 			Assert.Equal("Neo", Account.Name);
 			Assert.Equal("Female", Account.Sex);
 		}
+	
+		// ---- rules these jobs rest on
+
+		[Fact]
+		public void FriendLimitComesFromTheVipTierOnBothSides()
+		{
+			Lobby();
+			int limit = ISingleton<DBManager>.Inst.GetTable("vip_tier").Mapping<DB_VipTier>(DBTools.VipTier2ID(User.vipOrigin)).friends_num;
+			var popular = Other("Popular");
+			var asked = Other("Asked");
+			lock (sdk.Server.Game.Sync)
+				for (int i = 0; i < limit; i++)
+					MakeFriends(popular, sdk.Server.Game.CreateAccount("guest", "fan" + i));
+			OpenFriends();
+			Click("LobbyFriendsController.OnClick_AddFriends");
+			SdkServer.Until(() => Find<COM_PopupAddFriend>() != null);
+
+			// the other side is full: the server refuses (1) and the popup says so
+			Find<COM_PopupAddFriend>().inputFriendCode.value = popular.InviteCode;
+			Click("COM_PopupAddFriend.OnClick_Submit");
+			Answer(true);   // the refusal; confirming opens the add-friend popup again
+			Assert.Empty(popular.InviteRequests);
+			SdkServer.Until(() => Find<COM_PopupAddFriend>() != null && Find<PopupSelect>() == null);
+
+			// my side is full: the client refuses before asking
+			lock (sdk.Server.Game.Sync)
+				foreach (var fan in popular.Friends.ToList())
+					MakeFriends(Account, sdk.Server.Game.Accounts[fan]);
+			Click("LobbyFriendsController.Load");
+			SdkServer.Until(() => Game.FriendMgr.Count() == limit);
+			Wait(2f);   // the submit button's lock
+			Find<COM_PopupAddFriend>().inputFriendCode.value = asked.InviteCode;
+			Click("COM_PopupAddFriend.OnClick_Submit");
+			SdkServer.Until(() => Find<PopupSelect>() != null);
+			Assert.False(Helper.LockExecute.ISLOCK("addfriend"));
+			Wait(1f);
+			Assert.Empty(asked.InviteRequests);
+		}
+
+		[Fact]
+		public void AnExpiredMessageIsRefusedAndDropped()
+		{
+			Lobby();
+			long chips = Account.Chips;
+			lock (sdk.Server.Game.Sync)
+			{
+				GameSocial.AddMessage(sdk.Server.Game, Account, "notice", "Soon gone", "chip", 0, 500, 0);
+				Account.Messages[0].ExpireTime = GameServer.Now() + 2;
+			}
+			Click("COM_LobbyTop.OnClick_Mailbox");
+			SdkServer.Until(() => Find<Lobby.UpperMenuBar.Message.MessageItem>() != null);
+			var message = Find<Lobby.UpperMenuBar.Message.MessageItem>();
+			float until = Time.realtimeSinceStartup + 3f;
+			SdkServer.Until(() => Time.realtimeSinceStartup > until);
+
+			message.OnClickAccept();
+			Answer(true);   // "expired"; confirming reloads the list, which the server sends without it
+			SdkServer.Until(() => Find<Lobby.UpperMenuBar.Message.MessageItem>() == null);
+			Assert.Equal(chips, Account.Chips);
+			Assert.Empty(Account.Messages);
+		}
 	}
 }
