@@ -253,6 +253,31 @@ namespace Tests
 			Assert.Equal("Female", Account.Sex);
 		}
 	
+		[Fact]
+		public void ATableInviteFromRecentDataIsDeclinedThenAcceptedIntoTheFriendsTable()
+		{
+			Lobby();
+			var friend = Other();
+			MakeFriends(Account, friend);
+			Send(friend, "slotjoin", "{\"slotId\":\"6\"}");
+			string invite = "{\"friendCharacterIDs\":[\"" + Account.CharacterId + "\"],\"slotId\":\"6\",\"tableId\":\"" + friend.TableId + "\"}";
+
+			Send(friend, "invitetable", invite);
+			SdkServer.Until(() => Find<PopupInvitation>() != null);
+			EngineHost.Frame();   // its Start readies its close
+			Assert.Equal(friend.CharacterId, Find<PopupInvitation>().friendId);
+			Click("PopupInvitation.OnClickDecline");
+			SdkServer.Until(() => Find<PopupInvitation>() == null);
+			Assert.Equal("", Account.TableId);
+
+			Send(friend, "invitetable", invite);
+			SdkServer.Until(() => Find<PopupInvitation>() != null);
+			EngineHost.Frame();
+			Click("PopupInvitation.OnClickAccept");
+			SdkServer.Until(() => Account.TableId == friend.TableId);
+			SdkServer.Until(() => Scene == "SlotScene");
+		}
+
 		// ---- rules these jobs rest on
 
 		[Fact]
