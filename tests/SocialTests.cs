@@ -338,5 +338,34 @@ namespace Tests
 			Assert.Equal(chips, Account.Chips);
 			Assert.Empty(Account.Messages);
 		}
+	
+		[Fact]
+		public void AGiftedTimeItemDoublesTheBetUntilItExpires()
+		{
+			Lobby();
+			var friend = Other();
+			Send(friend, "slotjoin", "{\"slotId\":\"6\"}");
+			Send(Account, "slotjointo", "{\"slotId\":\"6\",\"tableId\":\"" + friend.TableId + "\"}");   // a table mate
+			Send(friend, "buygiftshop", "{\"id\":1,\"slotId\":6,\"tableId\":\"" + friend.TableId + "\",\"characterIds\":[\"" + Account.CharacterId + "\"]}");
+			var item = Account.Items.Single();
+			Assert.InRange(item.Expire - GameServer.Now(), 3590, 3600);   // item 1: effect_time_sec 3600
+
+			var slot = new SlotMachineManager { defaultBet = 100 };
+			slot.CheckMyItem(null, false);
+			Assert.Equal(100, slot.GetDefaultBetWithEvent());
+			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);   // my profile brings my items
+			SdkServer.Until(() => User.characterItem != null && User.characterItem.Length == 1);
+			slot.CheckMyItem(null, false);
+			Assert.Equal(200, slot.GetDefaultBetWithEvent());
+
+			lock (sdk.Server.Game.Sync)
+				item.Expire = GameServer.Now() - 1;
+			Click("ProfileController.OnClick_Close");
+			SdkServer.Until(() => Find<ProfileController>() == null);
+			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
+			SdkServer.Until(() => User.characterItem[0].expire == item.Expire);
+			slot.CheckMyItem(null, false);
+			Assert.Equal(100, slot.GetDefaultBetWithEvent());
+		}
 	}
 }
