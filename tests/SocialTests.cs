@@ -64,6 +64,22 @@ namespace Tests
 			SdkServer.Until(() => Find<COM_ProfileOtherInfo>() != null && Find<COM_ProfileOtherInfo>().GetProfile() != null);
 		}
 
+		// a friend sitting at a table of slot 6
+		Account SeatedFriend()
+		{
+			var friend = Other();
+			MakeFriends(Account, friend);
+			Send(friend, "slotjoin", "{\"slotId\":\"6\"}");
+			return friend;
+		}
+
+		// the server seats the player at the friend's table and the client goes into the slot
+		void SeatedWith(Account friend)
+		{
+			SdkServer.Until(() => Account.TableId == friend.TableId);
+			SdkServer.Until(() => Scene == "SlotScene");
+		}
+
 		// answers the yes/no popup once it shows (its buttons are wired in its Start)
 		static void Answer(bool yes)
 		{
@@ -91,7 +107,7 @@ namespace Tests
 			Assert.Equal(friend.CharacterId.ToString(), Game.FriendMgr.GetList()[0].characterId);
 			Assert.Equal("Friend", Game.FriendMgr.GetList()[0].name);
 		}
-	
+
 		[Fact]
 		public void AddFriendByCodeAsksTheCodesOwnerAndAnUnknownCodeShowsTheFailure()
 		{
@@ -117,7 +133,7 @@ namespace Tests
 			Assert.Contains(Account.CharacterId, friend.InviteRequests);
 			Assert.Equal("", popup.inputFriendCode.value);
 		}
-	
+
 		[Fact]
 		public void FriendRequestsAcceptOneAndIgnoreTheOther()
 		{
@@ -141,7 +157,7 @@ namespace Tests
 			Assert.Empty(Account.InviteRequests);
 			Assert.Empty(pest.Friends);
 		}
-	
+
 		[Fact]
 		public void RemoveFriendFromTheirProfile()
 		{
@@ -157,7 +173,7 @@ namespace Tests
 			SdkServer.Until(() => Find<COM_ProfileOtherInfo>().GetProfile().isFriend == false);   // the profile shows it again
 			Assert.True(Object.FindObjectsOfType<GameObject>().Single(o => o.name == "btnFriend0").activeSelf);   // "add friend" 
 		}
-	
+
 		[Fact]
 		public void InviteFacebookFriendsAsAGuestOffersTheFacebookLinkFirst()
 		{
@@ -168,7 +184,7 @@ namespace Tests
 			Answer(false);   // not now: the button works again
 			SdkServer.Until(() => !Helper.LockExecute.ISLOCK("facebookbutton") && Find<PopupSelect>() == null);
 		}
-	
+
 		[Fact]
 		public void MailboxAcceptsOneMessageThenAllAndTheBadgeFollows()
 		{
@@ -196,14 +212,12 @@ namespace Tests
 			Assert.Empty(Account.Messages);
 			SdkServer.Until(() => !top.IconNewMail.gameObject.activeSelf);
 		}
-	
+
 		[Fact]
 		public void ProfilesShowMineAndAFriendsWhomILikeAndWhoseTableIJoin()
 		{
 			Lobby();
-			var friend = Other();
-			MakeFriends(Account, friend);
-			Send(friend, "slotjoin", "{\"slotId\":\"6\"}");
+			var friend = SeatedFriend();
 
 			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
 			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
@@ -219,10 +233,9 @@ namespace Tests
 			Assert.True(Find<COM_ProfileOtherInfo>().GetProfile().remainLikeAgainTime > 0);   // once a day
 
 			Click("ProfileController.OnClick_Join");
-			SdkServer.Until(() => Account.TableId == friend.TableId);
-			SdkServer.Until(() => Scene == "SlotScene");
+			SeatedWith(friend);
 		}
-	
+
 		[Fact]
 		public void ProfileEditSavesNameAndSexAndUploadsAPhoto()
 		{
@@ -252,14 +265,12 @@ namespace Tests
 			Assert.Equal("Neo", Account.Name);
 			Assert.Equal("Female", Account.Sex);
 		}
-	
+
 		[Fact]
 		public void ATableInviteFromRecentDataIsDeclinedThenAcceptedIntoTheFriendsTable()
 		{
 			Lobby();
-			var friend = Other();
-			MakeFriends(Account, friend);
-			Send(friend, "slotjoin", "{\"slotId\":\"6\"}");
+			var friend = SeatedFriend();
 			string invite = "{\"friendCharacterIDs\":[\"" + Account.CharacterId + "\"],\"slotId\":\"6\",\"tableId\":\"" + friend.TableId + "\"}";
 
 			Send(friend, "invitetable", invite);
@@ -274,8 +285,7 @@ namespace Tests
 			SdkServer.Until(() => Find<PopupInvitation>() != null);
 			EngineHost.Frame();
 			Click("PopupInvitation.OnClickAccept");
-			SdkServer.Until(() => Account.TableId == friend.TableId);
-			SdkServer.Until(() => Scene == "SlotScene");
+			SeatedWith(friend);
 		}
 
 		// ---- rules these jobs rest on
@@ -338,7 +348,7 @@ namespace Tests
 			Assert.Equal(chips, Account.Chips);
 			Assert.Empty(Account.Messages);
 		}
-	
+
 		[Fact]
 		public void AGiftedTimeItemDoublesTheBetUntilItExpires()
 		{
