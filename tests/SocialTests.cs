@@ -159,7 +159,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RemoveFriendFromTheirProfile()
+		public void RemoveFriendFromTheirProfileThenAskAgain()
 		{
 			Lobby();
 			var friend = Other();
@@ -171,7 +171,11 @@ namespace Tests
 			SdkServer.Until(() => Account.Friends.Count == 0 && Game.FriendMgr.Count() == 0);
 			Assert.Empty(friend.Friends);
 			SdkServer.Until(() => Find<COM_ProfileOtherInfo>().GetProfile().isFriend == false);   // the profile shows it again
-			Assert.True(Object.FindObjectsOfType<GameObject>().Single(o => o.name == "btnFriend0").activeSelf);   // "add friend" 
+			Assert.True(Object.FindObjectsOfType<GameObject>().Single(o => o.name == "btnFriend0").activeSelf);   // "add friend"
+
+			Click("ProfileController.OnClick_AddFriend");   // asks again, by the code the profile holds
+			SdkServer.Until(() => Find<COM_ProfileOtherInfo>().GetProfile().inTheRequest);
+			Assert.Equal(new[] { Account.CharacterId }, friend.InviteRequests);
 		}
 
 		[Fact]
@@ -334,13 +338,12 @@ namespace Tests
 			lock (sdk.Server.Game.Sync)
 			{
 				GameSocial.AddMessage(sdk.Server.Game, Account, "notice", "Soon gone", "chip", 0, 500, 0);
-				Account.Messages[0].ExpireTime = GameServer.Now() + 2;
+				Account.Messages[0].ExpireTime = GameServer.Now() + 8;
 			}
 			Click("COM_LobbyTop.OnClick_Mailbox");
 			SdkServer.Until(() => Find<Lobby.UpperMenuBar.Message.MessageItem>() != null);
 			var message = Find<Lobby.UpperMenuBar.Message.MessageItem>();
-			float until = Time.realtimeSinceStartup + 3f;
-			SdkServer.Until(() => Time.realtimeSinceStartup > until);
+			SdkServer.Until(() => Time.realtimeSinceStartup > message.fLabelTimer);   // its countdown ran out
 
 			message.OnClickAccept();
 			Answer(true);   // "expired"; confirming reloads the list, which the server sends without it
