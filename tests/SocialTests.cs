@@ -39,9 +39,12 @@ namespace Tests
 		void Lobby()
 		{
 			GuestLoginToLobby();
-			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null || Object.FindObjectOfType<LobbyDailySpinController>() != null);
-			LobbyWindowController.CLOSE();
-			SdkServer.Until(() => SceneLobbyV2.Inst.LoadingPanel == null);
+			SdkServer.Until(() =>
+			{
+				if (Find<LobbyDailySpinController>() != null)
+					LobbyWindowController.CLOSE();
+				return SceneLobbyV2.Inst.LoadingPanel == null;
+			});
 		}
 
 		static GameManager Game { get { return Main.Inst.gameManager; } }
