@@ -32,7 +32,7 @@ public static class Scenes
 		Scene(First, typeof(SceneInit));
 		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
-		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots);
+		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots, typeof(COM_LobbyTop));
 		// the loading screen's root has a name of its own: the in-game prefabs bring the "UI Root" that UIManager finds
 		Scene("SlotScene", typeof(SceneInGameLoader), loader => loader.name = "Loading Root");
 		// the win chips' camera (WinChipEffectController.INIT, lobby and slot)
@@ -57,6 +57,29 @@ public static class Scenes
 			bet.AddComponent<UIButtonAdapter>().id = Define.UIRule.INGAME_BUTTON_TYPE.BET;
 			bet.AddComponent<PopupListController>().uiType = Define.UIRule.INGAME_BUTTON_TYPE.BET;
 		});
+		// social popups whose root script nothing adds
+		EngineHost.RegisterPrefab("Popup_Friend_AddFriend", go => go.AddComponent<COM_PopupAddFriend>());
+		EngineHost.RegisterPrefab("Popup_Friend_Requests", go => go.AddComponent<COM_PopupFriendRequests>());
+		EngineHost.RegisterPrefab("Popup_Message", go => go.AddComponent<COM_PopupMessage>());
+		EngineHost.RegisterPrefab("Prefab_Profile", go =>
+		{
+			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
+			Slots(other, "btnLike", 2);
+			Slots(other, "btnJoin", 2);
+			Slots(other, "btnFriend", 3);
+		});
+	}
+
+	static object Field(object holder, string name)
+	{
+		return holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(holder);
+	}
+
+	// An inspector array of objects that the code indexes up to count - 1: placeholder children of the holder.
+	static void Slots(Component holder, string name, int count)
+	{
+		var objects = Enumerable.Range(0, count).Select(i => holder.transform.Find(name + i).gameObject).ToArray();
+		holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(holder, objects);
 	}
 
 	// The lobby's slot list (LobbyMainAllSlotController): its banner prefab of the normal size holds two banners
