@@ -32,7 +32,15 @@ public static class Scenes
 		Scene(First, typeof(SceneInit));
 		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
-		Scene("Lobby", typeof(SceneLobbyV2));
+		Scene("Lobby", typeof(SceneLobbyV2), typeof(COM_LobbyTop), typeof(COM_LobbyBottom), typeof(COM_LobbyContents), typeof(COM_LobbyFreechipsEffect));
+		// the wheel's spin helper: x runs 0 -> 1 over the spin (RouletteRotator.GetCurrentSpinAngle), two tweens
+		EngineHost.RegisterPrefab("Window_DailySpin", go =>
+		{
+			var helper = go.GetComponent<LobbyDailySpinController>().roulette.Roulette.prefabTweenSpinHelper;
+			helper.localPosition = new Vector3(1f, 0f, 0f);
+			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
+			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
+		});
 		Scene("SlotScene", typeof(SceneInGameLoader));
 	}
 

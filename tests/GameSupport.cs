@@ -18,6 +18,7 @@ namespace Tests
 
 		public virtual void Dispose()
 		{
+			AssetBundleManager.CancelDownload();   // the game's own list of running downloads outlives the engine's reset
 			EngineHost.Reset();
 			sdk.Dispose();
 		}

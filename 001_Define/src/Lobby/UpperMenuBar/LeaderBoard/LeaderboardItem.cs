@@ -52,7 +52,7 @@ namespace Lobby.UpperMenuBar.LeaderBoard
 			SetRank (realIndex + 1);
 
 			profilePicPath = data ["characterThumb"].Value;
-			vipTier = data ["characterVipPnt"].AsInt;
+			vipTier = data ["characterVipTier"].AsInt;
 			characterId = data ["characterID"];
 			Debug.Log (string.Format ("@##### {0}: {1},{2},{3},rank={4}", refCnt, data ["characterName"].Value, profilePicPath, data ["characterName"].Value, realIndex + 1));
 			lblName.text = data ["characterName"].Value;
