@@ -41,6 +41,10 @@ public static class Scenes
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 		});
+		EngineHost.RegisterPrefab("Leaderboard", go => Parts(go.GetComponent<COM_Leaderboard>(), 0));
+		EngineHost.RegisterPrefab("nPopup_Mission", go => Parts(go.GetComponent<COM_PopupMission>(), 0));
+		// one animated figure per NPC type
+		EngineHost.RegisterPrefab("Npc", go => Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0));
 		Scene("SlotScene", typeof(SceneInGameLoader));
 	}
 
@@ -56,6 +60,52 @@ public static class Scenes
 			foreach (var script in sceneObjects)
 				EngineHost.CreatePlaceholder(script.Name).AddComponent(script);
 		});
+	}
+
+	// The parts a missing prefab's script holds in slots the engine leaves blank: each element of an array the code
+	// sized itself and each part of an inspector struct gets a placeholder part (also inside the parts, a few levels).
+	static object Parts(object holder, int depth, Component at = null)
+	{
+		at = holder as Component ?? at;
+		for (var t = holder.GetType(); t != null && t.Assembly == typeof(SceneInit).Assembly; t = t.BaseType)
+			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+					continue;
+				var value = f.GetValue(holder);
+				var array = value as Array;
+				if (array != null)
+					for (int i = 0; i < array.Length; i++)
+						array.SetValue(Part(array.GetValue(i), f.FieldType.GetElementType(), at, f.Name + i, depth), i);
+				else
+					f.SetValue(holder, Part(value, f.FieldType, at, f.Name, depth));
+			}
+		return holder;
+	}
+
+	static Component Sized(Component c, string field, int size)
+	{
+		var f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), size));
+		return c;
+	}
+
+	static object Part(object value, Type type, Component at, string name, int depth)
+	{
+		bool isStruct = type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.Assembly == typeof(SceneInit).Assembly;
+		if (depth > 3 || at == null || !(isStruct || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+			return value;
+		if (isStruct)
+			return Parts(value, depth + 1, at.transform.Find(name));
+		if (value as UnityEngine.Object == null)
+		{
+			var go = at.transform.Find(name).gameObject;
+			value = type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+		}
+		var part = value as Component;
+		if (part != null && part.GetType().Assembly == typeof(SceneInit).Assembly)
+			Parts(part, depth + 1);
+		return value;
 	}
 
 	// Calls a click handler "Class.Method" on the active object that holds it (or the static one), as NGUI

@@ -11,7 +11,14 @@ namespace Tests
 	{
 		static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-		// frames for `seconds` of game time (the lobby opens its daily spin after a second)
+		// a new player's lobby opens the daily spin a second after it has set up its touch effect
+		static void WaitDailySpin()
+		{
+			SdkServer.Until(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "Effect_TouchPoint(Clone)"));
+			Wait(1.5f);
+		}
+
+		// frames for `seconds` of game time
 		static void Wait(float seconds)
 		{
 			float end = Time.time + seconds;
@@ -24,6 +31,30 @@ namespace Tests
 			SdkServer.Until(() => Find<PopupSelect>() != null);
 			EngineHost.Frame();
 			Click(yes ? "PopupSelect.OnClickConfirm" : "PopupSelect.OnClickCancle");
+		}
+
+		// a new player's lobby opens the daily spin first and holds its other popups until the player is back
+		static void SpinAndBackToLobby()
+		{
+			WaitDailySpin();
+			Click("LobbyDailySpinController.OnClick_Spin");
+			var wheel = Find<RouletteRotator>();
+			SdkServer.Until(() => wheel.status == RouletteRotator.Status.STOP);
+			Click("LobbyDailySpinResultV2Controller.OnClick_Lobby");
+			// the lobby is ready once it has set up its pause handler and billing (whose connection closes open popups)
+			SdkServer.Until(() => Find<GamePauseController>() != null);
+			Wait(1f);
+		}
+
+		static string MyRank(string panel)
+		{
+			var rank = Object.FindObjectsOfType<Lobby.UpperMenuBar.LeaderBoard.RankPanel>().Single(p => p.name == panel);
+			return ((UILabel)typeof(Lobby.UpperMenuBar.LeaderBoard.RankPanel).GetField("lblRank", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rank)).text;
+		}
+
+		static int Lines(VipDetailController detail)
+		{
+			return detail.transform.Find("DescRight").GetComponent<UILabel>().text.Count(c => c == '\n');
 		}
 
 		static int DailyBonus(string column) { return ISingleton<DBManager>.Inst.GetTable("daily_bonus").Get<int>(1, column); }
@@ -52,7 +83,7 @@ namespace Tests
 		{
 			GuestLoginToLobby();
 			long chips = User.chip, tickets = User.ticket;
-			Wait(1.5f);
+			WaitDailySpin();
 			Click("LobbyDailySpinController.OnClick_Spin");
 			var wheel = Find<RouletteRotator>();
 			SdkServer.Until(() => wheel.status == RouletteRotator.Status.STOP);
@@ -69,6 +100,76 @@ namespace Tests
 			SdkServer.Until(() => wheel.status == RouletteRotator.Status.STOP);
 			Assert.Equal(tickets - DailyBonus("req_ticket"), User.ticket);
 			Assert.Equal(chips + DailyBonus("chip" + (wheel.WinIdx + 1)), User.chip);
+		}
+	
+		[Fact(Skip = "in progress")]
+		public void LuckyBoxOpensFreeThenForTicketsThenSendsThePlayerWithoutThemToTheStore()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			long chips = User.chip;
+			Click("COM_LobbyContents.OnClick_LuckyBox");
+			SdkServer.Until(() => User.luckyBoxTicketPrice > 0);   // the free box opens by itself
+			Assert.Equal(chips + 2000, User.chip);
+			Assert.Equal(Account.Chips, User.chip);
+
+			for (int open = 1; open <= 3; open++)
+			{
+				Click("LuckyBoxPopupData.OnFinishAnimation");   // the box's "open" animation ends
+				Click("LuckyBoxPopupData.OnClickOpen");         // closes it
+				SdkServer.Until(() => Find<LuckyBoxPopupData>() == null);
+				long tickets = User.ticket;
+				Click("COM_LobbyContents.OnClick_LuckyBox");
+				SdkServer.Until(() => Find<LuckyBoxPopupData>() != null);
+				EngineHost.Frame();
+				Click("LuckyBoxPopupData.OnClickOpen");
+				Answer(true);
+				if (open < 3)
+					SdkServer.Until(() => User.ticket == tickets - 5);
+			}
+			// 10 tickets buy two boxes; the third asks to go to the ticket store
+			SdkServer.Until(() => Find<PopupStoreVip>() != null);
+			Assert.Equal(0, Account.Ticket);
+		}
+
+		[Fact]
+		public void VipPageListsTheTenTiersOfTheTable()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			Click("COM_LobbyBottom.OnClick_Vip");
+			SdkServer.Until(() => Find<VipPanel>() != null);
+			EngineHost.Frame();
+			var details = Find<VipPanel>().GetComponentsInChildren<VipDetailController>(true);
+			Assert.Equal(10, details.Length);
+			// one line per benefit the tier has: tier 1 has no free spins, tier 10 has all nine
+			Assert.Equal(8, Lines(details.Single(d => d.name == "vip01")));
+			Assert.Equal(9, Lines(details.Single(d => d.name == "vip10")));
+		}
+
+		[Fact]
+		public void MissionsShowTheServersProgress()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			Click("COM_LobbyTop.OnClick_Mission");
+			SdkServer.Until(() => Find<Lobby.UpperMenuBar.Mission.MissionPanel>() != null);
+			// the general missions are those of the player's level and tier that the server counts (mission.xml: ids 1-4)
+			Assert.Equal(new[] { 1, 2, 3, 4 }, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Select(m => m.id).OrderBy(id => id));
+		}
+
+		[Fact]
+		public void LeaderboardShowsThePlayersRank()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			lock (sdk.Server.Game.Sync)
+				sdk.Server.Game.CreateAccount("guest", "richer").Chips = User.chip * 2;
+			Click("COM_LobbyTop.OnClick_LeaderBoard");
+			// the chip leaders' panel names the player's place among everybody's chips, the friends' panel first place
+			SdkServer.Until(() => COM_Leaderboard.Instance != null && MyRank("rankPanels1") != "");
+			Assert.Equal("My rank: 2nd", MyRank("rankPanels1"));
+			Assert.Equal("My rank: 1st", MyRank("rankPanels0"));
 		}
 	}
 }

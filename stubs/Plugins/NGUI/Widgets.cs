@@ -65,9 +65,16 @@ public class UI2DSprite : UIBasicSprite
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ResizeHeight }
+	public enum Overflow { ShrinkContent, ResizeHeight }
 
-	public string text { get; set; } = "";
+	string mText = "";
+
+	// A label that resizes its height grows one font size per line (Npc.Show pads its text until it is tall enough).
+	public string text
+	{
+		get { return mText; }
+		set { mText = value ?? ""; if (overflowMethod == Overflow.ResizeHeight) height = mText.Split('\n').Length * fontSize; }
+	}
 	public bool multiLine { get; set; } = true;
 	public bool applyGradient { get; set; }
 	public int fontSize { get; set; } = 16;
