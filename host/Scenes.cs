@@ -43,6 +43,8 @@ public static class Scenes
 		});
 		EngineHost.RegisterPrefab("Leaderboard", go => Parts(go.GetComponent<COM_Leaderboard>(), 0));
 		EngineHost.RegisterPrefab("nPopup_Mission", go => Parts(go.GetComponent<COM_PopupMission>(), 0));
+		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
+		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
 		// one animated figure per NPC type
 		EngineHost.RegisterPrefab("Npc", go => Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0));
 		Scene("SlotScene", typeof(SceneInGameLoader));
@@ -63,7 +65,8 @@ public static class Scenes
 	}
 
 	// The parts a missing prefab's script holds in slots the engine leaves blank: each element of an array the code
-	// sized itself and each part of an inspector struct gets a placeholder part (also inside the parts, a few levels).
+	// sized itself and each part of an inspector struct gets a placeholder part (also inside the parts, a few levels),
+	// and a serialized string is empty.
 	static object Parts(object holder, int depth, Component at = null)
 	{
 		at = holder as Component ?? at;
@@ -74,10 +77,12 @@ public static class Scenes
 					continue;
 				var value = f.GetValue(holder);
 				var array = value as Array;
+				if (f.FieldType == typeof(string))
+					f.SetValue(holder, value ?? "");   // a serialized string is never null
 				if (array != null)
 					for (int i = 0; i < array.Length; i++)
 						array.SetValue(Part(array.GetValue(i), f.FieldType.GetElementType(), at, f.Name + i, depth), i);
-				else
+				else if (f.FieldType != typeof(string))
 					f.SetValue(holder, Part(value, f.FieldType, at, f.Name, depth));
 			}
 		return holder;

@@ -11,6 +11,16 @@ namespace Tests
 	{
 		static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
+		// the game's own way back to the login, then the guest login again
+		static void LoginAgain()
+		{
+			Main.Inst.LoadScene("Login");
+			SdkServer.Until(() => LoginButtons() == false);
+			SdkServer.Until(() => LoginButtons() == true);
+			Click("SceneLogin.OnClick_GuestLogin");
+			WaitLobby();
+		}
+
 		// a new player's lobby opens the daily spin a second after it has set up its touch effect
 		static void WaitDailySpin()
 		{
@@ -68,11 +78,7 @@ namespace Tests
 			SdkServer.Until(() => Account.FreeChipsAt > 0);
 			Assert.Equal(chips + 1000, Account.Chips);   // vip_tier 0: freechip_bonus 1000, cool time 4 h
 
-			Main.Inst.LoadScene("Login");
-			SdkServer.Until(() => LoginButtons() == false);
-			SdkServer.Until(() => LoginButtons() == true);
-			Click("SceneLogin.OnClick_GuestLogin");
-			WaitLobby();
+			LoginAgain();
 			Assert.Equal(Account.FreeChipsAt, User.tsFreechip);
 			var button = Find<COM_LobbyFreechipsEffect>();
 			SdkServer.Until(() => button.labelCountdown.text.StartsWith("03:59"));
@@ -170,6 +176,32 @@ namespace Tests
 			SdkServer.Until(() => COM_Leaderboard.Instance != null && MyRank("rankPanels1") != "");
 			Assert.Equal("My rank: 2nd", MyRank("rankPanels1"));
 			Assert.Equal("My rank: 1st", MyRank("rankPanels0"));
+		}
+
+		[Fact]
+		public void VipTrialStartsFromTheInviteAndAsksOnceTheServersExpiryHasPassed()
+		{
+			Server.GameLobbyJobs.SetVipTrialSeconds(sdk.Server.Game, 8);   // the server grants short trials
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			LoginAgain();   // a returning player: the invite follows the lobby's other popups
+			SdkServer.Until(() => Find<PopupVipExpInvite>() != null);
+			Wait(5.5f);   // the invitation answers a touch after five seconds
+			Click("PopupVipExpInvite.OnTouch");
+			SdkServer.Until(() => Find<SimplePopup>() != null);
+			EngineHost.Frame();
+			Click("SimplePopup.OnClickConfirmButton");
+			SdkServer.Until(() => User.bVipExperience);
+			Assert.Equal(99, User.vip);   // the trial plays at the trial tier
+			Assert.Equal(Account.VipExperienceExpire, User.vipExperienceTime);
+
+			// the lobby asks once the server's clock has passed the expiry it gave; the answer "yes" opens the store
+			Answer(true);
+			SdkServer.Until(() => Account.VipExperienceExpirePopup == 1);
+			Assert.True(Server.GameServer.Now() >= Account.VipExperienceExpire);
+			SdkServer.Until(() => Find<PopupStoreVip>() != null);
+			Assert.False(User.bVipExperience);
+			Assert.Equal(0, User.vip);
 		}
 	}
 }

@@ -12,7 +12,7 @@
  *   - lucky box: the collection (item type 99, LuckyBoxRequired of each) is shown in it; it opens free once per
  *     LuckyBoxCooldown, else for LuckyBoxPrice tickets; it pays LuckyBoxChips, plus CollectionBonus when the whole
  *     collection is owned (which uses it up);
- *   - VIP trial: offered to a tier-0 player who never had one; it lasts VipTrialSeconds at the tier of vip_tier id 1000
+ *   - VIP trial: offered to a tier-0 player who never had one; it lasts VipTrialSeconds (a setting) at the tier of vip_tier id 1000
  *     (99); once it has run out the player is asked once (confirmuservipexperiencepopup), whose answer carries the store
  *     with VipTrialStoreRate times the VIP points;
  *   - missions (mission.xml): those of the player's level and VIP tier; daily ones (event_type 1) restart each day,
@@ -46,7 +46,7 @@ namespace Server
 	public static class GameLobbyJobs
 	{
 		public const int VipTrialTierId = 1000;
-		const long VipTrialSeconds = 86400, LuckyBoxCooldown = 4 * 3600;
+		const long LuckyBoxCooldown = 4 * 3600;
 		const int LuckyBoxRequired = 3, LuckyBoxPrice = 5, LuckyBoxChips = 2000, CollectionBonus = 50000, VipTrialStoreRate = 2;
 		const int CollectionItemType = 99, MissionDailyClear = 5;
 		public const int MissionLike = 1, MissionGift = 2, MissionFreeChip = 3;
@@ -58,7 +58,7 @@ namespace Server
 		sealed class State
 		{
 			public readonly Dictionary<long, LobbyExtra> Extras = new Dictionary<long, LobbyExtra>();
-			public long NextMessageId = 1, NextTransaction = 1;
+			public long NextMessageId = 1, NextTransaction = 1, VipTrialSeconds = 86400;
 		}
 
 		static readonly ConditionalWeakTable<GameServer, State> states = new ConditionalWeakTable<GameServer, State>();
@@ -76,6 +76,9 @@ namespace Server
 
 		public static long NextMessageId(GameServer server) { return StateOf(server).NextMessageId++; }
 		public static string NextTransaction(GameServer server) { return "tx" + StateOf(server).NextTransaction++; }
+
+		// how long the trials this server grants last
+		public static void SetVipTrialSeconds(GameServer server, long seconds) { StateOf(server).VipTrialSeconds = seconds; }
 
 		static long Today() { return GameServer.Now() / 86400; }
 
@@ -342,7 +345,7 @@ namespace Server
 				throw new GameFailure("ER0010");
 			account.VipExperience = 1;
 			account.VipExperienceLevel = GameServer.Int(Row(r.Server, "vip_tier", VipTrialTierId), "tier");
-			account.VipExperienceExpire = GameServer.Now() + VipTrialSeconds;
+			account.VipExperienceExpire = GameServer.Now() + StateOf(r.Server).VipTrialSeconds;
 			account.VipExperienceExpirePopup = 0;
 			account.EnableVipExperiencePopup = 0;
 			return new JsonObject { ["characterInfo"] = account.CharacterInfo() };
