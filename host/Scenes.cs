@@ -45,6 +45,13 @@ public static class Scenes
 		EngineHost.RegisterPrefab("nPopup_Mission", go => Parts(go.GetComponent<COM_PopupMission>(), 0));
 		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
 		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
+		// the lucky slot: its reels' parts and five reward slots (LobbyLuckySlotController.DoReward reads five items)
+		EngineHost.RegisterPrefab("Window_LuckySlot", go =>
+		{
+			var slot = go.GetComponent<LobbyLuckySlotController>();
+			Parts(Sized(Sized(slot, "result1_SpriteItem", 5), "result1_LabelItem", 5), 0);
+			Parts(go.GetComponent<LobbyLuckySlotPlayController>(), 0);
+		});
 		// one animated figure per NPC type
 		EngineHost.RegisterPrefab("Npc", go => Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0));
 		Scene("SlotScene", typeof(SceneInGameLoader));

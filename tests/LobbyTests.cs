@@ -203,5 +203,38 @@ namespace Tests
 			Assert.False(User.bVipExperience);
 			Assert.Equal(0, User.vip);
 		}
+
+		[Fact]
+		public void LuckySlotCostsTicketsAndPaysWhatTheServerDrew_CareGivesChipsToAPlayerWhoCannotBet()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			long tickets = User.ticket, chips = User.chip;
+			Click("COM_LobbyTop.OnClick_Logo");
+			Wait(1f);   // the slot builds its reels first
+			Click("LobbyLuckySlotController.OnClick_Spin");
+			Answer(true);
+			var slot = Find<LobbyLuckySlotController>();
+			SdkServer.Until(() => slot.resultPopup1.activeSelf || slot.resultPopup2.activeSelf || slot.resultPopup3.activeSelf);
+			Assert.Equal(tickets - 3, User.ticket);   // config careslot_ticket
+			if (slot.resultPopup2.activeSelf)
+				Assert.Equal(chips + 5000, User.chip);   // care.xml chip1
+			else if (slot.resultPopup3.activeSelf)
+				Assert.Equal(5, Account.RemainFreeSpinCount);   // config careslot_freespin
+			else
+				Assert.Equal(5, User.inventory.Values.Sum());
+			Assert.Equal(Account.Chips, User.chip);
+
+			// the lobby offers care to a player with fewer chips than the smallest bet, once a day
+			lock (sdk.Server.Game.Sync)
+				Account.Chips = 50;
+			LoginAgain();
+			SdkServer.Until(() => Account.Chips == 50 + 5000);   // care.xml chip1, shown by the NPC after the lobby's other popups
+			lock (sdk.Server.Game.Sync)
+				Account.Chips = 50;
+			LoginAgain();
+			Wait(2f);
+			Assert.Equal(50, Account.Chips);
+		}
 	}
 }
