@@ -184,6 +184,7 @@ namespace Tests
 			Server.GameLobbyJobs.SetVipTrialSeconds(sdk.Server.Game, 8);   // the server grants short trials
 			GuestLoginToLobby();
 			SpinAndBackToLobby();
+			CloseNotices();
 			LoginAgain();   // a returning player: the invite follows the lobby's other popups
 			SdkServer.Until(() => Find<PopupVipExpInvite>() != null);
 			Wait(5.5f);   // the invitation answers a touch after five seconds
@@ -235,6 +236,37 @@ namespace Tests
 			LoginAgain();
 			Wait(2f);
 			Assert.Equal(50, Account.Chips);
+		}
+
+		// the notice first, then the lucky box event (for a player who has not opened one)
+		static void CloseNotices()
+		{
+			foreach (var id in new[] { "1", "2" })
+			{
+				SdkServer.Until(() => ShownNotice() == id);
+				EngineHost.Frame();
+				Click("Popup.NoticeAndEventWnd.OnClick_Close");
+			}
+			SdkServer.Until(() => ShownNotice() == null);
+		}
+
+		static string ShownNotice()
+		{
+			var window = Find<Popup.NoticeAndEventWnd>();
+			var data = window == null ? null : typeof(Popup.NoticeAndEventWnd).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
+			return data == null ? null : ((Lobby.NoticeAndEventController.PopupData)data).id;
+		}
+
+		[Fact]
+		public void NoticesShowTheNoticeThenTheEventOnceADay()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			CloseNotices();
+
+			LoginAgain();   // seen today: not shown again
+			Wait(3f);
+			Assert.Null(ShownNotice());
 		}
 	}
 }

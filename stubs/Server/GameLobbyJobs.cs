@@ -18,6 +18,8 @@
  *   - missions (mission.xml): those of the player's level and VIP tier; daily ones (event_type 1) restart each day,
  *     weekly ones (2) each week; a mission is done at require_x_chip (or DefaultRequire of its type); achievements
  *     (achivement.xml) count per type and are done at require_num; each done one sends its reward as a message.
+ *   - notices (lobbyentrance notices[]): a welcome notice, and an event about the lucky box that the client shows to
+ *     players who have not opened one yet (conditionLuckBox);
  * Refusals (too few tickets, still cooling down, not offered) answer the client's ER0010 (invalid argument).
  */
 using System;
@@ -153,6 +155,10 @@ namespace Server
 			}
 			result["characterInfo"] = account.CharacterInfo();
 			result["care"] = new JsonObject { ["display"] = extra.CarePending ? "Y" : "N", ["type"] = extra.CarePending ? "N" : "" };
+			string images = r.Server.StandIn.BaseUrl + "/notices/";
+			result["notices"] = new JsonArray(
+				new JsonObject { ["id"] = "1", ["type"] = "notice", ["images"] = images + "welcome.png", ["link"] = "" },
+				new JsonObject { ["id"] = "2", ["type"] = "event", ["images"] = images + "luckybox.png", ["link"] = "", ["conditionLuckBox"] = "true" });
 			AddProgress(r.Server, account, result);
 		}
 
