@@ -52,6 +52,14 @@ public static class Scenes
 			Parts(Sized(Sized(slot, "result1_SpriteItem", 5), "result1_LabelItem", 5), 0);
 			Parts(go.GetComponent<LobbyLuckySlotPlayController>(), 0);
 		});
+		// the lucky box shows up to ten collection slots (LuckyBoxPopupData.Init)
+		EngineHost.RegisterPrefab("LuckyBoxPopupData", go =>
+		{
+			var box = Parts(go.GetComponent<Lobby.LuckyBox.LuckyBoxPopupData>(), 0);
+			var items = (GameObject)box.GetType().GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+			for (int i = 0; i < 10; i++)
+				Parts(items.transform.Find("Slot" + i).gameObject.AddComponent<Lobby.LuckyBox.InventorySlot>(), 0);
+		});
 		// one animated figure per NPC type
 		EngineHost.RegisterPrefab("Npc", go => Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0));
 		Scene("SlotScene", typeof(SceneInGameLoader));

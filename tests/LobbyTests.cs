@@ -108,11 +108,19 @@ namespace Tests
 			Assert.Equal(chips + DailyBonus("chip" + (wheel.WinIdx + 1)), User.chip);
 		}
 	
-		[Fact(Skip = "in progress")]
+		[Fact]
 		public void LuckyBoxOpensFreeThenForTicketsThenSendsThePlayerWithoutThemToTheStore()
 		{
 			GuestLoginToLobby();
 			SpinAndBackToLobby();
+			CloseNotices();
+			lock (sdk.Server.Game.Sync)
+			{
+				Account.VipExperienceExpire = 1;   // a player whose VIP trial ran out long ago and who was asked about it
+				Account.VipExperienceExpirePopup = 1;
+			}
+			LoginAgain();   // a returning player: no popups of a new one
+			Wait(2f);
 			long chips = User.chip;
 			Click("COM_LobbyContents.OnClick_LuckyBox");
 			SdkServer.Until(() => User.luckyBoxTicketPrice > 0);   // the free box opens by itself
@@ -121,14 +129,14 @@ namespace Tests
 
 			for (int open = 1; open <= 3; open++)
 			{
-				Click("LuckyBoxPopupData.OnFinishAnimation");   // the box's "open" animation ends
-				Click("LuckyBoxPopupData.OnClickOpen");         // closes it
+				Click("Lobby.LuckyBox.LuckyBoxPopupData.OnFinishAnimation");   // the box's "open" animation ends
+				Click("Lobby.LuckyBox.LuckyBoxPopupData.OnClickOpen");         // closes it
 				SdkServer.Until(() => Find<LuckyBoxPopupData>() == null);
 				long tickets = User.ticket;
 				Click("COM_LobbyContents.OnClick_LuckyBox");
 				SdkServer.Until(() => Find<LuckyBoxPopupData>() != null);
 				EngineHost.Frame();
-				Click("LuckyBoxPopupData.OnClickOpen");
+				Click("Lobby.LuckyBox.LuckyBoxPopupData.OnClickOpen");
 				Answer(true);
 				if (open < 3)
 					SdkServer.Until(() => User.ticket == tickets - 5);
