@@ -77,6 +77,12 @@ namespace Tests
 			Click("COM_LobbyContents.OnClick_FreeChips");
 			SdkServer.Until(() => Account.FreeChipsAt > 0);
 			Assert.Equal(chips + 1000, Account.Chips);   // vip_tier 0: freechip_bonus 1000, cool time 4 h
+			long next = Account.FreeChipsAt;
+			Wait(1.5f);   // the lobby buttons' lock
+			Click("COM_LobbyContents.OnClick_FreeChips");   // still cooling down: the server refuses
+			SdkServer.Until(() => Find<ServerErrorController>() != null);
+			Assert.Equal(chips + 1000, Account.Chips);
+			Assert.Equal(next, Account.FreeChipsAt);
 
 			LoginAgain();
 			Assert.Equal(Account.FreeChipsAt, User.tsFreechip);
