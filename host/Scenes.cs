@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public const string First = "Init";
 
@@ -32,7 +32,8 @@ public static class Scenes
 		Scene(First, typeof(SceneInit));
 		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
-		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots, typeof(COM_LobbyTop));
+		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots, typeof(COM_LobbyTop), typeof(COM_LobbyBottom), typeof(COM_LobbyContents), typeof(COM_LobbyFreechipsEffect));
+		LobbyPrefabs();
 		// the loading screen's root has a name of its own: the in-game prefabs bring the "UI Root" that UIManager finds
 		Scene("SlotScene", typeof(SceneInGameLoader), loader => loader.name = "Loading Root");
 		// the win chips' camera (WinChipEffectController.INIT, lobby and slot)
@@ -64,22 +65,13 @@ public static class Scenes
 		EngineHost.RegisterPrefab("Prefab_Profile", go =>
 		{
 			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
-			Slots(other, "btnLike", 2);
-			Slots(other, "btnJoin", 2);
-			Slots(other, "btnFriend", 3);
+			Parts(Sized(Sized(Sized(other, "btnLike", 2), "btnJoin", 2), "btnFriend", 3), 0);
 		});
 	}
 
 	static object Field(object holder, string name)
 	{
 		return holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(holder);
-	}
-
-	// An inspector array of objects that the code indexes up to count - 1: placeholder children of the holder.
-	static void Slots(Component holder, string name, int count)
-	{
-		var objects = Enumerable.Range(0, count).Select(i => holder.transform.Find(name + i).gameObject).ToArray();
-		holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(holder, objects);
 	}
 
 	// The lobby's slot list (LobbyMainAllSlotController): its banner prefab of the normal size holds two banners

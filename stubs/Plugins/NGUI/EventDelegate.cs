@@ -4,15 +4,27 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+// Serialized by target and method name, so that a copied prefab's delegate calls the copy.
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	Callback mCallback;
 
-	public EventDelegate(Callback call) { mCallback = call; }
+	EventDelegate() { }
+
+	public EventDelegate(Callback call)
+	{
+		mCallback = call;
+		if (call != null && call.Target is MonoBehaviour)
+		{
+			mTarget = (MonoBehaviour)call.Target;
+			mMethodName = call.Method.Name;
+		}
+	}
 
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{

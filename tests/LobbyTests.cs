@@ -1,0 +1,286 @@
+// Lobby jobs through the host's scene table, against the stand-in server started in the test: free chips, the daily
+// spin, the lucky slot and care rewards, the lucky box, notices, VIP, missions and the leaderboard.
+using System.Linq;
+using Lobby.LuckyBox;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class LobbyTests : GameTest
+	{
+		static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+		// the game's own way back to the login, then the guest login again
+		static void LoginAgain()
+		{
+			Main.Inst.LoadScene("Login");
+			SdkServer.Until(() => LoginButtons() == false);
+			SdkServer.Until(() => LoginButtons() == true);
+			Click("SceneLogin.OnClick_GuestLogin");
+			WaitLobby();
+		}
+
+		// a new player's lobby opens the daily spin a second after it has set up its touch effect
+		static void WaitDailySpin()
+		{
+			SdkServer.Until(() => Object.FindObjectsOfType<Transform>().Any(t => t.name == "Effect_TouchPoint(Clone)"));
+			Wait(1.5f);
+		}
+
+		// frames for `seconds` of game time
+		static void Wait(float seconds)
+		{
+			float end = Time.time + seconds;
+			SdkServer.Until(() => Time.time >= end);
+		}
+
+		// answers the yes/no popup once it shows (its buttons are wired in its Start)
+		static void Answer(bool yes)
+		{
+			SdkServer.Until(() => Find<PopupSelect>() != null);
+			EngineHost.Frame();
+			Click(yes ? "PopupSelect.OnClickConfirm" : "PopupSelect.OnClickCancle");
+		}
+
+		// a new player's lobby opens the daily spin first and holds its other popups until the player is back
+		static void SpinAndBackToLobby()
+		{
+			WaitDailySpin();
+			Click("LobbyDailySpinController.OnClick_Spin");
+			var wheel = Find<RouletteRotator>();
+			SdkServer.Until(() => wheel.status == RouletteRotator.Status.STOP);
+			Click("LobbyDailySpinResultV2Controller.OnClick_Lobby");
+			// the lobby is ready once it has set up its pause handler and billing (whose connection closes open popups)
+			SdkServer.Until(() => Find<GamePauseController>() != null);
+			Wait(1f);
+		}
+
+		static string MyRank(string panel)
+		{
+			var rank = Object.FindObjectsOfType<Lobby.UpperMenuBar.LeaderBoard.RankPanel>().Single(p => p.name == panel);
+			return ((UILabel)typeof(Lobby.UpperMenuBar.LeaderBoard.RankPanel).GetField("lblRank", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rank)).text;
+		}
+
+		static int Lines(VipDetailController detail)
+		{
+			return detail.transform.Find("DescRight").GetComponent<UILabel>().text.Count(c => c == '\n');
+		}
+
+		static int DailyBonus(string column) { return ISingleton<DBManager>.Inst.GetTable("daily_bonus").Get<int>(1, column); }
+
+		[Fact]
+		public void FreeChipsPayTheTiersBonusAndTheButtonCountsDownAfterTheNextLogin()
+		{
+			GuestLoginToLobby();
+			long chips = Account.Chips;
+			Click("COM_LobbyContents.OnClick_FreeChips");
+			SdkServer.Until(() => Account.FreeChipsAt > 0);
+			Assert.Equal(chips + 1000, Account.Chips);   // vip_tier 0: freechip_bonus 1000, cool time 4 h
+			long next = Account.FreeChipsAt;
+			Wait(1.5f);   // the lobby buttons' lock
+			Click("COM_LobbyContents.OnClick_FreeChips");   // still cooling down: the server refuses
+			SdkServer.Until(() => Find<ServerErrorController>() != null);
+			Assert.Equal(chips + 1000, Account.Chips);
+			Assert.Equal(next, Account.FreeChipsAt);
+
+			LoginAgain();
+			Assert.Equal(Account.FreeChipsAt, User.tsFreechip);
+			var button = Find<COM_LobbyFreechipsEffect>();
+			SdkServer.Until(() => button.labelCountdown.text.StartsWith("03:59"));
+		}
+
+		[Fact]
+		public void DailySpinStopsOnTheServersSlotThenATicketBuysAnotherSpin()
+		{
+			GuestLoginToLobby();
+			long chips = User.chip, tickets = User.ticket;
+			WaitDailySpin();
+			Click("LobbyDailySpinController.OnClick_Spin");
+			var wheel = Find<RouletteRotator>();
+			SdkServer.Until(() => wheel.status == RouletteRotator.Status.STOP);
+			// slot N pays chipN plus the return bonus of one day in a row
+			Assert.Equal(chips + DailyBonus("chip" + (wheel.WinIdx + 1)) + DailyBonus("return_bonus"), User.chip);
+			Assert.Equal(Account.Chips, User.chip);
+			Assert.Equal(0, User.isDailyChips);
+
+			Click("LobbyDailySpinResultV2Controller.OnClick_Collect");
+			SdkServer.Until(() => wheel.status == RouletteRotator.Status.IDLE);
+			chips = User.chip;
+			Click("LobbyDailySpinController.OnClick_Spin");
+			Answer(true);
+			SdkServer.Until(() => wheel.status == RouletteRotator.Status.STOP);
+			Assert.Equal(tickets - DailyBonus("req_ticket"), User.ticket);
+			Assert.Equal(chips + DailyBonus("chip" + (wheel.WinIdx + 1)), User.chip);
+		}
+	
+		[Fact]
+		public void LuckyBoxOpensFreeThenForTicketsThenSendsThePlayerWithoutThemToTheStore()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			CloseNotices();
+			lock (sdk.Server.Game.Sync)
+			{
+				Account.VipExperienceExpire = 1;   // a player whose VIP trial ran out long ago and who was asked about it
+				Account.VipExperienceExpirePopup = 1;
+			}
+			LoginAgain();   // a returning player: no popups of a new one
+			Wait(2f);
+			long chips = User.chip;
+			Click("COM_LobbyContents.OnClick_LuckyBox");
+			SdkServer.Until(() => User.luckyBoxTicketPrice > 0);   // the free box opens by itself
+			Assert.Equal(chips + 2000, User.chip);
+			Assert.Equal(Account.Chips, User.chip);
+
+			for (int open = 1; open <= 3; open++)
+			{
+				Click("Lobby.LuckyBox.LuckyBoxPopupData.OnFinishAnimation");   // the box's "open" animation ends
+				Click("Lobby.LuckyBox.LuckyBoxPopupData.OnClickOpen");         // closes it
+				SdkServer.Until(() => Find<LuckyBoxPopupData>() == null);
+				long tickets = User.ticket;
+				Click("COM_LobbyContents.OnClick_LuckyBox");
+				SdkServer.Until(() => Find<LuckyBoxPopupData>() != null);
+				EngineHost.Frame();
+				Click("Lobby.LuckyBox.LuckyBoxPopupData.OnClickOpen");
+				Answer(true);
+				if (open < 3)
+					SdkServer.Until(() => User.ticket == tickets - 5);
+			}
+			// 10 tickets buy two boxes; the third asks to go to the ticket store
+			SdkServer.Until(() => Find<PopupStoreVip>() != null);
+			Assert.Equal(0, Account.Ticket);
+		}
+
+		[Fact]
+		public void VipPageListsTheTenTiersOfTheTable()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			Click("COM_LobbyBottom.OnClick_Vip");
+			SdkServer.Until(() => Find<VipPanel>() != null);
+			EngineHost.Frame();
+			var details = Find<VipPanel>().GetComponentsInChildren<VipDetailController>(true);
+			Assert.Equal(10, details.Length);
+			// one line per benefit the tier has: tier 1 has no free spins, tier 10 has all nine
+			Assert.Equal(8, Lines(details.Single(d => d.name == "vip01")));
+			Assert.Equal(9, Lines(details.Single(d => d.name == "vip10")));
+		}
+
+		[Fact]
+		public void MissionsShowTheServersProgress()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			Click("COM_LobbyTop.OnClick_Mission");
+			SdkServer.Until(() => Find<Lobby.UpperMenuBar.Mission.MissionPanel>() != null);
+			// the general missions are those of the player's level and tier that the server counts (mission.xml: ids 1-4)
+			Assert.Equal(new[] { 1, 2, 3, 4 }, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Select(m => m.id).OrderBy(id => id));
+		}
+
+		[Fact]
+		public void LeaderboardShowsThePlayersRank()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			lock (sdk.Server.Game.Sync)
+				sdk.Server.Game.CreateAccount("guest", "richer").Chips = User.chip * 2;
+			Click("COM_LobbyTop.OnClick_LeaderBoard");
+			// the chip leaders' panel names the player's place among everybody's chips, the friends' panel first place
+			SdkServer.Until(() => COM_Leaderboard.Instance != null && MyRank("rankPanels1") != "");
+			Assert.Equal("My rank: 2nd", MyRank("rankPanels1"));
+			Assert.Equal("My rank: 1st", MyRank("rankPanels0"));
+		}
+
+		[Fact]
+		public void VipTrialStartsFromTheInviteAndAsksOnceTheServersExpiryHasPassed()
+		{
+			Server.GameLobbyJobs.SetVipTrialSeconds(sdk.Server.Game, 8);   // the server grants short trials
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			CloseNotices();
+			LoginAgain();   // a returning player: the invite follows the lobby's other popups
+			SdkServer.Until(() => Find<PopupVipExpInvite>() != null);
+			Wait(5.5f);   // the invitation answers a touch after five seconds
+			Click("PopupVipExpInvite.OnTouch");
+			SdkServer.Until(() => Find<SimplePopup>() != null);
+			EngineHost.Frame();
+			Click("SimplePopup.OnClickConfirmButton");
+			SdkServer.Until(() => User.bVipExperience);
+			Assert.Equal(99, User.vip);   // the trial plays at the trial tier
+			Assert.Equal(Account.VipExperienceExpire, User.vipExperienceTime);
+
+			// the lobby asks once the server's clock has passed the expiry it gave; the answer "yes" opens the store
+			Answer(true);
+			SdkServer.Until(() => Account.VipExperienceExpirePopup == 1);
+			Assert.True(Server.GameServer.Now() >= Account.VipExperienceExpire);
+			SdkServer.Until(() => Find<PopupStoreVip>() != null);
+			Assert.False(User.bVipExperience);
+			Assert.Equal(0, User.vip);
+		}
+
+		[Fact]
+		public void LuckySlotCostsTicketsAndPaysWhatTheServerDrew_CareGivesChipsToAPlayerWhoCannotBet()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			long tickets = User.ticket, chips = User.chip;
+			Click("COM_LobbyTop.OnClick_Logo");
+			Wait(1f);   // the slot builds its reels first
+			Click("LobbyLuckySlotController.OnClick_Spin");
+			Answer(true);
+			var slot = Find<LobbyLuckySlotController>();
+			SdkServer.Until(() => slot.resultPopup1.activeSelf || slot.resultPopup2.activeSelf || slot.resultPopup3.activeSelf);
+			Assert.Equal(tickets - 3, User.ticket);   // config careslot_ticket
+			if (slot.resultPopup2.activeSelf)
+				Assert.Equal(chips + 5000, User.chip);   // care.xml chip1
+			else if (slot.resultPopup3.activeSelf)
+				Assert.Equal(5, Account.RemainFreeSpinCount);   // config careslot_freespin
+			else
+				Assert.Equal(5, User.inventory.Values.Sum());
+			Assert.Equal(Account.Chips, User.chip);
+
+			// the lobby offers care to a player with fewer chips than the smallest bet, once a day
+			lock (sdk.Server.Game.Sync)
+				Account.Chips = 50;
+			LoginAgain();
+			SdkServer.Until(() => Account.Chips == 50 + 5000);   // care.xml chip1, shown by the NPC after the lobby's other popups
+			lock (sdk.Server.Game.Sync)
+				Account.Chips = 50;
+			LoginAgain();
+			Wait(2f);
+			Assert.Equal(50, Account.Chips);
+		}
+
+		// the notice first, then the lucky box event (for a player who has not opened one)
+		static void CloseNotices()
+		{
+			foreach (var id in new[] { "1", "2" })
+			{
+				SdkServer.Until(() => ShownNotice() == id);
+				EngineHost.Frame();
+				Click("Popup.NoticeAndEventWnd.OnClick_Close");
+			}
+			SdkServer.Until(() => ShownNotice() == null);
+		}
+
+		static string ShownNotice()
+		{
+			var window = Find<Popup.NoticeAndEventWnd>();
+			var data = window == null ? null : typeof(Popup.NoticeAndEventWnd).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
+			return data == null ? null : ((Lobby.NoticeAndEventController.PopupData)data).id;
+		}
+
+		[Fact]
+		public void NoticesShowTheNoticeThenTheEventOnceADay()
+		{
+			GuestLoginToLobby();
+			SpinAndBackToLobby();
+			CloseNotices();
+
+			LoginAgain();   // seen today: not shown again
+			Wait(3f);
+			Assert.Null(ShownNotice());
+		}
+	}
+}
