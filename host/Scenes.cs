@@ -32,7 +32,7 @@ public static class Scenes
 		Scene(First, typeof(SceneInit));
 		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
-		Scene("Lobby", typeof(SceneLobbyV2));
+		Scene("Lobby", typeof(SceneLobbyV2), typeof(COM_LobbyBottom));
 		Scene("SlotScene", typeof(SceneInGameLoader));
 	}
 

@@ -26,10 +26,12 @@ namespace Tests
 			Application.resourceRoots.Insert(0, dir);
 		}
 
-		// A fresh device (empty PlayerPrefs) whose SDK is up and set to this server; the test thread is the main thread.
-		public void FreshDevice()
+		// A fresh device (empty PlayerPrefs; or the same device started again) whose SDK is up and set to this server;
+		// the test thread is the main thread.
+		public void FreshDevice(bool sameDevice = false)
 		{
-			Application.persistentDataPath = Path.Combine(dir, Guid.NewGuid().ToString("N"));
+			if (!sameDevice)
+				Application.persistentDataPath = Path.Combine(dir, Guid.NewGuid().ToString("N"));
 			Valrinor.Base.NZAsyncManager.mainThreadId = Thread.CurrentThread.ManagedThreadId;
 			if (UnityEngine.Object.FindObjectOfType<NZApplication>() == null)
 				NZApplication.Initialize();

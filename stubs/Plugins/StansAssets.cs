@@ -1,5 +1,6 @@
 // Stand-in for Stan's Assets plug-ins (Ultimate Mobile, Android Native, IOS Native): SA_Singleton, billing, camera/gallery and game services.
-// Billing connects and lists the products asked for, and every purchase answers unpaid (a failed result).
+// Billing connects and lists the products asked for, and every purchase answers unpaid (a failed result);
+// only the tests may switch it to paid by code (then the game server's answer decides what is granted).
 // The gallery hands back a small blank image; game services sign in a local player. Answers come on the next frame (NextFrame.cs).
 // The enum files of these plug-ins (AN_*, GP_*, NativeEnums.cs, ...) are in 001_Define/src and compile into this assembly.
 using System;
@@ -101,15 +102,24 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
 		});
 	}
 
-	public void Purchase(string productId) { AnswerUnpaid(UltimateMobileSettings.Instance.GetProductById(productId), ""); }
+	// Set by tests alone (internal, visible to the test assembly only).
+	internal static bool testPaid;
+	static int orders;
 
-	// Every purchase flow ends unpaid.
-	internal static void AnswerUnpaid(UM_InAppProduct product, string payload)
+	public void Purchase(string productId) { Answer(UltimateMobileSettings.Instance.GetProductById(productId), ""); }
+
+	// Every purchase flow ends unpaid, unless a test switched billing to paid: then it hands back a store receipt.
+	internal static void Answer(UM_InAppProduct product, string payload)
 	{
 		NextFrame.Run(() =>
 		{
-			UM_PurchaseResult result = new UM_PurchaseResult { isSuccess = false, product = product };
+			UM_PurchaseResult result = new UM_PurchaseResult { isSuccess = testPaid, product = product };
 			result.Google_PurchaseInfo.developerPayload = payload ?? "";
+			if (testPaid)
+				result.Google_PurchaseInfo.originalJson = Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, object> {
+					{ "orderId", "TEST." + ++orders }, { "purchaseState", 0 }, { "productId", product.AndroidId },
+					{ "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString() }, { "purchaseToken", "test-token-" + orders },
+					{ "developerPayload", payload ?? "" } });
 			if (OnPurchaseFlowFinishedAction != null) OnPurchaseFlowFinishedAction(result);
 		});
 	}
@@ -136,7 +146,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 	public void purchase(string SKU, string DeveloperPayload)
 	{
 		UM_InAppProduct product = UltimateMobileSettings.Instance.products.Find(p => p.AndroidId == SKU);
-		UM_InAppPurchaseManager.AnswerUnpaid(product, DeveloperPayload);
+		UM_InAppPurchaseManager.Answer(product, DeveloperPayload);
 	}
 }
 

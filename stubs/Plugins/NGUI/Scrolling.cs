@@ -133,10 +133,14 @@ public class UIGrid : UIWidgetContainer
 
 	public bool repositionNow { set { } }
 
+	// On in the game's grids (a store grid holds its hidden template row, which the list must leave out).
+	public bool hideInactive = true;
+
 	public List<Transform> GetChildList()
 	{
 		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++) list.Add(transform.GetChild(i));
+		for (int i = 0; i < transform.childCount; i++)
+			if (!hideInactive || transform.GetChild(i).gameObject.activeSelf) list.Add(transform.GetChild(i));
 		return list;
 	}
 
