@@ -34,6 +34,14 @@ public static class Scenes
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
 		Scene("Lobby", typeof(SceneLobbyV2), typeof(COM_LobbyBottom));
 		Scene("SlotScene", typeof(SceneInGameLoader));
+		EngineHost.RegisterPrefab("Lobby_AudioBGM", go => go.AddComponent<COM_LobbyAudio>());
+		// the options popup prefab: its root script, its coupon input's label, and the language list on its languages window
+		EngineHost.RegisterPrefab("PopupOption", go =>
+		{
+			var input = go.AddComponent<PopupOption>().GetComponentInChildren<UIInput>(true);
+			input.label = input.GetComponent<UILabel>();
+			go.transform.Find("PopupLanguages/Window/Contents").gameObject.AddComponent<Lobby.UpperMenuBar.Option.ContentsController>();
+		});
 	}
 
 	// The scene's root script sits on its "UI Root"; each other scene object gets a root of its own.
@@ -51,7 +59,7 @@ public static class Scenes
 	}
 
 	// Calls a click handler "Class.Method" on the active object that holds it (or the static one), as NGUI
-	// would on a click. Returns false when nothing active holds it.
+	// would on a click (within the frame). Returns false when nothing active holds it.
 	public static bool Click(string handler, params object[] args)
 	{
 		int dot = handler.LastIndexOf('.');
@@ -68,13 +76,13 @@ public static class Scenes
 			: p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
 		if (method.IsStatic)
 		{
-			method.Invoke(null, values);
+			EngineHost.Input(() => method.Invoke(null, values));
 			return true;
 		}
 		var target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 		if (target == null)
 			return false;
-		method.Invoke(target, values);
+		EngineHost.Input(() => method.Invoke(target, values));
 		return true;
 	}
 

@@ -37,6 +37,32 @@ namespace Tests
 			StartToLogin();
 		}
 
+		// A player who took today's daily spin already comes back to the lobby, and the lobby finishes opening.
+		void ReturningPlayerInLobby()
+		{
+			GuestLoginToLobby();
+			Extra.DailySpinDay = Server.GameServer.Now() / 86400;
+			Restart();
+			Click("SceneLogin.OnClick_GuestLogin");
+			WaitLobby();
+			SdkServer.Until(() => Find<GamePauseController>() != null);
+		}
+
+		// Login loads again: its buttons hide until the platform has started again, then show.
+		static void BackToLogin()
+		{
+			SdkServer.Until(() => Scene == "Login" && LoginButtons() == false);
+			SdkServer.Until(() => LoginButtons() == true);
+		}
+
+		// Answers the question popup once it shows (its Start has run).
+		static void Answer(string button)
+		{
+			SdkServer.Until(() => Find<PopupSelect>() != null);
+			EngineHost.Frame();
+			Click("PopupSelect." + button);
+		}
+
 		static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 		[Fact]
@@ -54,13 +80,13 @@ namespace Tests
 			// billing answers unpaid: the client cancels the server's transaction and nothing is granted
 			Click("SellItemController.OnClickBtn");
 			SdkServer.Until(() => Sent("googlepurchasecancel"));
-			SdkServer.Until(() => Store.Transactions.Count == 0 && Find<Helper.LoadingAttacher>() == null);
+			SdkServer.Until(() => Extra.Transactions.Count == 0 && Find<Helper.LoadingAttacher>() == null);
 			Assert.True(Sent("googlepurchaseprepare"));
 			Assert.False(Sent("googlepurchase"));
 			Assert.Equal(Account.Chips, User.chip);
 		}
 
-		Server.LobbyExtra Store { get { return Server.GameLobbyJobs.Of(sdk.Server.Game, Account); } }
+		Server.LobbyExtra Extra { get { return Server.GameLobbyJobs.Of(sdk.Server.Game, Account); } }
 
 		static string SavedReceipt { get { return EncryptedPlayerPrefs.GetString("saved_recept"); } }
 
@@ -77,7 +103,7 @@ namespace Tests
 				Click("SellItemController.OnClickBtn");
 				SdkServer.Until(() => SavedReceipt != "");
 				Assert.Contains("\"productId\":\"chip_1\"", SavedReceipt);
-				SdkServer.Until(() => Sent("googlepurchase") && SavedReceipt == "" && Store.Transactions.Count == 0);
+				SdkServer.Until(() => Sent("googlepurchase") && SavedReceipt == "" && Extra.Transactions.Count == 0);
 				Assert.False(Sent("googlepurchasecancel"));
 				Assert.Equal(Account.Chips, User.chip);
 			}
@@ -104,6 +130,66 @@ namespace Tests
 			SdkServer.Until(() => Sent("googlepurchasecancel"));
 			lock (log) Assert.True(log.FindIndex(l => l.Contains("/game/googlepurchasebackground?")) < log.FindIndex(l => l.Contains("/game/googlepurchaseprepare?")));
 			Assert.Equal("", SavedReceipt);
+		}
+
+		static UISlider Slider(string sound) { return Find<PopupOption>().transform.Find("Window/Sounds/" + sound + "/Control - Colored Slider").GetComponent<UISlider>(); }
+
+		static PopupOption OpenOptions()
+		{
+			Click("LobbyMainAllSlotController.OnClick_Setting");
+			SdkServer.Until(() => Find<PopupOption>() != null && Slider("Music").onChange.Count > 0);
+			return Find<PopupOption>();
+		}
+
+		[Fact]
+		public void OptionsKeepTheVolumesRedeemACouponAndOpenSupportAndTerms()
+		{
+			ReturningPlayerInLobby();
+			OpenOptions();
+			Assert.Equal(0.5f, Slider("Music").value);
+
+			Slider("Music").value = 0.2f;
+			Slider("SFX").value = 0.8f;
+			Assert.Equal(0.2f, Find<COM_LobbyAudio>().GetComponent<AudioSource>().volume);
+			Click("PopupOption.OnClick_Exit");
+			SdkServer.Until(() => Find<PopupOption>() == null);
+			Assert.Equal(0.2f, EncryptedPlayerPrefs.GetFloat("MusicVol", 0.5f));
+			Assert.Equal(0.8f, EncryptedPlayerPrefs.GetFloat("SFXVol", 0.5f));
+			OpenOptions();
+			Assert.Equal(0.8f, Slider("SFX").value);
+
+			// the platform's coupon: the good code puts a reward in the inbox (the mailbox count is asked again)
+			lock (log) log.Clear();
+			Find<PopupOption>().GetComponentInChildren<UIInput>(true).value = Server.Platform.CouponCode;
+			Click("PopupOption.OnClickCoupon");
+			SdkServer.Until(() => Logged("Success Coupon") && Sent("getmessagecount") && Find<Helper.LoadingAttacher>() == null);
+			Find<PopupOption>().GetComponentInChildren<UIInput>(true).value = "NO-SUCH-COUPON";
+			Click("PopupOption.OnClickCoupon");
+			SdkServer.Until(() => Logged("Fail Coupon") && Find<Helper.LoadingAttacher>() == null);
+
+			// support goes to the infodesk's support address with the player; the terms open in the in-app web view
+			Click("PopupOption.OnClickSupport");
+			Assert.True(Logged("Application.OpenURL: " + sdk.Server.BaseUrl + "/support?subject=" + Valrinor.SDK.NZLocalPlayer.currentPlayer.playerId));
+			Click("PopupOption.OnClickTermsOfService");
+			Assert.True(Logged("Application.OpenURL: http://game.publisher.example/en/policy/terms"));
+		}
+
+		[Fact]
+		public void ChangingTheLanguageRestartsLoginInTheNewLanguage()
+		{
+			ReturningPlayerInLobby();
+			OpenOptions();
+			Click("PopupOption.OnClickLangauges");
+			// the language table's entries, each with its name
+			System.Func<Lobby.UpperMenuBar.Option.LanguageItem, string> name = i => i.transform.Find("Label").GetComponent<UILabel>().text;
+			SdkServer.Until(() => Object.FindObjectsOfType<Lobby.UpperMenuBar.Option.LanguageItem>().Select(name).OrderBy(n => n).SequenceEqual(new[] { "English", "한국어" }));
+			var korean = Object.FindObjectsOfType<Lobby.UpperMenuBar.Option.LanguageItem>().Single(i => name(i) == "한국어");
+			korean.SendMessage("OnClick");
+			Answer("OnClickConfirm");
+			BackToLogin();
+
+			Assert.Equal("korean", LanguageTable.Inst.GetLanguageCode());
+			Assert.Equal("게스트로 시작", Find<SceneLogin>().labelGuestLogin.text);
 		}
 	}
 }

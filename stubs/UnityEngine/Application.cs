@@ -153,7 +153,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds + s_Away; } }
 
 		internal static void Advance()
 		{

@@ -1,0 +1,43 @@
+// Stand-in for the Unity engine: the device's part that the host or a test plays besides frames: touch input runs
+// within a frame (so a scene load it asks for comes at the frame's end, as in the engine), and the app goes to the
+// background for a while and comes back (OnApplicationPause, with the real-time clock moved on meanwhile).
+using System;
+
+namespace UnityEngine
+{
+	public static partial class EngineHost
+	{
+		public static void Input(Action handler)
+		{
+			bool was = Engine.inFrame;
+			Engine.inFrame = true;
+			try { handler(); }
+			finally { Engine.inFrame = was; }
+		}
+
+		public static void Background(float seconds)
+		{
+			Engine.ApplicationPause(true);
+			Time.s_Away += seconds;
+			Engine.ApplicationPause(false);
+		}
+	}
+
+	internal static partial class Engine
+	{
+		internal static void ApplicationPause(bool paused)
+		{
+			foreach (var mb in behaviours.ToArray())
+				if (!mb.m_Destroyed && mb.m_Awoken && mb.gameObject.activeInHierarchy)
+				{
+					var m = FindMethod(mb.GetType(), "OnApplicationPause", 1);
+					if (m != null && m.GetParameters().Length == 1) Invoke(mb, m, paused);
+				}
+		}
+	}
+
+	public partial class Time
+	{
+		internal static float s_Away;
+	}
+}
