@@ -23,7 +23,8 @@ namespace Tests
 			var permission = Wait<NZResult<bool>>(cb => NZApplication.RequestPermission("android.permission.CAMERA", cb));
 			Assert.Equal(NZResult.NZResultCode.ClientException, permission.code);
 			Assert.False(permission.content);
-			Assert.Null(NZSystem.advertisingId);
+			// a desktop player has no advertising id
+			Assert.Equal("", NZSystem.advertisingId);
 		}
 
 		[Fact]

@@ -191,5 +191,27 @@ namespace Tests
 			Assert.Equal("korean", LanguageTable.Inst.GetLanguageCode());
 			Assert.Equal("게스트로 시작", Find<SceneLogin>().labelGuestLogin.text);
 		}
+
+		[Fact]
+		public void FacebookDisconnectGoesBackToLoginAndTheNextStartIsFresh()
+		{
+			StartToLogin();
+			Click("SceneLogin.OnClick_FacebookLogin");
+			WaitLobby();
+			Assert.True(ValrinorPlatformController.Inst.IsFacebookLogin());
+
+			// disconnect: asked first, then logged out and back to Login with the login buttons
+			Click("PopupOption.OPEN");
+			Click("PopupOption.OnClick_Facebook");
+			Answer("OnClickConfirm");
+			BackToLogin();
+			Assert.False(ValrinorPlatformController.Inst.IsFacebookLogin());
+			Assert.Equal("", EncryptedPlayerPrefs.GetString("AccessId"));
+
+			// the next start is a fresh one: no automatic login
+			lock (log) log.Clear();
+			Restart();
+			Assert.False(Logged("AutoLogin"));
+		}
 	}
 }

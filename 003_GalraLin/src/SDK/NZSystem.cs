@@ -62,6 +62,15 @@ namespace GalraLin.SDK
 				return NZSystemInternal.instance.isNetworkConnected;
 			}
 		}
+
+		// A desktop player has no advertising id: it is empty, as the engine gives it there.
+		public static string advertisingId
+		{
+			get
+			{
+				return string.Empty;
+			}
+		}
 		#endregion // Native
 	}
 }
