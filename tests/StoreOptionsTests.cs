@@ -213,5 +213,38 @@ namespace Tests
 			Restart();
 			Assert.False(Logged("AutoLogin"));
 		}
+
+		// Pause and resume: the SDK pauses and resumes its session; a short time away keeps the lobby, a day away starts again at Login.
+		[Fact]
+		public void AShortBackgroundKeepsTheLobbyAndADayAwayRestartsAtLogin()
+		{
+			ReturningPlayerInLobby();
+			EngineHost.Background(600);
+			SdkServer.Until(() => Logged("NZApplication.Resume: Success"));
+			Assert.True(Logged("NZApplication.Pause: Success"));
+			for (int i = 0; i < 5; i++) EngineHost.Frame();
+			Assert.Equal("Lobby", Scene);
+
+			EngineHost.Background(86400 + 60);
+			BackToLogin();
+		}
+
+		[Fact]
+		public void TheLobbysBackButtonShowsTheEndingPromotionAndItsOkQuits()
+		{
+			ReturningPlayerInLobby();
+			// cancel: the lobby stays and takes the back button again
+			Click("SceneLobbyV2.CallbackBackButton");
+			SdkServer.Until(() => Logged("NZPromotion::LoadEndingPromotion result"));
+			EngineHost.PressGuiButton("Cancel");
+			Assert.False(EngineHost.QuitRequested);
+			Assert.Equal("Lobby", Scene);
+
+			lock (log) log.Clear();
+			Click("SceneLobbyV2.CallbackBackButton");
+			SdkServer.Until(() => Logged("NZPromotion::LoadEndingPromotion result"));
+			EngineHost.PressGuiButton("OK");
+			Assert.True(EngineHost.QuitRequested);
+		}
 	}
 }

@@ -23,7 +23,7 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 
-	// ---- IMGUI (nothing is drawn; buttons are never pressed) ----
+	// ---- IMGUI (nothing is drawn; a button answers true only in the pass EngineHost.PressGuiButton runs) ----
 	public sealed partial class GUILayoutOption { }
 	public partial class GUI
 	{
@@ -35,7 +35,7 @@ namespace UnityEngine
 		public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(); }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
 		public static void EndScrollView() { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return text == s_Pressed; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
