@@ -219,9 +219,11 @@ namespace Tests
 		public void AShortBackgroundKeepsTheLobbyAndADayAwayRestartsAtLogin()
 		{
 			ReturningPlayerInLobby();
+			// the purchase lock is static: a purchase flow of an earlier test ended by the engine reset leaves it set
+			GamePauseController.Unlock();
 			EngineHost.Background(600);
-			SdkServer.Until(() => Logged("NZApplication.Resume: Success"));
-			Assert.True(Logged("NZApplication.Pause: Success"));
+			Assert.True(Logged("NZApplication.Pause: Success") && Logged("### Resume"));
+			SdkServer.Until(() => Logged("NZCore::Resume result : {\"code\":200"));
 			for (int i = 0; i < 5; i++) EngineHost.Frame();
 			Assert.Equal("Lobby", Scene);
 
@@ -245,6 +247,50 @@ namespace Tests
 			SdkServer.Until(() => Logged("NZPromotion::LoadEndingPromotion result"));
 			EngineHost.PressGuiButton("OK");
 			Assert.True(EngineHost.QuitRequested);
+			// the program has ended: the SDK's thread helper stopped with it, and the next program gets a new one
+			EngineHost.Reset();
+			Valrinor.SDK.NZApplication.asyncManager = null;
+		}
+
+		// The server is gone: the request is retried, then the network error popup takes the player back to Login.
+		[Fact]
+		public void WhenTheServerIsGoneANetworkErrorPopupLeadsBackToLogin()
+		{
+			ReturningPlayerInLobby();
+			sdk.Server.Stop();
+			Click("COM_LobbyBottom.OnClick_GetChips");
+			SdkServer.Until(() => Logged("### PopupSelect.OPEN : Connection to the server has failed."));
+			lock (log) Assert.Equal(7, log.Count(l => l.StartsWith("Retry: ") && l.Contains("/game/getstore?")));
+			Answer("OnClickConfirm");
+			SdkServer.Until(() => Scene == "Login");
+		}
+
+		// The server's error codes: the popup each shows, and where its confirm leads (ER0054 stays; ER0031 goes at once).
+		[Fact]
+		public void ServerErrorCodesShowTheirPopupAndLeadBackToLoginOrStay()
+		{
+			ReturningPlayerInLobby();
+			Click("ServerErrorController.SHOW", "ER0054", "");
+			SdkServer.Until(() => Logged("### PopupSelect.OPEN : The table is full."));
+			Answer("OnClickConfirm");
+			for (int i = 0; i < 5; i++) EngineHost.Frame();
+			Assert.Equal("Lobby", Scene);
+
+			foreach (var code in new[] { "ER0052", "ER0055", "ER0056", "ER0031", "ER0030" })
+			{
+				ServerErrorController.INIT();
+				lock (log) log.Clear();
+				Click("ServerErrorController.SHOW", code, "");
+				if (code != "ER0031")
+				{
+					SdkServer.Until(() => Logged("### PopupSelect.OPEN : "));
+					Answer("OnClickConfirm");
+				}
+				BackToLogin();
+				Assert.Equal(code == "ER0030", Logged("### Platform Logout"));
+				Click("SceneLogin.OnClick_GuestLogin");
+				WaitLobby();
+			}
 		}
 	}
 }
