@@ -37,7 +37,8 @@ namespace Tests
 			StartToLogin();
 		}
 
-		// A player who took today's daily spin already comes back to the lobby, and the lobby finishes opening.
+		// A player who took today's daily spin already comes back to the lobby, and the lobby finishes opening (the
+		// daily spin's roulette still stops at a placeholder here, and its window would keep the lobby waiting).
 		void ReturningPlayerInLobby()
 		{
 			GuestLoginToLobby();
