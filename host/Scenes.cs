@@ -67,6 +67,14 @@ public static partial class Scenes
 			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
 			Parts(Sized(Sized(Sized(other, "btnLike", 2), "btnJoin", 2), "btnFriend", 3), 0);
 		});
+		EngineHost.RegisterPrefab("Lobby_AudioBGM", go => go.AddComponent<COM_LobbyAudio>());
+		// the options popup prefab: its root script, its coupon input's label, and the language list on its languages window
+		EngineHost.RegisterPrefab("PopupOption", go =>
+		{
+			var input = go.AddComponent<PopupOption>().GetComponentInChildren<UIInput>(true);
+			input.label = input.GetComponent<UILabel>();
+			go.transform.Find("PopupLanguages/Window/Contents").gameObject.AddComponent<Lobby.UpperMenuBar.Option.ContentsController>();
+		});
 	}
 
 	static object Field(object holder, string name)
@@ -125,7 +133,7 @@ public static partial class Scenes
 	}
 
 	// Calls a click handler "Class.Method" on the active object that holds it (or the static one), as NGUI
-	// would on a click. Returns false when nothing active holds it.
+	// would on a click (within the frame). Returns false when nothing active holds it.
 	public static bool Click(string handler, params object[] args)
 	{
 		return EngineHost.Input(() => ClickNow(handler, args));
