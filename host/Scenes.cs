@@ -37,7 +37,7 @@ public static class Scenes
 		Scene("SlotScene", typeof(SceneInGameLoader), loader => loader.name = "Loading Root");
 		// the win chips' camera (WinChipEffectController.INIT, lobby and slot)
 		EngineHost.RegisterPrefab("CameraWinChip", go => go.AddComponent<WinChipEffectController>());
-		// the in-game prefabs: the slot's root script, and the in-game UI root's bottom panel, menu, back button and bet list
+		// the in-game prefabs: the slot's root script, and the in-game UI root's bottom panel with the chat, menu, back button and bet list
 		EngineHost.RegisterPrefab("InGame_Slot", go =>
 		{
 			go.AddComponent<SceneInGame>();
@@ -50,7 +50,10 @@ public static class Scenes
 		EngineHost.RegisterPrefab("Popup_EventFreeSpin", go => Animation(go.AddComponent<PopupEventFreespin>(), "IsClick", "End", null));
 		EngineHost.RegisterPrefab("UI Root", go =>
 		{
-			go.AddComponent<IngameBottomPanelController>();
+			// the bottom panel's chat: its input's label, and the table chat list in its chat frame's scroll view
+			var bottom = go.AddComponent<IngameBottomPanelController>();
+			bottom.chatInput.label = Child(bottom.chatInput.gameObject, "Label").AddComponent<UILabel>();
+			bottom.chatFrame.Find("Layout/Scroll View").gameObject.AddComponent<IngameChatController>();
 			go.AddComponent<IngameMenuController>();
 			go.AddComponent<ButtonManager>();
 			var bet = Child(go, "BetButton");

@@ -9,9 +9,10 @@ using Xunit;
 
 namespace Tests
 {
-	public class SlotTests : GameTest
+	// A test that starts from a slot joined from the lobby (SlotTests, InSlotTests).
+	public abstract class SlotTest : GameTest
 	{
-		static SlotMachineManager Slot { get { return Main.Inst.slotManager; } }
+		protected static SlotMachineManager Slot { get { return Main.Inst.slotManager; } }
 
 		// Guest login to the lobby (again, when `relogin`); the day's daily spin window is closed as its Lobby button
 		// closes it; answers the lobby's slot banner.
@@ -42,7 +43,10 @@ namespace Tests
 			int maxLine = ISingleton<DBManager>.Inst.GetTable("slot").Get<int>(banner.GetSlotData().id, "max_line");
 			SdkServer.Until(() => Slot != null && Object.FindObjectOfType<SlotController>() != null && Slot.GetLineCount() == maxLine);
 		}
+	}
 
+	public class SlotTests : SlotTest
+	{
 		[Fact]
 		public void JoinASlotFromTheLobbySeatsThePlayerAtAPublicTableOfThatSlot()
 		{
