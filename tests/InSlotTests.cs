@@ -34,6 +34,13 @@ namespace Tests
 			return mate;
 		}
 
+		// Waits until a popup of `T` shows and has started (a click before its Start finds nothing set up).
+		static void Shown<T>() where T : Component
+		{
+			SdkServer.Until(() => Object.FindObjectOfType<T>() != null);
+			EngineHost.Frame();
+		}
+
 		static string ChatShown { get { return Object.FindObjectOfType<IngameChatController>().labelChatContents.text; } }
 
 		[Fact]
@@ -68,6 +75,52 @@ namespace Tests
 			Send(mate, "slotleave", new JsonObject());
 			SdkServer.Until(() => others.FindUser(mate.CharacterId.ToString()) < 0);
 			Assert.Equal("Invite", name.text);
+		}
+
+		// Joins, has a mate join and waits until the table poll seats the mate; answers the mate's OtherPlayer place.
+		int JoinWithMate(out Account mate)
+		{
+			JoinSlotFromLobby();
+			var others = Main.Inst.gameManager.OthersMgr;
+			var id = (mate = TableMate("Mate")).CharacterId.ToString();
+			SdkServer.Until(() => others.FindUser(id) >= 0);
+			return others.FindUser(id);
+		}
+
+		// The mate's popup menu opens the gift shop on its first item (5,000 chips); buying a round sends it to everyone
+		// at the table, the player too, buying one to the mate alone; the chips leave, the receivers hold the item and
+		// the table poll's gift note gives the player its item.
+		[Fact]
+		public void TheGiftShopSendsARoundToTheTableOrAGiftToATableMate()
+		{
+			Account mate;
+			Assert.Equal(0, JoinWithMate(out mate));
+			long chips = User.chip;
+			foreach (var buy in new[] { "OnClickBuyRound", "OnClickBuyOne" })
+			{
+				Click("OtherPlayer.OnPopupMenu");
+				Click("UserPopupMenu.OnClickGift");
+				Shown<PopupGiftShop>();
+				Click("PopupGiftShop." + buy);
+				SdkServer.Until(() => User.chip == chips - (buy == "OnClickBuyOne" ? 3 : 2) * 5000);
+			}
+			Assert.Equal(new[] { 1, 1 }, mate.Items.Select(i => i.Id));
+			Assert.Equal(new[] { 1 }, Account.Items.Select(i => i.Id));
+			SdkServer.Until(() => User.currentItemId == 1);
+		}
+
+		// The mate's popup menu opens its profile, whose like button likes the mate once.
+		[Fact]
+		public void ATableMatesProfileFromItsPopupMenuLikesTheMate()
+		{
+			Account mate;
+			JoinWithMate(out mate);
+			Click("OtherPlayer.OnPopupMenu");
+			Click("UserPopupMenu.OnClickProfile");
+			Shown<ProfileController>();
+			Click("ProfileController.OnClick_Like");
+			SdkServer.Until(() => mate.Like == 1);
+			Assert.True(Account.LikeAgainAt[mate.CharacterId] > GameServer.Now());
 		}
 	}
 }
