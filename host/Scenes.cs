@@ -48,6 +48,9 @@ public static class Scenes
 		// the level-up popup's closing clip ends in OnFinishCloseAnim; the free-spin popup's tap (IsClick) leads to End
 		EngineHost.RegisterPrefab("Popup_LevelUp", go => Animation(go.AddComponent<PopupLevelUpController>(), null, "Popup_LevelUp3", "OnFinishCloseAnim"));
 		EngineHost.RegisterPrefab("Popup_EventFreeSpin", go => Animation(go.AddComponent<PopupEventFreespin>(), "IsClick", "End", null));
+		// the in-game invite popup: its friend grid sits in a scroll view
+		EngineHost.RegisterPrefab("PopupInvite", go => go.AddComponent<InGame.InviteFriend.PopupInvite>()
+			.GetComponentInChildren<UIGrid>().transform.parent.gameObject.AddComponent<UIScrollView>());
 		EngineHost.RegisterPrefab("UI Root", go =>
 		{
 			// the bottom panel's chat: its input's label, and the table chat list in its chat frame's scroll view

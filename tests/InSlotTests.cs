@@ -122,5 +122,33 @@ namespace Tests
 			SdkServer.Until(() => mate.Like == 1);
 			Assert.True(Account.LikeAgainAt[mate.CharacterId] > GameServer.Now());
 		}
+
+		// An empty place's invite button lists the player's friends who are about (getfriends); inviting the one
+		// checked sends invitetable, and the friend's next recentdata carries the invitation to this table.
+		[Fact]
+		public void AnEmptyPlacesInviteButtonInvitesAFriendWhoseRecentDataCarriesTheInvitation()
+		{
+			JoinSlotFromLobby();
+			Account friend;
+			lock (sdk.Server.Game.Sync)
+			{
+				friend = sdk.Server.Game.CreateAccount("guest", "friend");
+				friend.Friends.Add(Account.CharacterId);
+				Account.Friends.Add(friend.CharacterId);
+			}
+			Assert.Empty(Send(friend, "recentdata", new JsonObject())["tableInvite"].AsArray());   // and the friend is about
+			Click("OtherPlayer.OnTouchInvite");
+			InGame.InviteFriend.InviteFriendListItem item = null;
+			SdkServer.Until(() => (item = Object.FindObjectOfType<InGame.InviteFriend.InviteFriendListItem>()) != null);
+			Assert.Equal(friend.CharacterId, item.Id);
+			item.GetComponentInChildren<UIToggle>().value = true;
+			Click("InGame.InviteFriend.PopupInvite.OnClickInvite");
+
+			SdkServer.Until(() => friend.TableInvites.Count == 1);
+			var invite = Send(friend, "recentdata", new JsonObject())["tableInvite"].AsArray().Single();
+			Assert.Equal(Account.CharacterId.ToString(), (string)invite["friendCharacterID"]);
+			Assert.Equal(Account.TableId, (string)invite["tableId"]);
+			Assert.Equal(Account.SlotId, (int)invite["slotId"]);
+		}
 	}
 }
