@@ -150,5 +150,39 @@ namespace Tests
 			Assert.Equal(Account.TableId, (string)invite["tableId"]);
 			Assert.Equal(Account.SlotId, (int)invite["slotId"]);
 		}
+
+		// The in-slot store button opens the store with the server's products; buying one opens a server transaction
+		// (googlepurchaseprepare) and goes to the billing stand-in, which answers unpaid: the client cancels the
+		// transaction (googlepurchasecancel) and nothing is granted.
+		[Fact]
+		public void TheInSlotStoreButtonOpensTheStoreAndAnUnpaidPurchaseIsCancelled()
+		{
+			JoinSlotFromLobby();
+			long chips = User.chip;
+			GameObject.Find("UI Root/MainGame/Player/Chip/StoreButton/ChipButton").SendMessage("OnClick");
+			SdkServer.Until(() => Object.FindObjectOfType<SellItemController>() != null);
+			Assert.Equal(sdk.Server.Game.TableRows("store").Select(row => GameServer.Int(row, "id")), Main.Inst.storeManager.GetStoreList().Select(item => item.id));
+
+			Click("SellItemController.OnClickBtn");
+			var transaction = typeof(PurchaseAndroidController).GetField("lastGameServerTransactionId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			var open = GameLobbyJobs.Of(sdk.Server.Game, Account).Transactions;
+			SdkServer.Until(() => (string)transaction.GetValue(PurchaseAndroidController.Inst) == "tx1" && open.Count == 0);
+			Assert.Equal(chips, User.chip);
+			Assert.Equal(chips, Account.Chips);
+		}
+
+		// A spin with too few chips asks whether to go to the store; yes opens it with the server's products.
+		[Fact]
+		public void TheNotEnoughChipsPopupsYesOpensTheStore()
+		{
+			JoinSlotFromLobby();
+			Account.Chips = 100;
+			SdkServer.Until(() => User.chip == 100);
+			Click("IngameBottomPanelController.OnClick_Spin");
+			Shown<PopupSelect>();
+			Click("PopupSelect.OnClickConfirm");
+			SdkServer.Until(() => Object.FindObjectOfType<SellItemController>() != null);
+			Assert.Equal(sdk.Server.Game.TableRows("store").Count, Main.Inst.storeManager.GetStoreList().Count);
+		}
 	}
 }

@@ -133,10 +133,11 @@ public class UIGrid : UIWidgetContainer
 
 	public bool repositionNow { set { } }
 
+	// The rows the grid lays out: its active children (a switched-off template row stays out).
 	public List<Transform> GetChildList()
 	{
 		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++) list.Add(transform.GetChild(i));
+		for (int i = 0; i < transform.childCount; i++) if (transform.GetChild(i).gameObject.activeSelf) list.Add(transform.GetChild(i));
 		return list;
 	}
 
