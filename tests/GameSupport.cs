@@ -60,5 +60,32 @@ namespace Tests
 
 		// The server's account of the player signed in on the client.
 		protected Server.Account Account { get { return sdk.Server.Game.Accounts[long.Parse(User.characterId)]; } }
+
+		// A second account on the stand-in server (the friend, the table mate, the gift's receiver).
+		protected Server.Account Other(string name = "Friend")
+		{
+			lock (sdk.Server.Game.Sync)
+			{
+				var other = sdk.Server.Game.CreateAccount("guest", "other-" + name);
+				other.Name = name;
+				return other;
+			}
+		}
+
+		protected void MakeFriends(Server.Account a, Server.Account b)
+		{
+			lock (sdk.Server.Game.Sync)
+			{
+				a.Friends.Add(b.CharacterId);
+				b.Friends.Add(a.CharacterId);
+			}
+		}
+
+		// a command of the stand-in server sent as `who` (the other player's client)
+		protected string Send(Server.Account who, string key, string body)
+		{
+			using (var http = new System.Net.Http.HttpClient())
+				return http.PostAsync(sdk.Server.BaseUrl + "/game/" + key + "?cid=" + who.CharacterId, new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result;
+		}
 	}
 }

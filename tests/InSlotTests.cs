@@ -1,7 +1,6 @@
 // Jobs inside a slot through the host's scene table, against the stand-in server started in the test: the table's
 // players and social gauge, table chat, gifts and likes to a table mate, inviting friends to the table, the store.
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using Server;
 using UnityEngine;
@@ -11,26 +10,17 @@ namespace Tests
 {
 	public class InSlotTests : SlotTest
 	{
-		// The server's answer to a command `from` another account sends, as its client would.
-		JsonNode Send(Account from, string key, JsonObject body)
+		// The result of a command sent as `who`.
+		JsonNode Result(Account who, string key, JsonObject body)
 		{
-			using (var http = new HttpClient())
-			{
-				var answer = http.PostAsync(sdk.Server.BaseUrl + "/game/" + key + "?cid=" + from.CharacterId, new StringContent(body.ToJsonString())).Result;
-				return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result)["result"];
-			}
+			return JsonNode.Parse(Send(who, key, body.ToJsonString()))["result"];
 		}
 
 		// A second account that joins the player's table with the server's slotjointo.
 		Account TableMate(string name)
 		{
-			Account mate;
-			lock (sdk.Server.Game.Sync)
-			{
-				mate = sdk.Server.Game.CreateAccount("guest", name);
-				mate.Name = name;
-			}
-			Send(mate, "slotjointo", new JsonObject { ["slotId"] = Account.SlotId, ["tableId"] = Account.TableId });
+			var mate = Other(name);
+			Result(mate, "slotjointo", new JsonObject { ["slotId"] = Account.SlotId, ["tableId"] = Account.TableId });
 			return mate;
 		}
 
@@ -67,12 +57,12 @@ namespace Tests
 			var name = Main.Inst.uiManager.GetOtherUI(place).transform.Find("Name").GetComponent<UILabel>();
 			SdkServer.Until(() => name.text == "Mate");
 
-			Send(mate, "setchatmessage", new JsonObject { ["tableId"] = Account.TableId, ["msg"] = "hi from mate" });
+			Result(mate, "setchatmessage", new JsonObject { ["tableId"] = Account.TableId, ["msg"] = "hi from mate" });
 			SdkServer.Until(() => ChatShown.Contains("Mate : [-][BBBBBB]hi from mate"));
 			Assert.Equal(0, Main.Inst.gameManager.tableSocialPoint);
 			Assert.Equal(0, Main.Inst.gameManager.tableSocialMaxPoint);
 
-			Send(mate, "slotleave", new JsonObject());
+			Result(mate, "slotleave", new JsonObject());
 			SdkServer.Until(() => others.FindUser(mate.CharacterId.ToString()) < 0);
 			Assert.Equal("Invite", name.text);
 		}
@@ -129,14 +119,9 @@ namespace Tests
 		public void AnEmptyPlacesInviteButtonInvitesAFriendWhoseRecentDataCarriesTheInvitation()
 		{
 			JoinSlotFromLobby();
-			Account friend;
-			lock (sdk.Server.Game.Sync)
-			{
-				friend = sdk.Server.Game.CreateAccount("guest", "friend");
-				friend.Friends.Add(Account.CharacterId);
-				Account.Friends.Add(friend.CharacterId);
-			}
-			Assert.Empty(Send(friend, "recentdata", new JsonObject())["tableInvite"].AsArray());   // and the friend is about
+			var friend = Other();
+			MakeFriends(Account, friend);
+			Assert.Empty(Result(friend, "recentdata", new JsonObject())["tableInvite"].AsArray());   // and the friend is about
 			Click("OtherPlayer.OnTouchInvite");
 			InGame.InviteFriend.InviteFriendListItem item = null;
 			SdkServer.Until(() => (item = Object.FindObjectOfType<InGame.InviteFriend.InviteFriendListItem>()) != null);
@@ -145,7 +130,7 @@ namespace Tests
 			Click("InGame.InviteFriend.PopupInvite.OnClickInvite");
 
 			SdkServer.Until(() => friend.TableInvites.Count == 1);
-			var invite = Send(friend, "recentdata", new JsonObject())["tableInvite"].AsArray().Single();
+			var invite = Result(friend, "recentdata", new JsonObject())["tableInvite"].AsArray().Single();
 			Assert.Equal(Account.CharacterId.ToString(), (string)invite["friendCharacterID"]);
 			Assert.Equal(Account.TableId, (string)invite["tableId"]);
 			Assert.Equal(Account.SlotId, (int)invite["slotId"]);
