@@ -38,7 +38,7 @@ public static partial class Scenes
 		Scene("SlotScene", typeof(SceneInGameLoader), loader => loader.name = "Loading Root");
 		// the win chips' camera (WinChipEffectController.INIT, lobby and slot)
 		EngineHost.RegisterPrefab("CameraWinChip", go => go.AddComponent<WinChipEffectController>());
-		// the in-game prefabs: the slot's root script, and the in-game UI root's bottom panel, menu, back button and bet list
+		// the in-game prefabs: the slot's root script, and the in-game UI root's bottom panel with the chat, menu, back button and bet list
 		EngineHost.RegisterPrefab("InGame_Slot", go =>
 		{
 			go.AddComponent<SceneInGame>();
@@ -49,9 +49,15 @@ public static partial class Scenes
 		// the level-up popup's closing clip ends in OnFinishCloseAnim; the free-spin popup's tap (IsClick) leads to End
 		EngineHost.RegisterPrefab("Popup_LevelUp", go => Animation(go.AddComponent<PopupLevelUpController>(), null, "Popup_LevelUp3", "OnFinishCloseAnim"));
 		EngineHost.RegisterPrefab("Popup_EventFreeSpin", go => Animation(go.AddComponent<PopupEventFreespin>(), "IsClick", "End", null));
+		// the in-game invite popup: its friend grid sits in a scroll view
+		EngineHost.RegisterPrefab("PopupInvite", go => go.AddComponent<InGame.InviteFriend.PopupInvite>()
+			.GetComponentInChildren<UIGrid>().transform.parent.gameObject.AddComponent<UIScrollView>());
 		EngineHost.RegisterPrefab("UI Root", go =>
 		{
-			go.AddComponent<IngameBottomPanelController>();
+			// the bottom panel's chat: its input's label, and the table chat list in its chat frame's scroll view
+			var bottom = go.AddComponent<IngameBottomPanelController>();
+			bottom.chatInput.label = Child(bottom.chatInput.gameObject, "Label").AddComponent<UILabel>();
+			bottom.chatFrame.Find("Layout/Scroll View").gameObject.AddComponent<IngameChatController>();
 			go.AddComponent<IngameMenuController>();
 			go.AddComponent<ButtonManager>();
 			var bet = Child(go, "BetButton");

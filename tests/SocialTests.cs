@@ -9,32 +9,6 @@ namespace Tests
 {
 	public class SocialTests : GameTest
 	{
-		Account Other(string name = "Friend")
-		{
-			lock (sdk.Server.Game.Sync)
-			{
-				var other = sdk.Server.Game.CreateAccount("guest", "other-" + name);
-				other.Name = name;
-				return other;
-			}
-		}
-
-		// a command of the stand-in server sent as `who` (the other player's client)
-		string Send(Account who, string key, string body)
-		{
-			using (var http = new System.Net.Http.HttpClient())
-				return http.PostAsync(sdk.Server.BaseUrl + "/game/" + key + "?cid=" + who.CharacterId, new System.Net.Http.StringContent(body)).Result.Content.ReadAsStringAsync().Result;
-		}
-
-		void MakeFriends(Account a, Account b)
-		{
-			lock (sdk.Server.Game.Sync)
-			{
-				a.Friends.Add(b.CharacterId);
-				b.Friends.Add(a.CharacterId);
-			}
-		}
-
 		// The lobby after a guest login, its daily spin window (a new account's) closed as its result popup would.
 		void Lobby()
 		{

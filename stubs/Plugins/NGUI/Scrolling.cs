@@ -133,14 +133,11 @@ public class UIGrid : UIWidgetContainer
 
 	public bool repositionNow { set { } }
 
-	// On in the game's grids (a store grid holds its hidden template row, which the list must leave out).
-	public bool hideInactive = true;
-
+	// The rows the grid lays out: its active children (a switched-off template row stays out).
 	public List<Transform> GetChildList()
 	{
 		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++)
-			if (!hideInactive || transform.GetChild(i).gameObject.activeSelf) list.Add(transform.GetChild(i));
+		for (int i = 0; i < transform.childCount; i++) if (transform.GetChild(i).gameObject.activeSelf) list.Add(transform.GetChild(i));
 		return list;
 	}
 
