@@ -57,6 +57,18 @@ namespace Tests
 			WaitLobby();
 		}
 
+		// Waits until the lobby is ready, closing its daily spin window (a new day's) each time the lobby opens it, as its
+		// result popup would: the contents panel opens it on the lobby's entrance, the scene again a second later.
+		protected static void CloseDailySpinUntilLobbyReady()
+		{
+			SdkServer.Until(() =>
+			{
+				if (UnityEngine.Object.FindObjectOfType<LobbyDailySpinController>() != null)
+					LobbyWindowController.CLOSE();
+				return SceneLobbyV2.Inst.LoadingPanel == null;
+			});
+		}
+
 		protected static Define.InfoRule.UserInfo User { get { return Main.Inst.gameManager.UserMgr.Get(); } }
 
 		// The server's account of the player signed in on the client.

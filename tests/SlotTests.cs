@@ -13,8 +13,8 @@ namespace Tests
 	{
 		static SlotMachineManager Slot { get { return Main.Inst.slotManager; } }
 
-		// Guest login to the lobby (again, when `relogin`); the day's daily spin window is closed as its Lobby button
-		// closes it; answers the lobby's slot banner.
+		// Guest login to the lobby (again, when `relogin`), ready with the day's daily spin window closed; answers the
+		// lobby's slot banner.
 		protected LobbyMainAllSlotBannerController LobbyBanner(bool relogin = false)
 		{
 			if (relogin)
@@ -27,8 +27,7 @@ namespace Tests
 			}
 			else
 				GuestLoginToLobby();
-			SdkServer.Until(() => LobbyWindowController.IS_OPEN());
-			Click("LobbyWindowController.CLOSE");
+			CloseDailySpinUntilLobbyReady();
 			LobbyMainAllSlotBannerController banner = null;
 			SdkServer.Until(() => (banner = Object.FindObjectsOfType<LobbyMainAllSlotBannerController>().FirstOrDefault(b => b.GetSlotData() != null)) != null);
 			return banner;
@@ -254,14 +253,18 @@ namespace Tests
 			SdkServer.Until(() => Main.Inst.gameManager.freeSpinCount == count - 2);
 		}
 	
-		// A VIP tier 2 player (vip_tier freespin 1) back in the lobby is offered the day's free spin.
+		// A VIP tier 2 player (vip_tier freespin 1) back in the lobby is offered the day's free spin after the day's notices.
 		PopupFreeSpin DailyFreeSpinOffer()
 		{
 			LobbyBanner();
 			Account.VipTier = 2;
 			LobbyBanner(true);
 			PopupFreeSpin offer = null;
-			SdkServer.Until(() => (offer = Object.FindObjectOfType<PopupFreeSpin>()) != null);
+			SdkServer.Until(() =>
+			{
+				Scenes.Click("Popup.NoticeAndEventWnd.OnClick_Close");   // the lobby's notices come first (PopupScheduler's order)
+				return (offer = Object.FindObjectOfType<PopupFreeSpin>()) != null;
+			});
 			EngineHost.Frame();
 			return offer;
 		}

@@ -39,12 +39,7 @@ namespace Tests
 		void Lobby()
 		{
 			GuestLoginToLobby();
-			SdkServer.Until(() =>
-			{
-				if (Find<LobbyDailySpinController>() != null)
-					LobbyWindowController.CLOSE();
-				return SceneLobbyV2.Inst.LoadingPanel == null;
-			});
+			CloseDailySpinUntilLobbyReady();
 		}
 
 		static GameManager Game { get { return Main.Inst.gameManager; } }
