@@ -19,6 +19,7 @@ public static partial class Scenes
 		EngineHost.RegisterPrefab("nPopup_Mission", go => Parts(go.GetComponent<COM_PopupMission>(), 0));
 		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
 		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
+		EngineHost.RegisterPrefab("PackagePopupData", go => Parts(go.AddComponent<PackagePopupData>(), 0));
 		// the lucky slot: its reels' parts and five reward slots (LobbyLuckySlotController.DoReward reads five items)
 		EngineHost.RegisterPrefab("Window_LuckySlot", go =>
 		{

@@ -230,6 +230,38 @@ namespace Tests
 			Assert.Equal("", Account.TableId);
 			Assert.Equal(0, Account.SlotId);
 		}
+
+		// Leaves the slot by its back button and waits for the lobby, closing the day's spin and notices as they come.
+		static void BackToLobby(System.Func<bool> until)
+		{
+			Click("SceneInGame.OnClick_Lobby");
+			SdkServer.Until(() => Object.FindObjectOfType<PopupSelect>() != null);
+			EngineHost.Frame();
+			Click("PopupSelect.OnClickConfirm");
+			WaitLobby();
+			CloseDailySpinUntilLobbyReady();
+			SdkServer.Until(() => { Scenes.Click("Popup.NoticeAndEventWnd.OnClick_Close"); return until(); });
+		}
+
+		[Fact]
+		public void TheLobbyOffersAPackageAfterTheFirstReturnFromASlotOfTheDayOnly()
+		{
+			var banner = LobbyBanner();
+			JoinSlotFromLobby(banner);
+			BackToLobby(() => Object.FindObjectOfType<PackagePopupData>() != null);
+			EngineHost.Frame();
+			Click("SimplePopup.OnClickClose");   // asks "leave the offer?"; no closes it
+			SdkServer.Until(() => Object.FindObjectOfType<PopupSelect>() != null);
+			EngineHost.Frame();
+			Click("PopupSelect.OnClickCancle");
+			SdkServer.Until(() => Object.FindObjectOfType<PackagePopupData>() == null);
+
+			JoinSlotFromLobby(Object.FindObjectsOfType<LobbyMainAllSlotBannerController>().First(b => b.GetSlotData() != null));
+			BackToLobby(() => true);   // the notices were seen today
+			float end = Time.time + 3;
+			SdkServer.Until(() => Time.time >= end);
+			Assert.Null(Object.FindObjectOfType<PackagePopupData>());
+		}
 	
 		[Fact]
 		public void ThreeLeadingWildsStartFreeSpinsThatSendFreespinAndCountDown()
