@@ -16,7 +16,12 @@ public static partial class Scenes
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 		});
 		EngineHost.RegisterPrefab("Leaderboard", go => Parts(go.GetComponent<COM_Leaderboard>(), 0));
-		EngineHost.RegisterPrefab("nPopup_Mission", go => Parts(go.GetComponent<COM_PopupMission>(), 0));
+		// the mission panel fills its list once its opening tween has finished
+		EngineHost.RegisterPrefab("nPopup_Mission", go =>
+		{
+			var panel = (Lobby.UpperMenuBar.Mission.MissionPanel)Field(Parts(go.GetComponent<COM_PopupMission>(), 0), "panel");
+			((UITweener)Field(panel, "tween")).onFinished.Add(new EventDelegate(panel, "OnFinishTweenScale"));
+		});
 		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
 		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
 		EngineHost.RegisterPrefab("PackagePopupData", go => Parts(go.AddComponent<PackagePopupData>(), 0));

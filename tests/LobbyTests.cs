@@ -176,6 +176,8 @@ namespace Tests
 			SdkServer.Until(() => Find<Lobby.UpperMenuBar.Mission.MissionPanel>() != null);
 			// the general missions are those of the player's level and tier that the server counts (mission.xml: ids 1-4)
 			Assert.Equal(new[] { 1, 2, 3, 4 }, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Select(m => m.id).OrderBy(id => id));
+			var panel = Find<Lobby.UpperMenuBar.Mission.MissionPanel>();
+			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Length == 4);   // one list item each
 		}
 
 		[Fact]
