@@ -36,7 +36,7 @@ public static partial class Scenes
 		EngineHost.RegisterPrefab("LuckyBoxPopupData", go =>
 		{
 			var box = Parts(go.GetComponent<Lobby.LuckyBox.LuckyBoxPopupData>(), 0);
-			var items = (GameObject)box.GetType().GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+			var items = (GameObject)Field(box, "items");
 			for (int i = 0; i < 10; i++)
 				Parts(items.transform.Find("Slot" + i).gameObject.AddComponent<Lobby.LuckyBox.InventorySlot>(), 0);
 		});

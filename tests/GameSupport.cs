@@ -71,6 +71,18 @@ namespace Tests
 
 		protected static Define.InfoRule.UserInfo User { get { return Main.Inst.gameManager.UserMgr.Get(); } }
 
+		// A field that the game's object keeps to itself (an inspector part or its own state), as the test reads it.
+		protected static T Private<T>(object holder, string field)
+		{
+			for (var t = holder.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (f != null)
+					return (T)f.GetValue(holder);
+			}
+			throw new MissingFieldException(holder.GetType().Name, field);
+		}
+
 		// The server's account of the player signed in on the client.
 		protected Server.Account Account { get { return sdk.Server.Game.Accounts[long.Parse(User.characterId)]; } }
 

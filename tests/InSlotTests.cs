@@ -149,9 +149,8 @@ namespace Tests
 			Assert.Equal(sdk.Server.Game.TableRows("store").Select(row => GameServer.Int(row, "id")), Main.Inst.storeManager.GetStoreList().Select(item => item.id));
 
 			Click("SellItemController.OnClickBtn");
-			var transaction = typeof(PurchaseAndroidController).GetField("lastGameServerTransactionId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 			var open = GameLobbyJobs.Of(sdk.Server.Game, Account).Transactions;
-			SdkServer.Until(() => (string)transaction.GetValue(PurchaseAndroidController.Inst) == "tx1" && open.Count == 0);
+			SdkServer.Until(() => Private<string>(PurchaseAndroidController.Inst, "lastGameServerTransactionId") == "tx1" && open.Count == 0);
 			Assert.Equal(chips, User.chip);
 			Assert.Equal(chips, Account.Chips);
 		}

@@ -59,7 +59,7 @@ namespace Tests
 		static string MyRank(string panel)
 		{
 			var rank = Object.FindObjectsOfType<Lobby.UpperMenuBar.LeaderBoard.RankPanel>().Single(p => p.name == panel);
-			return ((UILabel)typeof(Lobby.UpperMenuBar.LeaderBoard.RankPanel).GetField("lblRank", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rank)).text;
+			return Private<UILabel>(rank, "lblRank").text;
 		}
 
 		static int Lines(VipDetailController detail)
@@ -269,8 +269,8 @@ namespace Tests
 		static string ShownNotice()
 		{
 			var window = Find<Popup.NoticeAndEventWnd>();
-			var data = window == null ? null : typeof(Popup.NoticeAndEventWnd).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
-			return data == null ? null : ((Lobby.NoticeAndEventController.PopupData)data).id;
+			var data = window == null ? null : Private<Lobby.NoticeAndEventController.PopupData>(window, "data");
+			return data == null ? null : data.id;
 		}
 
 		[Fact]

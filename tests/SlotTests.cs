@@ -194,8 +194,7 @@ namespace Tests
 		// a popup's label (an inspector field of its own)
 		static string Label(Component popup, string field)
 		{
-			var f = popup.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-			return ((UILabel)f.GetValue(popup)).text;
+			return Private<UILabel>(popup, field).text;
 		}
 
 		[Fact]

@@ -258,7 +258,7 @@ namespace Tests
 			Assert.Equal("", Account.TableId);
 			// the decline has been answered (the client sends one request at a time) before the friend asks again: a later
 			// decline of that table would drop the new invitation
-			var queue = (System.Collections.ICollection)typeof(NetComponent).GetField("Packets", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NetComponent.Inst);
+			var queue = Private<System.Collections.ICollection>(NetComponent.Inst, "Packets");
 			SdkServer.Until(() => queue.Count == 0);
 
 			Send(friend, "invitetable", invite);
