@@ -27,7 +27,7 @@ public static class Program
 				try
 				{
 					if (!Scenes.Click(words[0], words.Skip(1).ToArray<object>()))
-						Debug.Log("[host] nothing active holds " + words[0]);
+						Debug.Log("[host] nothing active takes " + words[0] + " (none holds it, or its button is switched off)");
 				}
 				catch (Exception e)
 				{

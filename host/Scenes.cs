@@ -49,9 +49,19 @@ public static partial class Scenes
 		// the level-up popup's closing clip ends in OnFinishCloseAnim; the free-spin popup's tap (IsClick) leads to End
 		EngineHost.RegisterPrefab("Popup_LevelUp", go => Animation(go.AddComponent<PopupLevelUpController>(), null, "Popup_LevelUp3", "OnFinishCloseAnim"));
 		EngineHost.RegisterPrefab("Popup_EventFreeSpin", go => Animation(go.AddComponent<PopupEventFreespin>(), "IsClick", "End", null));
-		// the in-game invite popup: its friend grid sits in a scroll view
-		EngineHost.RegisterPrefab("PopupInvite", go => go.AddComponent<InGame.InviteFriend.PopupInvite>()
-			.GetComponentInChildren<UIGrid>().transform.parent.gameObject.AddComponent<UIScrollView>());
+		// the in-game invite popup: its friend grid sits in a scroll view, its invite button invites; a friend's row
+		// counts its check box's changes
+		EngineHost.RegisterPrefab("PopupInvite", go =>
+		{
+			var invite = go.AddComponent<InGame.InviteFriend.PopupInvite>();
+			invite.GetComponentInChildren<UIGrid>().transform.parent.gameObject.AddComponent<UIScrollView>();
+			((UIButton)Field(invite, "btnInvite")).onClick.Add(new EventDelegate(invite.OnClickInvite));
+		});
+		EngineHost.RegisterPrefab("InviteFriendListItem", go =>
+		{
+			var item = go.AddComponent<InGame.InviteFriend.InviteFriendListItem>();
+			((UIToggle)Field(item, "chkBox")).onChange.Add(new EventDelegate(item.OnChangeCheckBoxState));
+		});
 		EngineHost.RegisterPrefab("UI Root", go =>
 		{
 			// the bottom panel's chat: its input's label, and the table chat list in its chat frame's scroll view
@@ -89,13 +99,17 @@ public static partial class Scenes
 	}
 
 	// The lobby's slot list (LobbyMainAllSlotController): its banner prefab of the normal size holds two banners
-	// (AddSlot_Normal), and its table option panel three toggles, public, invite-only and friends-only (SetSlotOption).
+	// (AddSlot_Normal), and its table option panel three toggles, public, invite-only and friends-only (SetSlotOption);
+	// and the lobby's free chips button.
 	static void LobbySlots(Component lobby)
 	{
 		var slots = ((SceneLobbyV2)lobby).lobbyMainAllSlotController;
 		slots.prefabBannerNormal.SetActive(false);   // a prefab, not a scene object: the code switches its copies on
 		for (int i = 0; i < 2; i++)
 			Child(slots.prefabBannerNormal, "Banner" + i).AddComponent<LobbyMainAllSlotBannerController>();
+		// the free chips button collects through the lobby's contents
+		UnityEngine.Object.FindObjectOfType<COM_LobbyFreechipsEffect>().GetComponent<UIButton>().onClick
+			.Add(new EventDelegate(UnityEngine.Object.FindObjectOfType<COM_LobbyContents>().OnClick_FreeChips));
 		slots.toggleSlot = new[] { "TogglePublic", "ToggleInvite", "ToggleFriend" }.Select(name =>
 		{
 			var toggle = Child(slots.panelSlotOption, name).AddComponent<UIToggle>();
@@ -121,8 +135,8 @@ public static partial class Scenes
 
 	static void Scene(string name, Type rootScript, params Type[] sceneObjects) { Scene(name, rootScript, null, sceneObjects); }
 
-	// The scene's root script sits on its "UI Root" (then `fill` gives it what its missing prefabs hold); each other
-	// scene object gets a root of its own.
+	// The scene's root script sits on its "UI Root"; each other scene object gets a root of its own (then `fill` gives
+	// them what their missing prefabs hold).
 	static void Scene(string name, Type rootScript, Action<Component> fill, params Type[] sceneObjects)
 	{
 		EngineHost.RegisterScene(name, () =>
@@ -131,51 +145,75 @@ public static partial class Scenes
 			var uiRoot = EngineHost.CreatePlaceholder("UI Root");
 			uiRoot.AddComponent<UIRoot>();
 			var root = uiRoot.AddComponent(rootScript);
-			if (fill != null)
-				fill(root);
 			foreach (var script in sceneObjects)
 				EngineHost.CreatePlaceholder(script.Name).AddComponent(script);
+			if (fill != null)
+				fill(root);
 		});
 	}
 
 	// Calls a click handler "Class.Method" on the active object that holds it (or the static one), as NGUI
-	// would on a click (within the frame). Returns false when nothing active holds it.
+	// would on a click (within the frame). Returns false when nothing active holds it or its button is switched off.
 	public static bool Click(string handler, params object[] args)
 	{
 		return EngineHost.Input(() => ClickNow(handler, args));
 	}
 
+	// The class is the game's, a plug-in's or the engine's; a first argument "@Name" picks, of several active objects
+	// holding it (and of the components the handler takes), the one so named; words past the handler's parameters
+	// join its last (a typed text).
 	static bool ClickNow(string handler, object[] args)
 	{
 		int dot = handler.LastIndexOf('.');
-		var type = typeof(SceneInit).Assembly.GetType(handler.Substring(0, dot));
+		string name = args.Length > 0 && args[0] is string word && word.StartsWith("@") ? word.Substring(1) : null;
+		if (name != null)
+			args = args.Skip(1).ToArray();
+		var type = new[] { typeof(SceneInit), typeof(UIButton), typeof(GameObject) }.Select(t => t.Assembly)
+			.SelectMany(a => new[] { a.GetType(handler.Substring(0, dot)), a.GetType("UnityEngine." + handler.Substring(0, dot)) })
+			.FirstOrDefault(t => t != null);
 		if (type == null)
 			return false;
 		var method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-			.Where(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Length >= args.Length)
+			.Where(m => m.Name == handler.Substring(dot + 1) && (m.GetParameters().Length >= args.Length || m.GetParameters().LastOrDefault()?.ParameterType == typeof(string)))
 			.OrderBy(m => m.GetParameters().Length).FirstOrDefault();
 		if (method == null)
 			return false;
 		var parameters = method.GetParameters();
+		if (args.Length > parameters.Length)
+			args = args.Take(parameters.Length - 1).Append(string.Join(" ", args.Skip(parameters.Length - 1))).ToArray();
 		// a component that the button hands in (NGUI's EventDelegate parameter) is the active one that holds that script
 		var values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
 			: p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType)
-			: typeof(Component).IsAssignableFrom(p.ParameterType) ? Active(p.ParameterType) : null).ToArray();
-		if (method.IsStatic)
+			: typeof(Component).IsAssignableFrom(p.ParameterType) ? Active(p.ParameterType, name) : null).ToArray();
+		var target = method.IsStatic ? null : Active(type, name);
+		if (!method.IsStatic && target == null)
+			return false;
+		if (method.ReturnType != typeof(void))
 		{
-			method.Invoke(null, values);
+			Debug.Log("[host] " + handler + " = " + method.Invoke(target, values));   // a value read, e.g. UISlider.get_value
 			return true;
 		}
-		var target = Active(type);
-		if (target == null)
+		// a button that the game has switched off takes no touch: neither on its object nor through its onClick list
+		if (target != null && UnityEngine.Object.FindObjectsOfType<UIButton>().Any(b => !b.isEnabled
+			&& (b.gameObject == target.gameObject || b.onClick.Any(d => d.target == target && d.methodName == method.Name))))
 			return false;
 		method.Invoke(target, values);
 		return true;
 	}
 
-	static Component Active(Type type)
+	// Of the active holders, the one nearest to its name: its object's or a parent's name, or a label's text under it or a parent.
+	static Component Active(Type type, string name)
 	{
-		return UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+		return UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().Where(c => c.gameObject.activeInHierarchy)
+			.OrderBy(c => name == null ? 0 : Distance(c.transform, name)).FirstOrDefault();
+	}
+
+	static int Distance(Transform t, string name)
+	{
+		for (int d = 0; t != null; t = t.parent, d++)
+			if (t.name == name || t.GetComponentsInChildren<UILabel>().Any(l => l.text == name))
+				return d;
+		return int.MaxValue;
 	}
 
 	static object Convert(object value, Type type)

@@ -126,6 +126,7 @@ namespace Tests
 			InGame.InviteFriend.InviteFriendListItem item = null;
 			SdkServer.Until(() => (item = Object.FindObjectOfType<InGame.InviteFriend.InviteFriendListItem>()) != null);
 			Assert.Equal(friend.CharacterId, item.Id);
+			EngineHost.Frame();   // its check box's Start: a tick then switches the invite button on
 			item.GetComponentInChildren<UIToggle>().value = true;
 			Click("InGame.InviteFriend.PopupInvite.OnClickInvite");
 

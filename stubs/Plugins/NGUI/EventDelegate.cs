@@ -14,6 +14,9 @@ public class EventDelegate
 	[SerializeField] string mMethodName;
 	Callback mCallback;
 
+	public MonoBehaviour target { get { return mTarget; } }
+	public string methodName { get { return mMethodName; } }
+
 	EventDelegate() { }
 
 	public EventDelegate(Callback call)
