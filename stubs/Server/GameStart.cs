@@ -50,7 +50,8 @@ namespace Server
 			if (string.IsNullOrEmpty(type) || string.IsNullOrEmpty(user))
 				throw new GameFailure("ER0031");
 			var server = r.Server;
-			var account = server.FindAccount(type, user);
+			// a platform player keeps its character when it signs in through a service it linked later (guest -> facebook)
+			var account = server.FindAccount(type, user) ?? server.Accounts.Values.FirstOrDefault(a => a.AccessUser == user);
 			if (account == null)
 				account = server.CreateAccount(type, user);
 			account.AccessToken = r.Str("accessToken");

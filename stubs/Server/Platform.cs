@@ -80,6 +80,7 @@ namespace Server
 				["auth://v2/auth/loginAppleGameCenter"] = b => LoginIdp("appleGameCenter", b),
 				["auth://v2/auth/loginGSP"] = b => LoginIdp("gsp", b),
 				["auth://v2/auth/loginSteam"] = b => LoginIdp("steam", b),
+				["auth://v2/auth/connectFacebook"] = b => Connect("facebook", b),
 				["auth://v2/zat/login"] = LoginZat,
 				["auth://v2/zat/refreshToken"] = RefreshZat,
 				["auth://v2/zat/logout"] = Logout,
@@ -287,6 +288,25 @@ namespace Server
 			if (string.IsNullOrEmpty(idpId) || string.IsNullOrEmpty(Js.Str(b["accessToken"])))
 				return Fail(400, "idpId and accessToken are required");
 			return LoginAnswer(FindOrCreate(idpCode, idpId));
+		}
+
+		// Links a sign-in service's user to the signed-in player, which from then on signs in as that user (its guest
+		// device is let go); a user who has a player of its own is refused with 406.
+		Reply Connect(string idpCode, JsonObject b)
+		{
+			Player player = PlayerOfZat(b), owner;
+			string idpId = Js.Str(b["idpId"]);
+			if (player == null)
+				return Fail(401, "invalid or expired zat");
+			if (string.IsNullOrEmpty(idpId) || string.IsNullOrEmpty(Js.Str(b["accessToken"])))
+				return Fail(400, "idpId and accessToken are required");
+			if (playersByIdp.TryGetValue(idpCode + ":" + idpId, out owner) && owner != player)
+				return Fail(406, "idp account already used by another player");
+			playersByIdp.Remove(player.IdpCode + ":" + player.IdpId);
+			player.IdpCode = idpCode;
+			player.IdpId = idpId;
+			playersByIdp[idpCode + ":" + idpId] = player;
+			return Ok(null);
 		}
 
 		Reply LoginZat(JsonObject b)

@@ -350,6 +350,29 @@ namespace GalraLin.Internal
             });
         }
 
+        internal void Connect(NZAccount account, Action<NZResult> callback)
+        {
+            NZDebug.Verbose("NZCore::Connect(" + account + ")");
+
+            if (AssertCallback(isAuthorized, new NZResult(3002), callback)) return;
+
+            NZSessionRequest request = NZSessionRequest.FacebookConnectRequest(account, _authData);
+            SendRequest(request, (result, content) =>
+            {
+                if (result.isSuccess)
+                {
+                    _account = account;
+                    _account.SaveToPersistentStorage();
+
+                    NZDebug.Debug("NZCore::Connect result : " + result.ToString());
+                }
+                else
+                    NZDebug.Error("NZCore::Connect result : " + result.ToString());
+
+                if (callback != null) callback(result);
+            });
+        }
+
         internal void Logout(Action<NZResult> callback)
         {
             NZDebug.Verbose("NZCore::Logout()");

@@ -559,6 +559,33 @@ namespace GalraLin.Internal {
         }
 
         /// <summary>
+        /// Facebook 연동 요청 Request 생성자
+        /// </summary>
+        public static NZSessionRequest FacebookConnectRequest(NZAccount account, NZAuthData authData) {
+            try {
+                if (account == null || account.IsValid() == false || authData == null || authData.IsValid() == false) {
+                    return null;
+                }
+
+                string uri = "auth://v2/auth/connectFacebook";
+
+                Dictionary<string, object> body = new Dictionary<string, object>();
+                body.Add(NZSessionRequest.keyAppId, NZCore.instance.configuration.appId);
+                body.Add(NZSessionRequest.keyAppSecret, NZCore.instance.configuration.appSecret);
+                body.Add(NZSessionRequest.keyPlayerId, authData.playerId);
+                body.Add(NZSessionRequest.keyZAT, authData.valrinorAccessToken);
+                body.Add(NZSessionRequest.keyIdpId, account.userId);
+                body.Add(NZSessionRequest.keyAccessToken, account.accessToken);
+
+                return new NZSessionRequest(uri, body);
+            }
+            catch (Exception exception) {
+                NZDebug.Exception(exception);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Oculus 로그인 요청 Request 생성자
         /// </summary>
         public static NZSessionRequest OculusLoginRequest(NZAccount account, bool autoLogin) {

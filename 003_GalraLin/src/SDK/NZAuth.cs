@@ -108,6 +108,21 @@ namespace GalraLin.SDK
                     callback(infodeskResult.isSuccess ? loginResult : infodeskResult);
             });
         }
+
+        /// <summary>
+        /// connect the IDP account to the authorized player; afterwards the player logs in with that IDP account.
+        /// answers 406 when the IDP account already has its own player.
+        /// </summary>
+        /// <param name="account">should be a facebook account containing userID and access token</param>
+        /// <param name="callback"></param>
+        public static void ConnectWithAccount(NZAccount account, Action<NZResult> callback)
+        {
+            if (NZCore.instance.AssertCallback(account.idpCode.Equals(NZAccount.NZIdpCode.Facebook), new NZResult(9999, "Not supported idp code"), callback))
+                return;
+
+            NZDebug.Verbose("NZAuth::ConnectWithAccount : " + account.idpCode);
+            NZCore.instance.Connect(account, callback);
+        }
         #endregion
         #region Request Unauthorization
 
