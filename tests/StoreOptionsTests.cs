@@ -215,6 +215,58 @@ namespace Tests
 			Assert.False(Logged("AutoLogin"));
 		}
 
+		// The program starts on another device, with nothing saved, to the login buttons.
+		void AnotherDevice()
+		{
+			EngineHost.Reset();
+			Scenes.Register();
+			sdk.FreshDevice();
+			StartToLogin();
+		}
+
+		[Fact]
+		public void AGuestLinksFacebookFromTheOptionsAndAFacebookLoginBringsBackTheCharacter()
+		{
+			GuestLoginToLobby();
+			string id = User.characterId;
+			long chips = User.chip;
+
+			// the link goes back to Login, which signs in as Facebook on its own
+			Click("PopupOption.OPEN");
+			Click("PopupOption.OnClick_Facebook");
+			SdkServer.Until(() => Scene == "Login");
+			WaitLobby();
+			Assert.True(ValrinorPlatformController.Inst.IsFacebookLogin());
+			Assert.Equal(id, User.characterId);
+
+			AnotherDevice();
+			Click("SceneLogin.OnClick_FacebookLogin");
+			WaitLobby();
+			Assert.Equal(id, User.characterId);
+			Assert.Equal(chips, User.chip);
+		}
+
+		[Fact]
+		public void LinkingAFacebookUserWhoHasAPlayerAsksToOverwrite()
+		{
+			StartToLogin();
+			Click("SceneLogin.OnClick_FacebookLogin");
+			WaitLobby();
+
+			// a guest on another device links the same Facebook user: the overwrite question, and yes goes back to Login
+			AnotherDevice();
+			Click("SceneLogin.OnClick_GuestLogin");
+			WaitLobby();
+			Click("PopupOption.OPEN");
+			Click("PopupOption.OnClick_Facebook");
+			SdkServer.Until(() => Find<PopupSelect>() != null);
+			EngineHost.Frame();
+			Assert.Equal(LanguageTable.Inst.Get("login:overwrite_title"), Find<PopupSelect>().transform.Find("Window/Frame/TitleBg/Title").GetComponent<UILabel>().text);
+			Answer("OnClickConfirm");
+			BackToLogin();
+			Assert.True(ValrinorPlatformController.Inst.IsDeviceLogin());
+		}
+
 		// Pause and resume: the SDK pauses and resumes its session; a short time away keeps the lobby, a day away starts again at Login.
 		[Fact]
 		public void AShortBackgroundKeepsTheLobbyAndADayAwayRestartsAtLogin()
