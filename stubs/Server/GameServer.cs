@@ -74,7 +74,7 @@ namespace Server
 		public string AccessType, AccessUser, AccessToken;
 		public string Name, Message = "", InviteCode, Thumb = "", Location = "", Sex = "Male";
 		public int Age, Level = 1, VipTier, VipPoint, IsDailyChips, RemainFreeSpinCount, LuckyBoxTicketPrice;
-		public long Chips = 1000000, Ticket = 10, Exp, Like, FreeChipsAt;
+		public long Chips, Ticket = 10, Exp, Like, FreeChipsAt;
 		public float ExpBar;
 		public bool IsNew = true;
 		public int VipExperience, VipExperienceLevel, VipExperienceExpirePopup, EnableVipExperiencePopup;
@@ -179,6 +179,7 @@ namespace Server
 		public readonly Dictionary<long, Account> Accounts = new Dictionary<long, Account>();
 		public readonly Dictionary<string, Account> AccountsByAccess = new Dictionary<string, Account>();   // "<accessType>:<accessUser>"
 		public readonly Dictionary<int, long> Jackpots = new Dictionary<int, long>();
+		public long NewAccountChips = 1000000;   // a setting (--new-account-chips)
 		long nextCharacterId = 1001;
 
 		public GameServer(StandIn standIn, string dataDir)
@@ -202,7 +203,7 @@ namespace Server
 		public Account CreateAccount(string accessType, string accessUser)
 		{
 			long id = nextCharacterId++;
-			var account = new Account { CharacterId = id, AccessType = accessType, AccessUser = accessUser, Name = "Guest" + id, InviteCode = "INV" + id };
+			var account = new Account { CharacterId = id, AccessType = accessType, AccessUser = accessUser, Name = "Guest" + id, InviteCode = "INV" + id, Chips = NewAccountChips };
 			Accounts[id] = account;
 			AccountsByAccess[accessType + ":" + accessUser] = account;
 			return account;

@@ -1,7 +1,9 @@
 /*
  * Stand-in server: it stands in for the game server and the platform servers (infodesk, open API, session
  * WebSocket), which can't be had. One ASP.NET Core app on 127.0.0.1, plain in-memory state.
- *   Server --port 18090 [--data <table dir>]     (port 0 = pick a free port; the chosen URL is printed)
+ *   Server --port 18090 [--data <table dir>] [--vip-trial-seconds <s>] [--new-account-chips <n>]
+ *   (port 0 = pick a free port; the chosen URL is printed; a VIP trial lasts a day and a new account has 1000000 chips
+ *   unless set)
  * In-process (tests): using (var s = Server.StandIn.Start(0, null)) { ... s.BaseUrl ... }
  * Paths served: see Platform.cs (platform part) and GameServer.cs (game part).
  */
@@ -26,14 +28,21 @@ namespace Server
 		{
 			int port = 18090;
 			string dataDir = null;
+			long vipTrialSeconds = 0, newAccountChips = -1;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--port") port = int.Parse(args[++i]);
 				else if (args[i] == "--data") dataDir = args[++i];
+				else if (args[i] == "--vip-trial-seconds") vipTrialSeconds = long.Parse(args[++i]);
+				else if (args[i] == "--new-account-chips") newAccountChips = long.Parse(args[++i]);
 			}
 
 			using (var standIn = StandIn.Start(port, dataDir))
 			{
+				if (vipTrialSeconds > 0)
+					GameLobbyJobs.SetVipTrialSeconds(standIn.Game, vipTrialSeconds);
+				if (newAccountChips >= 0)
+					standIn.Game.NewAccountChips = newAccountChips;
 				Console.WriteLine("Stand-in server listening on " + standIn.BaseUrl + " (tables: " + standIn.Game.DataDir + ")");
 				standIn.WaitForShutdown();
 			}
