@@ -127,6 +127,8 @@ namespace Tests
 			// lemons on all of reels 1-3: every line pays, a WIN (25 line bets) with its title; the next spin follows
 			Assert.Equal(1, (int)SpinOn(new[] { 8, 8, 8, 2, 3, 8, 8, 8, 4, 5, 8, 8, 8, 5, 6 })["effect"]);
 			SpinOn(LosingGrid);
+			// each spin counts towards the slot-spin mission of this slot (mission.xml id 3: type 4, require_slot_id 6)
+			Assert.Equal(4, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Single(m => m.id == 3).progressNum);
 		}
 
 		// The client checks the chips itself: no spin goes out, a yes/no popup offers the store.

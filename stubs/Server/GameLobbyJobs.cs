@@ -17,7 +17,8 @@
  *     with VipTrialStoreRate times the VIP points;
  *   - missions (mission.xml): those of the player's level and VIP tier; daily ones (event_type 1) restart each day,
  *     weekly ones (2) each week; a mission is done at require_x_chip (or DefaultRequire of its type); achievements
- *     (achivement.xml) count per type and are done at require_num; each done one sends its reward as a message.
+ *     (achivement.xml) count per type and are done at require_num; each done one sends its reward as a message;
+ *     a spin counts towards the spin, bet and win kinds (OnSpin);
  *   - notices (lobbyentrance notices[]): a welcome notice, and an event about the lucky box that the client shows to
  *     players who have not opened one yet (conditionLuckBox);
  * Refusals (too few tickets, still cooling down, not offered) answer the client's ER0010 (invalid argument).
@@ -53,6 +54,8 @@ namespace Server
 		const int CollectionItemType = 99, MissionDailyClear = 5;
 		public const int MissionLike = 1, MissionGift = 2, MissionFreeChip = 3;
 		public const int AchieveDailySpin = 1, AchieveFriend = 2, AchieveLevel = 3, AchieveLuckyBox = 8, AchieveGetLike = 11, AchieveGetGift = 12;
+		const int MissionSlotSpin = 4, MissionMaxBet = 6, MissionLine9Bet = 7, MissionLine25Bet = 8, MissionBetChip = 10, MissionWin = 11, MissionBigWin = 12, MissionWinMoney = 13;
+		const int AchieveSpin = 4, AchieveBetChip = 5, AchieveWin = 6, AchieveWinMoney = 7, AchieveBigWin = 9, AchieveJackpot = 14, BigWinEffect = 2;
 		static readonly Dictionary<int, int> DefaultRequire = new Dictionary<int, int> { { 4, 50 }, { 5, 3 }, { 6, 10 }, { 7, 10 }, { 8, 10 }, { 11, 10 }, { 14, 3 } };
 
 		static readonly Random random = new Random();
@@ -476,12 +479,14 @@ namespace Server
 				GameSocial.AddMessage(server, account, msgType, id, "item", GameServer.Int(row, "reward_gift_id"), GameServer.Int(row, "reward_gift_quantity"), 0);
 		}
 
-		// counts `amount` towards the player's missions of `missionType` and achievements of `achievementType` (0 = none)
-		public static void Progress(GameServer server, Account account, int missionType, int achievementType, long amount)
+		// counts `amount` towards the player's missions of `missionType` and achievements of `achievementType` (0 = none);
+		// a mission with a require_slot_id counts only what is done on that slot
+		public static void Progress(GameServer server, Account account, int missionType, int achievementType, long amount, int slotId = 0)
 		{
 			var extra = Of(server, account);
 			if (missionType > 0)
-				foreach (var mission in Missions(server, account).Where(m => GameServer.Int(m, "type") == missionType))
+				foreach (var mission in Missions(server, account).Where(m => GameServer.Int(m, "type") == missionType
+					&& (GameServer.Int(m, "require_slot_id") == 0 || GameServer.Int(m, "require_slot_id") == slotId)))
 				{
 					var progress = MissionProgress(extra, GameServer.Int(mission, "id"));
 					if (progress.Get)
@@ -501,6 +506,26 @@ namespace Server
 				extra.AchievementNum[achievementType] = count + amount;
 				CheckAchievements(server, account);
 			}
+		}
+
+		// a spin counts towards the kinds the client checks on a spin and its win (MissionAchievementManager's Spin and
+		// WinEffect situations): the spin, its bet (chips, the lines, the bet list's top), its win, big win and jackpot
+		public static void OnSpin(GameServer server, Account account, int slotId, long lines, bool maxBet, long bet, long won, long jackpot, int effect)
+		{
+			Progress(server, account, MissionSlotSpin, AchieveSpin, 1, slotId);
+			Progress(server, account, MissionBetChip, AchieveBetChip, bet, slotId);
+			Progress(server, account, lines == 9 ? MissionLine9Bet : lines == 25 ? MissionLine25Bet : 0, 0, 1, slotId);
+			if (maxBet)
+				Progress(server, account, MissionMaxBet, 0, 1, slotId);
+			if (won > 0)
+			{
+				Progress(server, account, MissionWin, AchieveWin, 1, slotId);
+				Progress(server, account, MissionWinMoney, AchieveWinMoney, won, slotId);
+			}
+			if (effect >= BigWinEffect)
+				Progress(server, account, MissionBigWin, AchieveBigWin, 1, slotId);
+			if (jackpot > 0)
+				Progress(server, account, 0, AchieveJackpot, 1, slotId);
 		}
 
 		static long AchievementCount(LobbyExtra extra, Account account, int type)

@@ -11,7 +11,8 @@
  *   - the win grade (`effect`) is the highest score_compare row (type = max_line) whose score the win reaches in line
  *     bets, a jackpot is MEGA_JACKPOT (10) with the share button;
  *   - a paid spin adds user_exp per minimum bet wagered to the xp and 1% of the bet to the jackpot; the level rises
- *     while the xp reaches the next user_level row's exp, paying that row's reward_ticket plus one collection item.
+ *     while the xp reaches the next user_level row's exp, paying that row's reward_ticket plus one collection item;
+ *   - the join and each spin answer the missions and achievements; a spin counts towards them (GameLobbyJobs.OnSpin).
  * Tables live in memory; the players of a table are the accounts seated at it that were active in the last minute.
  */
 using System;
@@ -27,6 +28,7 @@ namespace Server
 		const int WildType = 3;             // symbol_type of the 1x1 wild
 		const int TableSize = 6;            // the player plus the five OtherPlayers places
 		const int FreeSpinsPerEvent = 10;
+		const int MaxBetTimes = 10;         // the bet list's top, in minimum bets (SlotMachineManager.maxBetTime)
 		const int MegaJackpot = 10;         // NEW_WINGRADE.MEGA_JACKPOT
 		const int LevelUpEffect = 99;       // OTHEREFFECT_TYPE.LEVEL_UP
 		const long ActiveSeconds = 60, EffectSeconds = 4;
@@ -202,7 +204,7 @@ namespace Server
 		static JsonObject JoinAnswer(GameRequest r, Table table, Dictionary<string, string> slot)
 		{
 			Seat(r.Server, r.Account, table);
-			return new JsonObject
+			var answer = new JsonObject
 			{
 				["tableInfo"] = TableInfo(r.Server, r.Account, table, slot),
 				["jackpot"] = JackpotList(r.Server, slot),
@@ -214,9 +216,9 @@ namespace Server
 					["socialRewardChip"] = GameServer.Int(slot, "social_reward_chip"),
 				},
 				["characterInfo"] = r.Account.CharacterInfo(),
-				["characterMission"] = new JsonArray(),
-				["characterArchivement"] = new JsonArray(),
 			};
+			GameLobbyJobs.AddProgress(r.Server, r.Account, answer);
+			return answer;
 		}
 
 		// the lobby's level / VIP lock (LobbyAllSlotManager.IsLock), answered with the client's ER0055 / ER0056
@@ -403,6 +405,7 @@ namespace Server
 
 			// the grade and the table's jackpot
 			int effect = 0, share = 0;
+			long jackpotWon = jackpot ? server.Jackpots[slotId] : 0;
 			if (jackpot)
 			{
 				effect = MegaJackpot;
@@ -434,6 +437,8 @@ namespace Server
 			// xp and level (a free spin wagers nothing, so earns no xp)
 			var levelUpGift = LevelUp(server, account, free ? 0 : GameServer.Int(slot, "user_exp") * totalBet / Math.Max(1, minBet));
 
+			GameLobbyJobs.OnSpin(server, account, slotId, lines, lineBet >= minBet * MaxBetTimes, free ? 0 : totalBet, won, jackpotWon, effect);
+
 			// what the table sees
 			var state = StateOf(server);
 			var table = FindTable(server, r.Str("tableId"));
@@ -464,9 +469,8 @@ namespace Server
 				["jackpot"] = JackpotList(server, slot),
 				["receivedSocialPoint"] = "false",
 				["slotInfo"] = BannerEvent(),
-				["characterMission"] = new JsonArray(),
-				["characterArchivement"] = new JsonArray(),
 			};
+			GameLobbyJobs.AddProgress(server, account, answer);
 			state.Spins.Add(new[] { r.Body, answer });
 			return answer;
 		}
