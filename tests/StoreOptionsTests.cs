@@ -164,6 +164,12 @@ namespace Tests
 			Find<PopupOption>().GetComponentInChildren<UIInput>(true).value = Server.Platform.CouponCode;
 			Click("PopupOption.OnClickCoupon");
 			SdkServer.Until(() => Logged("Success Coupon") && Sent("getmessagecount") && Find<Helper.LoadingAttacher>() == null);
+			// the game server takes the reward that the client forwards (postBox) into its own mailbox, once: the
+			// mailbox's list forwards it again
+			SdkServer.Until(() => Account.Messages.Any(m => m.MsgType == "platform"));
+			ValrinorPlatformController.Inst.RequestMailboxItems();
+			SdkServer.Until(() => Logged("\"msgType\":\"platform\""));
+			Assert.Single(Account.Messages, m => m.MsgType == "platform" && m.RewardItemType == "item");
 			Find<PopupOption>().GetComponentInChildren<UIInput>(true).value = "NO-SUCH-COUPON";
 			Click("PopupOption.OnClickCoupon");
 			SdkServer.Until(() => Logged("Fail Coupon") && Find<Helper.LoadingAttacher>() == null);

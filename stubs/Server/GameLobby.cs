@@ -1,6 +1,6 @@
 /*
  * Stand-in game server, lobby area: what the lobby asks for on entry (recent data, friend requests, friends,
- * message count, profiles, store list). Profiles name the table the player sits at now (GameSocial.ProfileOf).
+ * message count with the platform's forwarded items, profiles, store list). Profiles name the table the player sits at now (GameSocial.ProfileOf).
  */
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -59,6 +59,7 @@ namespace Server
 		[GameCommand("getmessagecount")]
 		static JsonObject MessageCount(GameRequest r)
 		{
+			GameSocial.TakePostBox(r);
 			return new JsonObject { ["characterMessageBoxCount"] = r.Account.Messages.Count };
 		}
 

@@ -42,6 +42,7 @@ namespace Server
 		public readonly Dictionary<int, long> AchievementNum = new Dictionary<int, long>();     // achievement type -> count
 		public readonly HashSet<int> AchievementsGot = new HashSet<int>(), AchievementPopups = new HashSet<int>();
 		public readonly Dictionary<string, int> Transactions = new Dictionary<string, int>();   // open purchase -> store id
+		public readonly Dictionary<string, int> PostBoxTaken = new Dictionary<string, int>();     // platform item id -> items taken
 		public byte[] Photo;
 		public int PhotoVersion;
 	}

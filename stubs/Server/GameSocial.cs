@@ -9,6 +9,7 @@
  *     ticket_purchase each; a timed item (effect_time_sec) is shown for that long, a chip_gift reaches the other
  *     receivers as a mailbox message; everybody at the table sees it (GameSlot.AddGift);
  *   - messages last MessageSeconds; accepting one adds its reward (chip, ticket, freespin, item or exp);
+ *   - the platform inbox's items that the client forwards (postBox) come into the mailbox once each (TakePostBox);
  *   - the photo is kept in memory and served at /photos/<characterID>_<n>.png;
  *   - a table invitation goes to friends and reaches them once through recentdata.
  */
@@ -259,10 +260,27 @@ namespace Server
 			return info;
 		}
 
-		// the platform inbox items (postBox) are the platform's; the game's own messages are listed
+		// postBox of getmessagecount / getmessage: {msgTitle, ItemId} for each item of the platform inbox, the whole inbox
+		// each time; of the items of one id, those past the count already taken come in, each as one of the item table's
+		// item of that id, with the platform message's text
+		public static void TakePostBox(GameRequest r)
+		{
+			var taken = GameLobbyJobs.Of(r.Server, r.Account).PostBoxTaken;
+			foreach (var items in (r.Body["postBox"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().GroupBy(p => Js.Str(p["ItemId"]) ?? ""))
+			{
+				int had, itemId;
+				taken.TryGetValue(items.Key, out had);
+				int.TryParse(items.Key, out itemId);
+				foreach (var item in items.Skip(had))
+					AddMessage(r.Server, r.Account, "platform", Js.Str(item["msgTitle"]) ?? "", "item", itemId, 1, 0);
+				taken[items.Key] = Math.Max(had, items.Count());
+			}
+		}
+
 		[GameCommand("getmessage")]
 		static JsonObject Messages(GameRequest r)
 		{
+			TakePostBox(r);
 			return new JsonObject { ["characterInfo"] = MailboxInfo(r.Server, r.Account) };
 		}
 
