@@ -185,13 +185,21 @@ namespace Tests
 		{
 			GuestLoginToLobby();
 			SpinAndBackToLobby();
+			// another player wins a spin (lemons on the top row of reels 1-3), and has more chips
+			var richer = Other("Richer");
+			Send(richer, "slotjoin", "{\"slotId\":6}");
+			Server.GameSlot.SetNextGrid(sdk.Server.Game, new[] { 8, 8, 8, 2, 3, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 });
+			Send(richer, "slotaddreel", "{\"slotId\":6,\"bet\":100,\"line\":25}");
 			lock (sdk.Server.Game.Sync)
-				sdk.Server.Game.CreateAccount("guest", "richer").Chips = User.chip * 2;
+				richer.Chips = User.chip * 2;
 			Click("COM_LobbyTop.OnClick_LeaderBoard");
 			// the chip leaders' panel names the player's place among everybody's chips, the friends' panel first place
 			SdkServer.Until(() => COM_Leaderboard.Instance != null && MyRank("rankPanels1") != "");
 			Assert.Equal("My rank: 2nd", MyRank("rankPanels1"));
 			Assert.Equal("My rank: 1st", MyRank("rankPanels0"));
+			// the day's win page lists the winner
+			var winToday = Private<SimpleJSON.JSONNode>(COM_Leaderboard.Instance, "originalData")["winToday"];
+			Assert.Equal(richer.CharacterId.ToString(), winToday[0]["characterID"].Value);
 		}
 
 		[Fact]

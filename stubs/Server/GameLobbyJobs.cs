@@ -19,6 +19,7 @@
  *     weekly ones (2) each week; a mission is done at require_x_chip (or DefaultRequire of its type); achievements
  *     (achivement.xml) count per type and are done at require_num; each done one sends its reward as a message;
  *     a spin counts towards the spin, bet and win kinds (OnSpin);
+ *   - leaderboard: chips and likes of everybody, and the jackpots and chips won in spins per day and week;
  *   - notices (lobbyentrance notices[]): a welcome notice, and an event about the lucky box that the client shows to
  *     players who have not opened one yet (conditionLuckBox);
  * Refusals (too few tickets, still cooling down, not offered) answer the client's ER0010 (invalid argument).
@@ -42,6 +43,7 @@ namespace Server
 		public readonly Dictionary<int, long> AchievementNum = new Dictionary<int, long>();     // achievement type -> count
 		public readonly HashSet<int> AchievementsGot = new HashSet<int>(), AchievementPopups = new HashSet<int>();
 		public readonly Dictionary<string, int> Transactions = new Dictionary<string, int>();   // open purchase -> store id
+		public readonly Dictionary<long, long[]> Wins = new Dictionary<long, long[]>();          // day -> {jackpot chips, chips won}
 		public readonly Dictionary<string, int> PostBoxTaken = new Dictionary<string, int>();     // platform item id -> items taken
 		public byte[] Photo;
 		public int PhotoVersion;
@@ -379,23 +381,25 @@ namespace Server
 
 		// ---- leaderboard: chips of everybody / of the player and friends, likes of everybody
 
-		static JsonObject RankEntry(Account a, int rank)
+		// characterChips: the player's chips, or `chips` of the player (what a jackpot or win page ranks)
+		static JsonObject RankEntry(Account a, int rank, Func<Account, long> chips = null)
 		{
 			return new JsonObject
 			{
 				["rank"] = rank, ["characterID"] = a.CharacterId.ToString(), ["characterName"] = a.Name, ["characterThumb"] = a.Thumb,
-				["characterVipTier"] = a.VipTier, ["characterVipPnt"] = a.VipPoint, ["characterChips"] = a.Chips.ToString(), ["characterLike"] = a.Like.ToString(),
+				["characterVipTier"] = a.VipTier, ["characterVipPnt"] = a.VipPoint, ["characterChips"] = (chips == null ? a.Chips : chips(a)).ToString(),
+				["characterLike"] = a.Like.ToString(),
 			};
 		}
 
-		static JsonArray Ranks(List<Account> sorted)
+		static JsonArray Ranks(List<Account> sorted, Func<Account, long> chips = null)
 		{
-			return new JsonArray(sorted.Take(100).Select((a, i) => (JsonNode)RankEntry(a, i + 1)).ToArray());
+			return new JsonArray(sorted.Take(100).Select((a, i) => (JsonNode)RankEntry(a, i + 1, chips)).ToArray());
 		}
 
-		static JsonObject MyRank(List<Account> sorted, Account me)
+		static JsonObject MyRank(List<Account> sorted, Account me, Func<Account, long> chips = null)
 		{
-			return RankEntry(me, sorted.IndexOf(me) + 1);
+			return RankEntry(me, sorted.IndexOf(me) + 1, chips);
 		}
 
 		[GameCommand("leaderboards")]
@@ -412,12 +416,17 @@ namespace Server
 				["chipLeaders"] = Ranks(byChips), ["characterChipLeaders"] = MyRank(byChips, me),
 				["popularity"] = Ranks(byLikes), ["characterPopularity"] = MyRank(byLikes, me),
 			};
-			// jackpot and win pages: the stand-in keeps no record of wins per day, so they are empty and the player unranked
-			foreach (string page in new[] { "Jackpot", "Win" })
-				foreach (string tab in new[] { "Today", "Yesterday", "ThisWeek" })
+			// jackpot and win pages: the players who won jackpots / chips in spins that day or week, by the sum
+			long today = Today();
+			var tabs = new Dictionary<string, Func<long, bool>> { ["Today"] = d => d == today, ["Yesterday"] = d => d == today - 1, ["ThisWeek"] = d => (d + 3) / 7 == (today + 3) / 7 };
+			string[] pages = { "Jackpot", "Win" };
+			for (int kind = 0; kind < pages.Length; kind++)
+				foreach (var tab in tabs)
 				{
-					info[page.ToLower() + tab] = new JsonArray();
-					info["character" + page + tab] = new JsonObject { ["rank"] = 0, ["characterChips"] = "0", ["characterLike"] = "0" };
+					Func<Account, long> won = a => Of(r.Server, a).Wins.Where(w => tab.Value(w.Key)).Sum(w => w.Value[kind]);
+					var ranked = all.Where(a => won(a) > 0).OrderByDescending(won).ThenBy(a => a.CharacterId).ToList();
+					info[pages[kind].ToLower() + tab.Key] = Ranks(ranked, won);
+					info["character" + pages[kind] + tab.Key] = MyRank(ranked, me, won);
 				}
 			return new JsonObject { ["rankInfo"] = info };
 		}
@@ -510,7 +519,8 @@ namespace Server
 		}
 
 		// a spin counts towards the kinds the client checks on a spin and its win (MissionAchievementManager's Spin and
-		// WinEffect situations): the spin, its bet (chips, the lines, the bet list's top), its win, big win and jackpot
+		// WinEffect situations): the spin, its bet (chips, the lines, the bet list's top), its win, big win and jackpot;
+		// the jackpot and the chips won are kept for the day's leaderboard
 		public static void OnSpin(GameServer server, Account account, int slotId, long lines, bool maxBet, long bet, long won, long jackpot, int effect)
 		{
 			Progress(server, account, MissionSlotSpin, AchieveSpin, 1, slotId);
@@ -527,6 +537,11 @@ namespace Server
 				Progress(server, account, MissionBigWin, AchieveBigWin, 1, slotId);
 			if (jackpot > 0)
 				Progress(server, account, 0, AchieveJackpot, 1, slotId);
+			long[] day;
+			if (!Of(server, account).Wins.TryGetValue(Today(), out day))
+				Of(server, account).Wins[Today()] = day = new long[2];
+			day[0] += jackpot;
+			day[1] += won;
 		}
 
 		static long AchievementCount(LobbyExtra extra, Account account, int type)
