@@ -5,9 +5,10 @@
  *   - line N is the N-th `payline` row of the slot's line_type (as GameManager.SetPayLine orders them); only the
  *     played lines 1..`line` count; a line pays from reel 1 rightwards: its symbol is the first non-wild one, the
  *     run is the cells equal to it or wild, and 3/4/5 of a kind pay payout score x line bet;
- *   - five wilds on a played line win the slot's jackpot (winType "jackpot"); three or more leading wilds on a played
- *     line start FreeSpinsPerEvent free spins (winType "event", eventType "freespins"), which the client then sends
- *     with freespin:1 and which take no bet;
+ *   - five wilds on a played line win the slot's jackpot (winType "jackpot"); on a slot whose event_type is the
+ *     free-spin event (1, as the client reads it), three or more leading wilds on a played line start
+ *     FreeSpinsPerEvent free spins (winType "event", eventType "freespins"), which the client then sends with
+ *     freespin:1 and which take no bet;
  *   - the win grade (`effect`) is the highest score_compare row (type = max_line) whose score the win reaches in line
  *     bets, a jackpot is MEGA_JACKPOT (10) with the share button;
  *   - a paid spin adds user_exp per minimum bet wagered to the xp and 1% of the bet to the jackpot; the level rises
@@ -27,7 +28,7 @@ namespace Server
 	{
 		const int WildType = 3;             // symbol_type of the 1x1 wild
 		const int TableSize = 6;            // the player plus the five OtherPlayers places
-		const int FreeSpinsPerEvent = 10;
+		const int FreeSpinsPerEvent = 10, FreeSpinEvent = 1;
 		const int MaxBetTimes = 10;         // the bet list's top, in minimum bets (SlotMachineManager.maxBetTime)
 		const int MegaJackpot = 10;         // NEW_WINGRADE.MEGA_JACKPOT
 		const int LevelUpEffect = 99;       // OTHEREFFECT_TYPE.LEVEL_UP
@@ -393,7 +394,7 @@ namespace Server
 					var pay = payout.FirstOrDefault(p => GameServer.Int(p, "symbol_id") == symbol && GameServer.Int(p, "match_num") == length);
 					if (pay != null)
 						winnings = GameServer.Int(pay, "score") * lineBet;
-					freeSpinEvent |= leadingWilds >= 3;
+					freeSpinEvent |= leadingWilds >= 3 && GameServer.Int(slot, "event_type") == FreeSpinEvent;
 				}
 				if (winnings > 0)
 				{
