@@ -519,7 +519,11 @@ namespace Server
 
 		static JsonObject Promotion(long seq, string name, string applyType)
 		{
-			return new JsonObject { ["seq"] = seq, ["name"] = name, ["beginTime"] = 0, ["endTime"] = 4102444800000, ["linkUrl"] = "", ["applyType"] = applyType };
+			return new JsonObject
+			{
+				["seq"] = seq, ["name"] = name, ["beginTime"] = 0, ["endTime"] = 4102444800000, ["linkUrl"] = "", ["applyType"] = applyType,
+				["horizontalImageUrl"] = "", ["verticalImageUrl"] = "",   // no image: the popup shows the promotion without one
+			};
 		}
 
 		Reply ApplyPromotion(JsonObject b)
