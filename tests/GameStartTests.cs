@@ -14,6 +14,10 @@ namespace Tests
 
 			Assert.Equal(Account.Chips, User.chip);
 			Assert.True(User.chip > 0);
+
+			// an exception the game logs after login goes to the game server as an error report
+			Debug.LogException(new System.InvalidOperationException("a test crash"));
+			SdkServer.Until(() => Account.ErrorLogs.Exists(log => log.Contains("a test crash")));
 		}
 
 		void FacebookLoginToLobby()

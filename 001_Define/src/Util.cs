@@ -235,16 +235,16 @@ public static class Util
 		return Path.Combine(Application.persistentDataPath, name);
 	}
 
-	// Application.logMessageReceived: an exception is offered as an error report mail.
+	// Application.logMessageReceived: an exception goes to the game server as an error report (saveerrorlog, once logged in).
 	public static void ReportCrash(string condition, string stackTrace, LogType type)
 	{
 		if (lockReportCrash || type != LogType.Exception)
 			return;
 
-		ReportEmail(condition + "\n\n" + stackTrace);
+		NetSender.Inst.Request_ErrorReport(condition + "\n\n" + stackTrace);
 	}
 
-	// Opens a mail to the support address with the report as its body.
+	// Opens a mail to the support address with the report as its body (the player's "Send Error Report?").
 	public static void ReportEmail(string body)
 	{
 		Application.OpenURL(AppConfig.GetSupportUrl() + "?subject=" + Uri.EscapeDataString("Error Report") + "&body=" + Uri.EscapeDataString(body));

@@ -92,6 +92,7 @@ namespace Server
 		public Dictionary<long, long> LikeAgainAt = new Dictionary<long, long>();   // liked character -> unix s
 		public List<GameMessage> Messages = new List<GameMessage>();
 		public List<TableInvite> TableInvites = new List<TableInvite>();
+		public List<string> ErrorLogs = new List<string>();             // the reports of saveerrorlog, oldest first
 
 		static JsonArray Pairs(SortedDictionary<int, int> items)
 		{
