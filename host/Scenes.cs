@@ -59,6 +59,8 @@ public static partial class Scenes
 			bottom.chatInput.label = Child(bottom.chatInput.gameObject, "Label").AddComponent<UILabel>();
 			bottom.chatFrame.Find("Layout/Scroll View").gameObject.AddComponent<IngameChatController>();
 			go.AddComponent<IngameMenuController>();
+			// the paytable's pages are one view wide (its arrows move the scroll view by the view's width)
+			go.transform.Find("MainGame/PopupPayout/Window/Scroll View/UIGrid").GetComponent<UIGrid>().cellWidth = Screen.width;
 			go.AddComponent<ButtonManager>();
 			var bet = Child(go, "BetButton");
 			bet.AddComponent<UIButtonAdapter>().id = Define.UIRule.INGAME_BUTTON_TYPE.BET;

@@ -177,6 +177,13 @@ namespace Tests
 				.Where(l => l.name.EndsWith("(Clone)")).Select(l => l.text + ":" + l.transform.Find("Label").GetComponent<UILabel>().text);
 			var table = ISingleton<DBManager>.Inst.GetTable("payout_006").MappingArray<DB_PayoutTable>().Where(d => d.symbol_id == 2).Select(d => d.match_num + ":" + d.score);
 			Assert.Equal(table, rows);
+
+			// the arrows turn the pages (slot 6 has two: paylines, payouts); the last page hides the right arrow
+			var right = Private<UIButton>(payout, "rightBtn").gameObject;
+			Click("PopupPayout.OnClick_MoveRight");
+			SdkServer.Until(() => Private<int>(payout, "currentPage") == 1 && !right.activeSelf);
+			Click("PopupPayout.OnClick_MoveLeft");
+			SdkServer.Until(() => Private<int>(payout, "currentPage") == 0 && right.activeSelf);
 		}
 
 		[Fact]

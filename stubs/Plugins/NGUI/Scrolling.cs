@@ -102,9 +102,14 @@ public class UICenterOnChild : MonoBehaviour
 
 	public OnCenterCallback onCenter;
 
-	// Picks the child nearest to the centre of the parent panel's view and reports it through onCenter.
+	void Start() { Recenter(); }
+
+	// Picks the child nearest to the centre of the parent panel's view and reports it through onCenter; the scroll
+	// view above it takes it as its centerOnChild.
 	public void Recenter()
 	{
+		UIScrollView scrollView = GetComponentInParent<UIScrollView>();
+		if (scrollView != null) scrollView.centerOnChild = this;
 		Transform parent = transform.parent;
 		UIPanel panel = parent != null ? parent.GetComponent<UIPanel>() : null;
 		Vector2 center = Vector2.zero;
@@ -129,6 +134,7 @@ public class UICenterOnChild : MonoBehaviour
 
 public class UIGrid : UIWidgetContainer
 {
+	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 
 	public bool repositionNow { set { } }
@@ -148,7 +154,12 @@ public class UIGrid : UIWidgetContainer
 
 	public bool RemoveChild(Transform t) { return t != null && t.parent == transform; }
 
-	public virtual void Reposition() { }
+	// Lays the rows side by side, one cell apart (NGUI's horizontal arrangement).
+	public virtual void Reposition()
+	{
+		List<Transform> list = GetChildList();
+		for (int i = 0; i < list.Count; i++) list[i].localPosition = new Vector3(i * cellWidth, 0f, 0f);
+	}
 }
 
 public class UIWrapContent : MonoBehaviour
