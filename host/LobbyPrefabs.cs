@@ -15,7 +15,13 @@ public static partial class Scenes
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 		});
-		EngineHost.RegisterPrefab("Leaderboard", go => Parts(go.GetComponent<COM_Leaderboard>(), 0));
+		// the jackpot and winning page has three tabs (today, yesterday, this week): each tab's button
+		EngineHost.RegisterPrefab("Leaderboard", go =>
+		{
+			var tabbed = (Component)Field(Parts(go.GetComponent<COM_Leaderboard>(), 0), "listWithTabPage");
+			foreach (var tab in new[] { "todayTab", "yesterdayTab", "thisWeekTab" })
+				Parts(Field(tabbed, tab), 0, tabbed.transform.Find(tab));
+		});
 		// the mission panel fills its list once its opening tween has finished
 		EngineHost.RegisterPrefab("nPopup_Mission", go =>
 		{

@@ -62,6 +62,13 @@ namespace Tests
 			return Private<UILabel>(rank, "lblRank").text;
 		}
 
+		// whether a rank chart's tab (an inspector class of its own) is the selected one
+		static bool Tab(Lobby.UpperMenuBar.LeaderBoard.RankChart chart, string tab)
+		{
+			var info = Private<object>(chart, tab);
+			return ((TabController)info.GetType().GetField("button").GetValue(info)).selected;
+		}
+
 		static int Lines(VipDetailController detail)
 		{
 			return detail.transform.Find("DescRight").GetComponent<UILabel>().text.Count(c => c == '\n');
@@ -185,13 +192,27 @@ namespace Tests
 		{
 			GuestLoginToLobby();
 			SpinAndBackToLobby();
+			Server.Account richer;
 			lock (sdk.Server.Game.Sync)
-				sdk.Server.Game.CreateAccount("guest", "richer").Chips = User.chip * 2;
+				(richer = sdk.Server.Game.CreateAccount("guest", "richer")).Chips = User.chip * 2;
 			Click("COM_LobbyTop.OnClick_LeaderBoard");
 			// the chip leaders' panel names the player's place among everybody's chips, the friends' panel first place
 			SdkServer.Until(() => COM_Leaderboard.Instance != null && MyRank("rankPanels1") != "");
 			Assert.Equal("My rank: 2nd", MyRank("rankPanels1"));
 			Assert.Equal("My rank: 1st", MyRank("rankPanels0"));
+
+			// the chip leaders' detail page lists everybody, the richer player first
+			Click("COM_Leaderboard.OnClickCasinoDetail");
+			var casino = Private<Lobby.UpperMenuBar.LeaderBoard.RankChart>(COM_Leaderboard.Instance, "listWithoutTabPage");
+			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(casino, "items")
+				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString(), User.characterId }));
+			// back on the main page, the winning page opens on its today tab, and its tabs switch the day
+			Click("COM_Leaderboard.OnClose");
+			Click("COM_Leaderboard.OnClickWinning");
+			var winning = Private<Lobby.UpperMenuBar.LeaderBoard.RankChart>(COM_Leaderboard.Instance, "listWithTabPage");
+			SdkServer.Until(() => winning.IsOpened && Tab(winning, "todayTab"));
+			Click("Lobby.UpperMenuBar.LeaderBoard.RankChart.OnClickYesterday");
+			Assert.True(Tab(winning, "yesterdayTab") && !Tab(winning, "todayTab"));
 		}
 
 		[Fact]

@@ -207,15 +207,24 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
-		// As the engine deserializes a new component: its inspector arrays and lists are empty, never null.
-		internal static void InitSerializedFields(Component c)
+		// As the engine deserializes a new component: its inspector arrays and lists are empty, never null, and a field of
+		// a [Serializable] plain class of the project holds a new one, its own fields done the same way (to the engine's
+		// depth limit).
+		internal static void InitSerializedFields(object c, int depth = 0)
 		{
 			for (var t = c.GetType(); t != null && IsProjectType(t); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsInspectorField(f) || f.GetValue(c) != null) continue;
-					if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+					var ft = f.FieldType;
+					if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (depth < 10 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && IsProjectType(ft) && !typeof(Delegate).IsAssignableFrom(ft))
+					{
+						var value = Activator.CreateInstance(ft, true);
+						InitSerializedFields(value, depth + 1);
+						f.SetValue(c, value);
+					}
 				}
 		}
 
