@@ -28,6 +28,8 @@ public static partial class Scenes
 			var panel = (Lobby.UpperMenuBar.Mission.MissionPanel)Field(Parts(go.GetComponent<COM_PopupMission>(), 0), "panel");
 			((UITweener)Field(panel, "tween")).onFinished.Add(new EventDelegate(panel, "OnFinishTweenScale"));
 		});
+		// an achievement's list item shows one step reward per grade (MissionItem: five grades at most)
+		EngineHost.RegisterPrefab("MissionItem", go => Parts(Sized((Component)Field(go.AddComponent<Lobby.UpperMenuBar.Mission.MissionItem>(), "stepReward"), "rewards", 5), 0));
 		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
 		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
 		EngineHost.RegisterPrefab("PackagePopupData", go => Parts(go.AddComponent<PackagePopupData>(), 0));

@@ -185,6 +185,9 @@ namespace Tests
 			Assert.Equal(new[] { 1, 2, 3, 4 }, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Select(m => m.id).OrderBy(id => id));
 			var panel = Find<Lobby.UpperMenuBar.Mission.MissionPanel>();
 			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Length == 4);   // one list item each
+			// the achievements tab lists one item per achievement type (achivement.xml: types 3 and 4)
+			Click("COM_PopupMission.OnClickAchievement");
+			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Select(item => item.Id).OrderBy(id => id).SequenceEqual(new[] { 301, 401 }));
 		}
 
 		[Fact]
