@@ -74,15 +74,23 @@ public static partial class Scenes
 		{
 			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
 			Parts(Sized(Sized(Sized(other, "btnLike", 2), "btnJoin", 2), "btnFriend", 3), 0);
+			// the edit window's text boxes show their values on their labels
+			var edit = (COM_ProfileEdit)Field(go.GetComponent<ProfileController>(), "ComEdit");
+			Labelled(edit.inputUserName, edit.inputAge, edit.inputLocation, edit.inputGreeting);
 		});
 		EngineHost.RegisterPrefab("Lobby_AudioBGM", go => go.AddComponent<COM_LobbyAudio>());
 		// the options popup prefab: its root script, its coupon input's label, and the language list on its languages window
 		EngineHost.RegisterPrefab("PopupOption", go =>
 		{
-			var input = go.AddComponent<PopupOption>().GetComponentInChildren<UIInput>(true);
-			input.label = input.GetComponent<UILabel>();
+			Labelled(go.AddComponent<PopupOption>().GetComponentInChildren<UIInput>(true));
 			go.transform.Find("PopupLanguages/Window/Contents").gameObject.AddComponent<Lobby.UpperMenuBar.Option.ContentsController>();
 		});
+	}
+
+	static void Labelled(params UIInput[] inputs)
+	{
+		foreach (var input in inputs)
+			input.label = input.GetComponent<UILabel>();
 	}
 
 	static object Field(object holder, string name)

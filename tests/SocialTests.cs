@@ -216,12 +216,7 @@ namespace Tests
 		public void ProfileEditSavesNameAndSexAndUploadsAPhoto()
 		{
 			Lobby();
-			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
-			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
-			Click("ProfileController.OnClick_EditProfile");
-			SdkServer.Until(() => Find<COM_ProfileEdit>() != null);
-			EngineHost.Frame();   // its Start fills the fields
-			var edit = Find<COM_ProfileEdit>();
+			var edit = OpenProfileEdit();
 
 			Click("COM_ProfileEdit.OnClick_Camera");
 			Click("COM_ProfileEdit.OnClick_SelectCamera");   // this machine's SDK grants no phone permission: the menu closes
@@ -233,13 +228,39 @@ namespace Tests
 			using (var http = new System.Net.Http.HttpClient())
 				Assert.NotEmpty(http.GetByteArrayAsync(Account.Thumb).Result);
 
-			edit.inputUserName.value = "Neo";
-			edit.OnSubmit_Input(edit.inputUserName);
+			var values = new[] { "Neo", "30", "Seoul", "Hi" };
+			var inputs = new[] { edit.inputUserName, edit.inputAge, edit.inputLocation, edit.inputGreeting };
+			for (int i = 0; i < inputs.Length; i++)
+			{
+				inputs[i].value = values[i];
+				edit.OnSubmit_Input(inputs[i]);
+			}
 			Click("COM_ProfileEdit.OnClick_SelectSex_Female");
 			Click("ProfileController.OnClick_Back");   // saves, then shows my profile again
 			SdkServer.Until(() => User.name == "Neo" && Find<COM_ProfileMyInfo>() != null);
 			Assert.Equal("Neo", Account.Name);
 			Assert.Equal("Female", Account.Sex);
+
+			// a new edit window shows the saved profile; a change of sex alone keeps the rest
+			Click("ProfileController.OnClick_Close");
+			SdkServer.Until(() => Find<ProfileController>() == null);
+			edit = OpenProfileEdit();
+			Assert.Equal(values, new[] { edit.inputUserName, edit.inputAge, edit.inputLocation, edit.inputGreeting }.Select(input => input.label.text));
+			Click("COM_ProfileEdit.OnClick_SelectSex_Male");
+			Click("ProfileController.OnClick_Back");
+			SdkServer.Until(() => Account.Sex == "Male");
+			Assert.Equal(values, new[] { Account.Name, Account.Age.ToString(), Account.Location, Account.Message });
+		}
+
+		// my profile's edit window, its fields filled (its Start)
+		static COM_ProfileEdit OpenProfileEdit()
+		{
+			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
+			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
+			Click("ProfileController.OnClick_EditProfile");
+			SdkServer.Until(() => Find<COM_ProfileEdit>() != null);
+			EngineHost.Frame();
+			return Find<COM_ProfileEdit>();
 		}
 
 		[Fact]
