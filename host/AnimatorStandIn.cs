@@ -1,11 +1,12 @@
 // The engine host's part for a missing prefab's animator controller and clips (the engine stand-in's Animator only
 // holds the state played): once `param` is set the animator goes to `state` (the controller's transition), and once
-// `state` plays, the clip's end event `method` is sent to the object.
+// `state` plays, the clip's end event `method` is sent to the object and the animator steps on to `next` (the
+// state's exit transition).
 using UnityEngine;
 
 public class AnimatorStandIn : MonoBehaviour
 {
-	public string param, state, method;
+	public string param, state, method, next;
 	bool sent;
 
 	void Update()
@@ -21,5 +22,7 @@ public class AnimatorStandIn : MonoBehaviour
 			sent = true;
 			SendMessage(method);
 		}
+		if (next != null && inState)
+			animator.Play(next);
 	}
 }

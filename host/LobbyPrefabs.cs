@@ -48,8 +48,13 @@ public static partial class Scenes
 			for (int i = 0; i < 10; i++)
 				Parts(items.transform.Find("Slot" + i).gameObject.AddComponent<Lobby.LuckyBox.InventorySlot>(), 0);
 		});
-		// one animated figure per NPC type
-		EngineHost.RegisterPrefab("Npc", go => Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0));
+		// one animated figure per NPC type; the figures' and the window's "disappear" state steps out to the exit
+		EngineHost.RegisterPrefab("Npc", go =>
+		{
+			Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0);
+			foreach (var animator in go.GetComponentsInChildren<Animator>(true))
+				Animation(animator, null, "disappear", null, "Exit");
+		});
 	}
 
 	// The parts a missing prefab's script holds in slots the engine leaves blank: each element of an array the code

@@ -114,12 +114,13 @@ public static partial class Scenes
 		}).ToArray();
 	}
 
-	static void Animation(Component popup, string param, string state, string method)
+	static void Animation(Component popup, string param, string state, string method, string next = null)
 	{
 		var animation = popup.gameObject.AddComponent<AnimatorStandIn>();
 		animation.param = param;
 		animation.state = state;
 		animation.method = method;
+		animation.next = next;
 	}
 
 	static GameObject Child(GameObject parent, string name)

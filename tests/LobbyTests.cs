@@ -225,7 +225,13 @@ namespace Tests
 			GuestLoginToLobby();
 			SpinAndBackToLobby();
 			CloseNotices();
-			LoginAgain();   // a returning player: the invite follows the lobby's other popups
+			// a new player's greeting; the lucky box asked for meanwhile and the invite follow once it has closed
+			SdkServer.Until(() => Find<GameCommon.Npc>() != null);
+			Click("COM_LobbyContents.OnClick_LuckyBox");
+			Click("GameCommon.Npc.OnClose");
+			SdkServer.Until(() => User.luckyBoxTicketPrice > 0);   // the free box opens by itself
+			Click("Lobby.LuckyBox.LuckyBoxPopupData.OnFinishAnimation");
+			Click("Lobby.LuckyBox.LuckyBoxPopupData.OnClickOpen");
 			SdkServer.Until(() => Find<PopupVipExpInvite>() != null);
 			Wait(5.5f);   // the invitation answers a touch after five seconds
 			Click("PopupVipExpInvite.OnTouch");
