@@ -29,8 +29,9 @@ public static partial class Scenes
 			if (!Application.resourceRoots.Contains(resources))
 				Application.resourceRoots.Add(resources);
 		}
-		Scene(First, typeof(SceneInit));
-		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
+		// the platform controller keeps itself across scenes (DontDestroyOnLoad): it sits in the scene that loads once
+		Scene(First, typeof(SceneInit), typeof(ValrinorPlatformController));
+		Scene("Login", typeof(SceneLogin));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
 		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots, typeof(COM_LobbyTop), typeof(COM_LobbyBottom), typeof(COM_LobbyContents), typeof(COM_LobbyFreechipsEffect));
 		LobbyPrefabs();

@@ -206,6 +206,7 @@ namespace Tests
 			Click("PopupOption.OnClick_Facebook");
 			Answer("OnClickConfirm");
 			BackToLogin();
+			Assert.Single(Object.FindObjectsOfType<ValrinorPlatformController>());   // the first scene's, kept across scenes
 			Assert.False(ValrinorPlatformController.Inst.IsFacebookLogin());
 			Assert.Equal("", EncryptedPlayerPrefs.GetString("AccessId"));
 
