@@ -15,13 +15,21 @@ public static partial class Scenes
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 		});
-		EngineHost.RegisterPrefab("Leaderboard", go => Parts(go.GetComponent<COM_Leaderboard>(), 0));
+		// the jackpot and winning page has three tabs (today, yesterday, this week): each tab's button
+		EngineHost.RegisterPrefab("Leaderboard", go =>
+		{
+			var tabbed = (Component)Field(Parts(go.GetComponent<COM_Leaderboard>(), 0), "listWithTabPage");
+			foreach (var tab in new[] { "todayTab", "yesterdayTab", "thisWeekTab" })
+				Parts(Field(tabbed, tab), 0, tabbed.transform.Find(tab));
+		});
 		// the mission panel fills its list once its opening tween has finished
 		EngineHost.RegisterPrefab("nPopup_Mission", go =>
 		{
 			var panel = (Lobby.UpperMenuBar.Mission.MissionPanel)Field(Parts(go.GetComponent<COM_PopupMission>(), 0), "panel");
 			((UITweener)Field(panel, "tween")).onFinished.Add(new EventDelegate(panel, "OnFinishTweenScale"));
 		});
+		// an achievement's list item shows one step reward per grade (MissionItem: five grades at most)
+		EngineHost.RegisterPrefab("MissionItem", go => Parts(Sized((Component)Field(go.AddComponent<Lobby.UpperMenuBar.Mission.MissionItem>(), "stepReward"), "rewards", 5), 0));
 		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
 		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
 		EngineHost.RegisterPrefab("PackagePopupData", go => Parts(go.AddComponent<PackagePopupData>(), 0));
@@ -40,8 +48,13 @@ public static partial class Scenes
 			for (int i = 0; i < 10; i++)
 				Parts(items.transform.Find("Slot" + i).gameObject.AddComponent<Lobby.LuckyBox.InventorySlot>(), 0);
 		});
-		// one animated figure per NPC type
-		EngineHost.RegisterPrefab("Npc", go => Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0));
+		// one animated figure per NPC type; the figures' and the window's "disappear" state steps out to the exit
+		EngineHost.RegisterPrefab("Npc", go =>
+		{
+			Parts(Sized(go.GetComponent<GameCommon.Npc>(), "animators", Enum.GetValues(typeof(GameCommon.Npc.NpcType)).Length), 0);
+			foreach (var animator in go.GetComponentsInChildren<Animator>(true))
+				Animation(animator, null, "disappear", null, "Exit");
+		});
 	}
 
 	// The parts a missing prefab's script holds in slots the engine leaves blank: each element of an array the code

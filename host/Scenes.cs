@@ -29,8 +29,9 @@ public static partial class Scenes
 			if (!Application.resourceRoots.Contains(resources))
 				Application.resourceRoots.Add(resources);
 		}
-		Scene(First, typeof(SceneInit));
-		Scene("Login", typeof(SceneLogin), typeof(ValrinorPlatformController));
+		// the platform controller keeps itself across scenes (DontDestroyOnLoad): it sits in the scene that loads once
+		Scene(First, typeof(SceneInit), typeof(ValrinorPlatformController));
+		Scene("Login", typeof(SceneLogin));
 		Scene("LoadingLobby", typeof(SceneLoadingLogin));
 		Scene("Lobby", typeof(SceneLobbyV2), LobbySlots, typeof(COM_LobbyTop), typeof(COM_LobbyBottom), typeof(COM_LobbyContents), typeof(COM_LobbyFreechipsEffect));
 		LobbyPrefabs();
@@ -69,6 +70,8 @@ public static partial class Scenes
 			bottom.chatInput.label = Child(bottom.chatInput.gameObject, "Label").AddComponent<UILabel>();
 			bottom.chatFrame.Find("Layout/Scroll View").gameObject.AddComponent<IngameChatController>();
 			go.AddComponent<IngameMenuController>();
+			// the paytable's pages are one view wide (its arrows move the scroll view by the view's width)
+			go.transform.Find("MainGame/PopupPayout/Window/Scroll View/UIGrid").GetComponent<UIGrid>().cellWidth = Screen.width;
 			go.AddComponent<ButtonManager>();
 			var bet = Child(go, "BetButton");
 			bet.AddComponent<UIButtonAdapter>().id = Define.UIRule.INGAME_BUTTON_TYPE.BET;
@@ -82,15 +85,23 @@ public static partial class Scenes
 		{
 			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
 			Parts(Sized(Sized(Sized(other, "btnLike", 2), "btnJoin", 2), "btnFriend", 3), 0);
+			// the edit window's text boxes show their values on their labels
+			var edit = (COM_ProfileEdit)Field(go.GetComponent<ProfileController>(), "ComEdit");
+			Labelled(edit.inputUserName, edit.inputAge, edit.inputLocation, edit.inputGreeting);
 		});
 		EngineHost.RegisterPrefab("Lobby_AudioBGM", go => go.AddComponent<COM_LobbyAudio>());
 		// the options popup prefab: its root script, its coupon input's label, and the language list on its languages window
 		EngineHost.RegisterPrefab("PopupOption", go =>
 		{
-			var input = go.AddComponent<PopupOption>().GetComponentInChildren<UIInput>(true);
-			input.label = input.GetComponent<UILabel>();
+			Labelled(go.AddComponent<PopupOption>().GetComponentInChildren<UIInput>(true));
 			go.transform.Find("PopupLanguages/Window/Contents").gameObject.AddComponent<Lobby.UpperMenuBar.Option.ContentsController>();
 		});
+	}
+
+	static void Labelled(params UIInput[] inputs)
+	{
+		foreach (var input in inputs)
+			input.label = input.GetComponent<UILabel>();
 	}
 
 	static object Field(object holder, string name)
@@ -118,12 +129,13 @@ public static partial class Scenes
 		}).ToArray();
 	}
 
-	static void Animation(Component popup, string param, string state, string method)
+	static void Animation(Component popup, string param, string state, string method, string next = null)
 	{
 		var animation = popup.gameObject.AddComponent<AnimatorStandIn>();
 		animation.param = param;
 		animation.state = state;
 		animation.method = method;
+		animation.next = next;
 	}
 
 	static GameObject Child(GameObject parent, string name)

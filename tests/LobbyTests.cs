@@ -62,6 +62,13 @@ namespace Tests
 			return Private<UILabel>(rank, "lblRank").text;
 		}
 
+		// whether a rank chart's tab (an inspector class of its own) is the selected one
+		static bool Tab(Lobby.UpperMenuBar.LeaderBoard.RankChart chart, string tab)
+		{
+			var info = Private<object>(chart, tab);
+			return ((TabController)info.GetType().GetField("button").GetValue(info)).selected;
+		}
+
 		static int Lines(VipDetailController detail)
 		{
 			return detail.transform.Find("DescRight").GetComponent<UILabel>().text.Count(c => c == '\n');
@@ -178,6 +185,9 @@ namespace Tests
 			Assert.Equal(new[] { 1, 2, 3, 4 }, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Select(m => m.id).OrderBy(id => id));
 			var panel = Find<Lobby.UpperMenuBar.Mission.MissionPanel>();
 			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Length == 4);   // one list item each
+			// the achievements tab lists one item per achievement type (achivement.xml: types 3 and 4)
+			Click("COM_PopupMission.OnClickAchievement");
+			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Select(item => item.Id).OrderBy(id => id).SequenceEqual(new[] { 301, 401 }));
 		}
 
 		[Fact]
@@ -197,9 +207,22 @@ namespace Tests
 			SdkServer.Until(() => COM_Leaderboard.Instance != null && MyRank("rankPanels1") != "");
 			Assert.Equal("My rank: 2nd", MyRank("rankPanels1"));
 			Assert.Equal("My rank: 1st", MyRank("rankPanels0"));
+
+			// the chip leaders' detail page lists everybody, the richer player first
+			Click("COM_Leaderboard.OnClickCasinoDetail");
+			var casino = Private<Lobby.UpperMenuBar.LeaderBoard.RankChart>(COM_Leaderboard.Instance, "listWithoutTabPage");
+			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(casino, "items")
+				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString(), User.characterId }));
+			// back on the main page, the winning page opens on its today tab, and its tabs switch the day
+			Click("COM_Leaderboard.OnClose");
+			Click("COM_Leaderboard.OnClickWinning");
+			var winning = Private<Lobby.UpperMenuBar.LeaderBoard.RankChart>(COM_Leaderboard.Instance, "listWithTabPage");
+			SdkServer.Until(() => winning.IsOpened && Tab(winning, "todayTab"));
 			// the day's win page lists the winner
-			var winToday = Private<SimpleJSON.JSONNode>(COM_Leaderboard.Instance, "originalData")["winToday"];
-			Assert.Equal(richer.CharacterId.ToString(), winToday[0]["characterID"].Value);
+			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items")
+				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString() }));
+			Click("Lobby.UpperMenuBar.LeaderBoard.RankChart.OnClickYesterday");
+			Assert.True(Tab(winning, "yesterdayTab") && !Tab(winning, "todayTab"));
 		}
 
 		[Fact]
@@ -209,7 +232,13 @@ namespace Tests
 			GuestLoginToLobby();
 			SpinAndBackToLobby();
 			CloseNotices();
-			LoginAgain();   // a returning player: the invite follows the lobby's other popups
+			// a new player's greeting; the lucky box asked for meanwhile and the invite follow once it has closed
+			SdkServer.Until(() => Find<GameCommon.Npc>() != null);
+			Click("COM_LobbyContents.OnClick_LuckyBox");
+			Click("GameCommon.Npc.OnClose");
+			SdkServer.Until(() => User.luckyBoxTicketPrice > 0);   // the free box opens by itself
+			Click("Lobby.LuckyBox.LuckyBoxPopupData.OnFinishAnimation");
+			Click("Lobby.LuckyBox.LuckyBoxPopupData.OnClickOpen");
 			SdkServer.Until(() => Find<PopupVipExpInvite>() != null);
 			Wait(5.5f);   // the invitation answers a touch after five seconds
 			Click("PopupVipExpInvite.OnTouch");
