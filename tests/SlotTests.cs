@@ -180,12 +180,14 @@ namespace Tests
 			var table = ISingleton<DBManager>.Inst.GetTable("payout_006").MappingArray<DB_PayoutTable>().Where(d => d.symbol_id == 2).Select(d => d.match_num + ":" + d.score);
 			Assert.Equal(table, rows);
 
-			// the arrows turn the pages (slot 6 has two: paylines, payouts); the last page hides the right arrow
+			// the arrows turn the pages (slot 6 has three: paylines, payouts, its free-spin event); the last page hides the right arrow
 			var right = Private<UIButton>(payout, "rightBtn").gameObject;
 			Click("PopupPayout.OnClick_MoveRight");
-			SdkServer.Until(() => Private<int>(payout, "currentPage") == 1 && !right.activeSelf);
+			SdkServer.Until(() => Private<int>(payout, "currentPage") == 1 && right.activeSelf);
+			Click("PopupPayout.OnClick_MoveRight");
+			SdkServer.Until(() => Private<int>(payout, "currentPage") == 2 && !right.activeSelf);
 			Click("PopupPayout.OnClick_MoveLeft");
-			SdkServer.Until(() => Private<int>(payout, "currentPage") == 0 && right.activeSelf);
+			SdkServer.Until(() => Private<int>(payout, "currentPage") == 1 && right.activeSelf);
 		}
 
 		[Fact]
@@ -272,11 +274,11 @@ namespace Tests
 		}
 	
 		[Fact]
-		public void ThreeLeadingWildsStartFreeSpinsThatSendFreespinAndCountDown()
+		public void ThreeScattersStartFreeSpinsThatSendFreespinAndCountDown()
 		{
 			JoinSlotFromLobby();
 			var spins = GameSlot.Spins(sdk.Server.Game);
-			GameSlot.SetNextGrid(sdk.Server.Game, new[] { 1, 1, 1, 2, 3, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 });
+			GameSlot.SetNextGrid(sdk.Server.Game, new[] { 9, 3, 4, 5, 6, 2, 9, 4, 5, 6, 2, 3, 9, 5, 6 });
 			Click("IngameBottomPanelController.OnClick_Spin");
 			PopupEventFreespin popup = null;
 			SdkServer.Until(() => (popup = Object.FindObjectOfType<PopupEventFreespin>()) != null);
@@ -318,6 +320,7 @@ namespace Tests
 		{
 			DailyFreeSpinOffer();
 			long chips = Account.Chips;
+			GameSlot.SetNextGrid(sdk.Server.Game, LosingGrid);   // a random grid may start a free-spin event
 			Click("PopupFreeSpin.OnClickConfirm");
 			var spins = GameSlot.Spins(sdk.Server.Game);
 			SdkServer.Until(() => spins.Count >= 1);

@@ -6,7 +6,7 @@
  *     played lines 1..`line` count; a line pays from reel 1 rightwards: its symbol is the first non-wild one, the
  *     run is the cells equal to it or wild, and 3/4/5 of a kind pay payout score x line bet;
  *   - five wilds on a played line win the slot's jackpot (winType "jackpot"); on a slot whose event_type is the
- *     free-spin event (1, as the client reads it), three or more leading wilds on a played line start
+ *     free-spin event (1, as the client reads it), three or more of its scatter symbols anywhere on the grid start
  *     FreeSpinsPerEvent free spins (winType "event", eventType "freespins"), which the client then sends with
  *     freespin:1 and which take no bet;
  *   - the win grade (`effect`) is the highest score_compare row (type = max_line) whose score the win reaches in line
@@ -27,6 +27,7 @@ namespace Server
 	public static class GameSlot
 	{
 		const int WildType = 3;             // symbol_type of the 1x1 wild
+		const int ScatterType = 2;          // symbol_type of the free-spin event's scatter
 		const int TableSize = 6;            // the player plus the five OtherPlayers places
 		const int FreeSpinsPerEvent = 10, FreeSpinEvent = 1;
 		const int MaxBetTimes = 10;         // the bet list's top, in minimum bets (SlotMachineManager.maxBetTime)
@@ -394,7 +395,6 @@ namespace Server
 					var pay = payout.FirstOrDefault(p => GameServer.Int(p, "symbol_id") == symbol && GameServer.Int(p, "match_num") == length);
 					if (pay != null)
 						winnings = GameServer.Int(pay, "score") * lineBet;
-					freeSpinEvent |= leadingWilds >= 3 && GameServer.Int(slot, "event_type") == FreeSpinEvent;
 				}
 				if (winnings > 0)
 				{
@@ -403,6 +403,8 @@ namespace Server
 				}
 			}
 			account.Chips += won;
+			freeSpinEvent = GameServer.Int(slot, "event_type") == FreeSpinEvent
+				&& grid.Count(id => symbols.Any(s => GameServer.Int(s, "id") == id && GameServer.Int(s, "symbol_type") == ScatterType)) >= 3;
 
 			// the grade and the table's jackpot
 			int effect = 0, share = 0;
