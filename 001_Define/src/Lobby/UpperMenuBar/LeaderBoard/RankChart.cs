@@ -232,6 +232,7 @@ namespace Lobby.UpperMenuBar.LeaderBoard
                 Vector3 pos = items[0].transform.localPosition;
                 pos.y = currentTab != TabCateogory.None ? 552 : 628;
                 items[0].transform.localPosition = pos;
+                items[0].SetData(itemType, currentData[0], 0);   // no wrap content fills a lone item
             }
 
             scrollView.ResetPositionForWrapContent(Vector2.zero, new Vector2(0, currentTab != TabCateogory.None ? -270 : 0), Define.Extension.NGUIExtension.WrappingOption.OnlyY);
