@@ -119,7 +119,7 @@ public class COM_ProfileEdit : GameBehaviour {
 	{
 		if (param.netData.key == "setuserprofile")
 		{
-			if (!string.IsNullOrEmpty (param.netData.N["errorCode"].Value))
+			if (param.netData.N != null && !string.IsNullOrEmpty (param.netData.N["errorCode"].Value))
 			{
 				Main.Inst.errorHandler.ErrorHandling(param.netData.N["errorCode"].Value);
 			}
