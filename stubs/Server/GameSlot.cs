@@ -1,7 +1,8 @@
 /*
  * Stand-in game server, slot area: joining a slot table, the spin, the table poll, table chat, the daily free-spin
  * answer and leaving. Rules (plain, from the shipped tables):
- *   - a spin draws 15 symbols (3 rows x 5 reels, row-major) at random from the slot's symbol group;
+ *   - a spin draws 15 symbols (3 rows x 5 reels, row-major) at random from the slot's symbol group, a scatter in one
+ *     cell of ScatterOdds (so that about one spin in thirty starts free spins, and free spins end);
  *   - line N is the N-th `payline` row of the slot's line_type (as GameManager.SetPayLine orders them); only the
  *     played lines 1..`line` count; a line pays from reel 1 rightwards: its symbol is the first non-wild one, the
  *     run is the cells equal to it or wild, and 3/4/5 of a kind pay payout score x line bet;
@@ -27,7 +28,7 @@ namespace Server
 	public static class GameSlot
 	{
 		const int WildType = 3;             // symbol_type of the 1x1 wild
-		const int ScatterType = 2;          // symbol_type of the free-spin event's scatter
+		const int ScatterType = 2, ScatterOdds = 20;   // symbol_type of the free-spin event's scatter, drawn in one cell of 20
 		const int TableSize = 6;            // the player plus the five OtherPlayers places
 		const int FreeSpinsPerEvent = 10, FreeSpinEvent = 1;
 		const int MaxBetTimes = 10;         // the bet list's top, in minimum bets (SlotMachineManager.maxBetTime)
@@ -362,11 +363,13 @@ namespace Server
 			// the grid
 			var symbols = server.TableRows("symbol").Where(s => GameServer.Int(s, "symbol_group") == GameServer.Int(slot, "symbol_group")).ToList();
 			var wilds = new HashSet<int>(symbols.Where(s => GameServer.Int(s, "symbol_type") == WildType).Select(s => GameServer.Int(s, "id")));
+			var scatters = symbols.Where(s => GameServer.Int(s, "symbol_type") == ScatterType).Select(s => GameServer.Int(s, "id")).ToList();
+			var others = symbols.Select(s => GameServer.Int(s, "id")).Except(scatters).ToList();
 			var grid = StateOf(server).NextGrid ?? new int[15];
 			StateOf(server).NextGrid = null;
 			for (int i = 0; i < grid.Length; i++)
 				if (grid[i] == 0)   // 0: drawn
-					grid[i] = GameServer.Int(symbols[random.Next(symbols.Count)], "id");
+					grid[i] = scatters.Count > 0 && random.Next(ScatterOdds) == 0 ? scatters[random.Next(scatters.Count)] : others[random.Next(others.Count)];
 
 			// the played lines, left to right
 			string payoutId;
@@ -403,8 +406,7 @@ namespace Server
 				}
 			}
 			account.Chips += won;
-			freeSpinEvent = GameServer.Int(slot, "event_type") == FreeSpinEvent
-				&& grid.Count(id => symbols.Any(s => GameServer.Int(s, "id") == id && GameServer.Int(s, "symbol_type") == ScatterType)) >= 3;
+			freeSpinEvent = GameServer.Int(slot, "event_type") == FreeSpinEvent && grid.Count(scatters.Contains) >= 3;
 
 			// the grade and the table's jackpot
 			int effect = 0, share = 0;
