@@ -11,6 +11,12 @@ namespace Tests
 
 		public GameTest()
 		{
+			NewDevice();
+		}
+
+		// The engine anew with the host's scene table, on a fresh device.
+		protected void NewDevice()
+		{
 			EngineHost.Reset();
 			Scenes.Register();
 			sdk.FreshDevice();

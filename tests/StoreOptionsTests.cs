@@ -225,9 +225,7 @@ namespace Tests
 		// The program starts on another device, with nothing saved, to the login buttons.
 		void AnotherDevice()
 		{
-			EngineHost.Reset();
-			Scenes.Register();
-			sdk.FreshDevice();
+			NewDevice();
 			StartToLogin();
 		}
 

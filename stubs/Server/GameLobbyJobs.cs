@@ -537,9 +537,10 @@ namespace Server
 				Progress(server, account, MissionBigWin, AchieveBigWin, 1, slotId);
 			if (jackpot > 0)
 				Progress(server, account, 0, AchieveJackpot, 1, slotId);
+			var wins = Of(server, account).Wins;
 			long[] day;
-			if (!Of(server, account).Wins.TryGetValue(Today(), out day))
-				Of(server, account).Wins[Today()] = day = new long[2];
+			if (!wins.TryGetValue(Today(), out day))
+				wins[Today()] = day = new long[2];
 			day[0] += jackpot;
 			day[1] += won;
 		}
