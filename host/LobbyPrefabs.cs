@@ -15,12 +15,16 @@ public static partial class Scenes
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 			helper.gameObject.AddComponent<TweenPosition>().enabled = false;
 		});
-		// the jackpot and winning page has three tabs (today, yesterday, this week): each tab's button
+		// the jackpot and winning page has three tabs (today, yesterday, this week): each tab's button; the list pages
+		// start switched off (RankChart.Show switches one on, so its tabs start after it has set their touch)
 		EngineHost.RegisterPrefab("Leaderboard", go =>
 		{
-			var tabbed = (Component)Field(Parts(go.GetComponent<COM_Leaderboard>(), 0), "listWithTabPage");
+			var board = Parts(go.GetComponent<COM_Leaderboard>(), 0);
+			var tabbed = (Component)Field(board, "listWithTabPage");
 			foreach (var tab in new[] { "todayTab", "yesterdayTab", "thisWeekTab" })
 				Parts(Field(tabbed, tab), 0, tabbed.transform.Find(tab));
+			tabbed.gameObject.SetActive(false);
+			((Component)Field(board, "listWithoutTabPage")).gameObject.SetActive(false);
 		});
 		// the mission panel fills its list once its opening tween has finished
 		EngineHost.RegisterPrefab("nPopup_Mission", go =>
@@ -33,6 +37,7 @@ public static partial class Scenes
 		EngineHost.RegisterPrefab("VipExperience", go => go.AddComponent<PopupVipExpInvite>());
 		EngineHost.RegisterPrefab("VipExpPopupData", go => Parts(go.GetComponent<SimplePopupData>(), 0));
 		EngineHost.RegisterPrefab("PackagePopupData", go => Parts(go.AddComponent<PackagePopupData>(), 0));
+		EngineHost.RegisterPrefab("RewardPopupData", go => Parts(go.AddComponent<RewardPopupData>(), 0));
 		// the lucky slot: its reels' parts and five reward slots (LobbyLuckySlotController.DoReward reads five items)
 		EngineHost.RegisterPrefab("Window_LuckySlot", go =>
 		{

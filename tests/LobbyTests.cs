@@ -77,24 +77,24 @@ namespace Tests
 		static int DailyBonus(string column) { return ISingleton<DBManager>.Inst.GetTable("daily_bonus").Get<int>(1, column); }
 
 		[Fact]
-		public void FreeChipsPayTheTiersBonusAndTheButtonCountsDownAfterTheNextLogin()
+		public void FreeChipsPayTheTiersBonusAndTheButtonCountsDown()
 		{
 			GuestLoginToLobby();
 			long chips = Account.Chips;
 			Click("COM_LobbyContents.OnClick_FreeChips");
 			SdkServer.Until(() => Account.FreeChipsAt > 0);
 			Assert.Equal(chips + 1000, Account.Chips);   // vip_tier 0: freechip_bonus 1000, cool time 4 h
-			long next = Account.FreeChipsAt;
-			Wait(1.5f);   // the lobby buttons' lock
-			Click("COM_LobbyContents.OnClick_FreeChips");   // still cooling down: the server refuses
-			SdkServer.Until(() => Find<ServerErrorController>() != null);
-			Assert.Equal(chips + 1000, Account.Chips);
-			Assert.Equal(next, Account.FreeChipsAt);
+			// the lobby takes the answer: the new chips, the button off with its countdown, the loading cover off
+			SdkServer.Until(() => User.chip == chips + 1000 && User.tsFreechip == Account.FreeChipsAt);
+			var button = Find<COM_LobbyFreechipsEffect>();
+			SdkServer.Until(() => button.labelCountdown.text.StartsWith("03:59"));
+			Assert.False(button.GetComponent<UIButton>().isEnabled);
+			Assert.False(Private<bool>(BackButtonController.Inst, "paused"));
+			SdkServer.Until(() => Object.FindObjectsOfType<NoticePopup>().Any(notice => notice.IsShowing));   // the day's free chips mission is done
 
 			LoginAgain();
 			Assert.Equal(Account.FreeChipsAt, User.tsFreechip);
-			var button = Find<COM_LobbyFreechipsEffect>();
-			SdkServer.Until(() => button.labelCountdown.text.StartsWith("03:59"));
+			SdkServer.Until(() => Find<COM_LobbyFreechipsEffect>().labelCountdown.text.StartsWith("03:59"));
 		}
 
 		[Fact]
@@ -185,6 +185,9 @@ namespace Tests
 			Assert.Equal(new[] { 1, 2, 3, 4 }, Main.Inst.gameManager.missionAchieveMgr.GetMissionList(true).Select(m => m.id).OrderBy(id => id));
 			var panel = Find<Lobby.UpperMenuBar.Mission.MissionPanel>();
 			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Length == 4);   // one list item each
+			// an item says what its type counts (mission 1 is of type 1, a like)
+			var like = panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Single(item => item.Id == 1);
+			Assert.Equal("Like another player", Private<UILabel>(like, "explain").text);
 			// the achievements tab lists one item per achievement type (achivement.xml: types 3 and 4)
 			Click("COM_PopupMission.OnClickAchievement");
 			SdkServer.Until(() => panel.GetComponentsInChildren<Lobby.UpperMenuBar.Mission.MissionItem>().Select(item => item.Id).OrderBy(id => id).SequenceEqual(new[] { 301, 401 }));
@@ -221,8 +224,13 @@ namespace Tests
 			// the day's win page lists the winner
 			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items")
 				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString() }));
-			Click("Lobby.UpperMenuBar.LeaderBoard.RankChart.OnClickYesterday");
+			// a touch on a tab switches the day: nobody won yesterday, the week's page lists the winner
+			Click("ColliderCheckerForNGUI.OnClick", "@yesterdayTab");
 			Assert.True(Tab(winning, "yesterdayTab") && !Tab(winning, "todayTab"));
+			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items").Count == 0);
+			Click("ColliderCheckerForNGUI.OnClick", "@thisWeekTab");
+			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items")
+				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString() }));
 		}
 
 		[Fact]
@@ -284,6 +292,13 @@ namespace Tests
 				Account.Chips = 50;
 			LoginAgain();
 			SdkServer.Until(() => Account.Chips == 50 + 5000);   // care.xml chip1, shown by the NPC after the lobby's other popups
+			CloseNotices();
+			Click("GameCommon.Npc.OnClose");   // the NPC hands it over in a reward popup
+			SdkServer.Until(() => Find<RewardPopupData>() != null);
+			Assert.Equal("A Gift for You", Private<UILabel>(Find<SimplePopup>(), "lblTitle").text);
+			EngineHost.Frame();   // its Start readies its close
+			Click("SimplePopup.OnClickClose");
+			SdkServer.Until(() => Find<RewardPopupData>() == null);
 			lock (sdk.Server.Game.Sync)
 				Account.Chips = 50;
 			LoginAgain();

@@ -19,10 +19,7 @@ namespace Tests
 		public void OnThisMachineTheCallersErrorPathRuns()
 		{
 			sdk.FreshDevice();
-			// ValrinorPlatformController.RequestAndroidPermission hands the game false unless the answer is a success
-			var permission = Wait<NZResult<bool>>(cb => NZApplication.RequestPermission("android.permission.CAMERA", cb));
-			Assert.Equal(NZResult.NZResultCode.ClientException, permission.code);
-			Assert.False(permission.content);
+			Assert.Equal(NZResult.NZResultCode.ClientException, Wait<NZResult>(cb => NZSystem.UpdateLanguageCode("ko", cb)).code);
 			// a desktop player has no advertising id
 			Assert.Equal("", NZSystem.advertisingId);
 		}
@@ -63,9 +60,9 @@ namespace Tests
 		{
 			sdk.FreshDevice();
 			try {
-				NZMock.Method(() => NZApplication.RequestPermission("android.permission.CAMERA")).Code(200).Description("granted").Should(true);
+				NZMock.Method(() => NZApplication.RequestPermission("android.permission.CAMERA")).Code(200).Description("refused").Should(false);
 				var permission = Wait<NZResult<bool>>(cb => NZApplication.RequestPermission("android.permission.CAMERA", cb));
-				Assert.True(permission.isSuccess && permission.content);
+				Assert.True(permission.isSuccess && !permission.content);   // the desktop SDK itself grants it
 
 				NZMock.Select<NZLocalPlayer>().Property(x => NZLocalPlayer.currentPlayer).Should(new NZLocalPlayer(new Dictionary<string, object> { { "playerId", "mock-1" } }));
 				Assert.Equal("mock-1", NZLocalPlayer.currentPlayer.playerId);

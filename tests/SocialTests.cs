@@ -219,9 +219,7 @@ namespace Tests
 			var edit = OpenProfileEdit();
 
 			Click("COM_ProfileEdit.OnClick_Camera");
-			Click("COM_ProfileEdit.OnClick_SelectCamera");   // this machine's SDK grants no phone permission: the menu closes
-			SdkServer.Until(() => !edit.MenuCamera.activeSelf);
-			Click("COM_ProfileEdit._OnClick_SelectCamera");   // as granted: the photo picker's blank image, then the crop window
+			Click("COM_ProfileEdit.OnClick_SelectCamera");   // the desktop SDK grants the permission: the photo picker's blank image, then the crop window
 			SdkServer.Until(() => Find<CameraEditController>() != null);
 			Click("CameraEditController.OnClick_Crop");
 			SdkServer.Until(() => Account.Thumb != "" && User.photo == Account.Thumb);
@@ -250,6 +248,18 @@ namespace Tests
 			Click("ProfileController.OnClick_Back");
 			SdkServer.Until(() => Account.Sex == "Male");
 			Assert.Equal(values, new[] { Account.Name, Account.Age.ToString(), Account.Location, Account.Message });
+
+			// an empty name is refused, and the error popup says so
+			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
+			Click("ProfileController.OnClick_Close");
+			SdkServer.Until(() => Find<ProfileController>() == null);
+			edit = OpenProfileEdit();
+			edit.inputUserName.value = "";
+			edit.OnSubmit_Input(edit.inputUserName);
+			Click("ProfileController.OnClick_Back");
+			SdkServer.Until(() => Find<PopupSelect>() != null
+				&& Find<PopupSelect>().transform.Find("Window/DescLabel").GetComponent<UILabel>().text == ISingleton<LanguageTable>.Inst.Get("popup:err_invalid_argument"));
+			Assert.Equal("Neo", Account.Name);
 		}
 
 		// my profile's edit window, its fields filled (its Start)

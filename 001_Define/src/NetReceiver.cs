@@ -36,6 +36,7 @@ public class NetReceiver : GameBehaviour
         FuncList.Add("authguestkey", Func_Guestkey);
         FuncList.Add("authlogin", Func_Login);
         FuncList.Add("lobbyentrance", Func_LobbyEntrance);
+        FuncList.Add("lobbyfreechips", Func_LobbyFreeChips);
 
         FuncList.Add("slotjoin", Func_SlotJoin);
         FuncList.Add("slotjointo", Func_SlotJoin);
@@ -202,6 +203,13 @@ public class NetReceiver : GameBehaviour
         {
             PackagePopupData.ReservePopup(null);
         }
+    }
+
+    void Func_LobbyFreeChips(JSONNode N)
+    {
+        Main.Inst.gameManager.UserMgr.UpdateUserInfo(N["characterInfo"]);
+        Main.Inst.gameManager.UserMgr.ResetFreeChipTime(N["characterInfo"]["getFreeChips"].Value.toLong(), true);
+        Helper.LoadingAttacher.DEATTACH(null);
     }
 
     void Func_Profile(JSONNode N)

@@ -137,7 +137,7 @@ namespace Server
 			var me = r.Account;
 			string name = (r.Str("characterName") ?? "").Trim(), sex = r.Str("characterSex");
 			if (name.Length == 0 || !new[] { "Male", "Female", "Other", "None" }.Contains(sex))
-				throw new GameFailure("ER0010");
+				return new JsonObject { ["errorCode"] = "ER0010" };   // the client reads a refusal inside the answer (COM_ProfileEdit)
 			me.Name = name;
 			me.Message = r.Str("characterMessage") ?? "";
 			me.Location = r.Str("characterLocation") ?? "";

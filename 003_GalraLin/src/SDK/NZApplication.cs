@@ -71,6 +71,15 @@ namespace GalraLin.SDK
         }
 
         /// <summary>
+        /// A desktop player has no runtime permissions: each one is granted.
+        /// </summary>
+        [ResponseId("granted")]
+        public static bool RequestPermission(string permission)
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Cutomize server environment configurations.
         /// </summary>
         /// <param name="configuration"></param>
