@@ -62,6 +62,12 @@ namespace Tests
 			return Private<UILabel>(rank, "lblRank").text;
 		}
 
+		// the players a rank chart lists, in its order
+		static System.Collections.Generic.IEnumerable<string> Listed(Lobby.UpperMenuBar.LeaderBoard.RankChart chart)
+		{
+			return Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(chart, "items").Select(item => item.characterId);
+		}
+
 		// whether a rank chart's tab (an inspector class of its own) is the selected one
 		static bool Tab(Lobby.UpperMenuBar.LeaderBoard.RankChart chart, string tab)
 		{
@@ -214,23 +220,20 @@ namespace Tests
 			// the chip leaders' detail page lists everybody, the richer player first
 			Click("COM_Leaderboard.OnClickCasinoDetail");
 			var casino = Private<Lobby.UpperMenuBar.LeaderBoard.RankChart>(COM_Leaderboard.Instance, "listWithoutTabPage");
-			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(casino, "items")
-				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString(), User.characterId }));
+			SdkServer.Until(() => Listed(casino).SequenceEqual(new[] { richer.CharacterId.ToString(), User.characterId }));
 			// back on the main page, the winning page opens on its today tab, and its tabs switch the day
 			Click("COM_Leaderboard.OnClose");
 			Click("COM_Leaderboard.OnClickWinning");
 			var winning = Private<Lobby.UpperMenuBar.LeaderBoard.RankChart>(COM_Leaderboard.Instance, "listWithTabPage");
 			SdkServer.Until(() => winning.IsOpened && Tab(winning, "todayTab"));
 			// the day's win page lists the winner
-			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items")
-				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString() }));
+			SdkServer.Until(() => Listed(winning).SequenceEqual(new[] { richer.CharacterId.ToString() }));
 			// a touch on a tab switches the day: nobody won yesterday, the week's page lists the winner
 			Click("ColliderCheckerForNGUI.OnClick", "@yesterdayTab");
 			Assert.True(Tab(winning, "yesterdayTab") && !Tab(winning, "todayTab"));
-			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items").Count == 0);
+			SdkServer.Until(() => !Listed(winning).Any());
 			Click("ColliderCheckerForNGUI.OnClick", "@thisWeekTab");
-			SdkServer.Until(() => Private<System.Collections.Generic.List<Lobby.UpperMenuBar.LeaderBoard.LeaderboardItem>>(winning, "items")
-				.Select(item => item.characterId).SequenceEqual(new[] { richer.CharacterId.ToString() }));
+			SdkServer.Until(() => Listed(winning).SequenceEqual(new[] { richer.CharacterId.ToString() }));
 		}
 
 		[Fact]
