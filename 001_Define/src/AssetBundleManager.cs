@@ -134,7 +134,7 @@ public class AssetBundleManager
 			}
 			
 			
-			AssetBundleRequest assetRequest = assetBundle.LoadAssetAsync (asset);
+			AssetBundleRequest assetRequest = assetBundle.LoadAssetAsync (asset, typeof(T));
 			while (!assetRequest.isDone) {
 				yield return new WaitForEndOfFrame ();
 			}
