@@ -178,7 +178,8 @@ public class AudioCommonManager : GameBehaviour {
 
 	private IEnumerator WaitStopSound(AudioSource audioSource, System.Action callbackFunc)
 	{
-		yield return new WaitForSeconds(audioSource.clip.length);
+		if (audioSource != null)
+			yield return new WaitForSeconds(audioSource.clip.length);
 		if (callbackFunc != null)
 			callbackFunc();
 	}
