@@ -66,6 +66,15 @@ public class AudioManager : GameBehaviour
 
 	private Dictionary<AUDIO_TYPE, Sound[]> List = new Dictionary<AUDIO_TYPE, Sound[]>();
 
+	private Dictionary<AUDIO_TYPE, int> loopStopCount = new Dictionary<AUDIO_TYPE, int>();
+
+	private int GetLoopStopCount(AUDIO_TYPE type)
+	{
+		int count;
+		loopStopCount.TryGetValue(type, out count);
+		return count;
+	}
+
 	protected static AudioManager Inst = null;
 
 	protected virtual void Start()
@@ -299,7 +308,12 @@ public class AudioManager : GameBehaviour
 
 	IEnumerator DelayPlayAction(float dTime, Sound sound)
 	{
+		int stopCount = GetLoopStopCount(sound.type);
+
 		yield return new WaitForSeconds(dTime);
+
+		if (stopCount != GetLoopStopCount(sound.type))
+			yield break;
 
 		finallyPlay(sound);
 
@@ -397,6 +411,8 @@ public class AudioManager : GameBehaviour
 	{
 		if(sound.source == null)
 			return;
+
+		loopStopCount[sound.type] = GetLoopStopCount(sound.type) + 1;
 
 		if (sound.source.isPlaying)
 		{
