@@ -134,12 +134,12 @@ public class COM_LobbyBanner : MonoBehaviour
 			if( hasVip )
 			{
 				IconVip.gameObject.SetActive( true ) ;
-				IconBand.transform.localPosition = new Vector3(163, -46, 0) ;
+				if( IconBand != null ) IconBand.transform.localPosition = new Vector3(163, -46, 0) ;
 			}
 			else
 			{
 				IconVip.gameObject.SetActive( false ) ;
-				IconBand.transform.localPosition = new Vector3(152, -46, 0) ;
+				if( IconBand != null ) IconBand.transform.localPosition = new Vector3(152, -46, 0) ;
 			}
 		}
 		
