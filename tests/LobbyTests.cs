@@ -95,6 +95,8 @@ namespace Tests
 			var button = Find<COM_LobbyFreechipsEffect>();
 			SdkServer.Until(() => button.labelCountdown.text.StartsWith("03:59"));
 			Assert.False(button.GetComponent<UIButton>().isEnabled);
+			GameBehaviour.Trigger("OnUpdatedFreeChip");   // the time told again (the lobby's return likewise): still off
+			Assert.False(button.GetComponent<UIButton>().isEnabled);
 			Assert.False(Private<bool>(BackButtonController.Inst, "paused"));
 			SdkServer.Until(() => Object.FindObjectsOfType<NoticePopup>().Any(notice => notice.IsShowing));   // the day's free chips mission is done
 

@@ -53,7 +53,7 @@ public class COM_LobbyFreechipsEffect : GameBehaviour
 				EffectParticle.SetActive(true);
 			if( labelCountdown.gameObject.activeSelf == true )
 				labelCountdown.gameObject.SetActive(false);
-			if( btnFreechips.enabled == true
+			if( btnFreechips.enabled == false
 			 || btnFreechips.state	== UIButtonColor.State.Disabled )
 			{
 				btnFreechips.enabled = true;
@@ -88,7 +88,7 @@ public class COM_LobbyFreechipsEffect : GameBehaviour
 		// 코루틴 이슈로 여기서 타이머 돌림.
 		timeCounter = leftTime;
 		Debug.Log("SetEndTime: "+timeCounter);
-		if( timeCounter > 0 )
+		if( timeCounter <= 0 )
 		{
 			EnableFreechip(true);
 		}
