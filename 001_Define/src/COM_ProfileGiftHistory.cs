@@ -19,6 +19,8 @@ public class COM_ProfileGiftHistory : GameBehaviour {
 	public UILabel labelEmptyEffect;
 	public UILabel labelEmptyGift;
 
+	private List<GameBehaviour> timerBehaviours = new List<GameBehaviour>();
+
 	public void Init(string characterId, bool isReload) {
 		if (!isReload) {
 			this.contents.SetActive(false);
@@ -59,6 +61,7 @@ public class COM_ProfileGiftHistory : GameBehaviour {
 				int num3 = (int)Mathf.Max(0f, (float)(profile.characterItem[i].expire - Main.Inst.serverTime.GetCurrentServerTime()));
 				Debug.LogWarning(string.Format("### Gift Effects: {0}, {1}sec", num2, num3));
 				GameBehaviour monoBehaviour = base.gameObject.AddComponent<GameBehaviour>();
+				this.timerBehaviours.Add(monoBehaviour);
 				Helper.LabelTimer.ATTACH(monoBehaviour, this.labelEffectExpires[i], num3, Common.TimeDisplayType.HourMinSec, Common.TimerType.DAY_TYPE);
 				base.StartCoroutine(this.FinishTime(this.labelEffectName[i], this.labelEffectExpires[i], num3, monoBehaviour));
 			}
@@ -133,5 +136,12 @@ public class COM_ProfileGiftHistory : GameBehaviour {
 			Destroy(list[i].gameObject);
 		}
 		this.scrollGrid.transform.parent.GetComponent<UIScrollView>().ResetPosition();
+		for (int i = 0; i < this.timerBehaviours.Count; i++) {
+			if (this.timerBehaviours[i] != null) {
+				this.timerBehaviours[i].StopAllCoroutines();
+				Destroy(this.timerBehaviours[i]);
+			}
+		}
+		this.timerBehaviours.Clear();
 	}
 }
