@@ -151,6 +151,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AReportedPlayersProfileOpensWithTheReportCancelButton()
+		{
+			Lobby();
+			var friend = Other();
+			MakeFriends(Account, friend);
+			OpenFriendsProfile(friend);
+			Click("COM_ProfileOtherInfo.OnClickReport");
+			Click("ProfileController.OnClick_Close");
+			SdkServer.Until(() => Find<ProfileController>() == null);
+
+			OpenFriendsProfile(friend);   // opened anew: the button's text agrees with its cancel sprite
+			var report = Private<UIButton>(Find<COM_ProfileOtherInfo>(), "btnReport");
+			Assert.Equal(ISingleton<LanguageTable>.Inst.Get("profile:report02", "REPORT CANCEL"), report.GetComponentInChildren<UILabel>(true).text);
+		}
+
+		[Fact]
 		public void InviteFacebookFriendsAsAGuestOffersTheFacebookLinkFirst()
 		{
 			Lobby();

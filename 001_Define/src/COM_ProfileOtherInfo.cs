@@ -38,11 +38,10 @@ public class COM_ProfileOtherInfo : GameBehaviour {
 		}
 		Helper.LoadingAttacher.ATTACH(this.gameObject);
 
-		this.contents.SetActive(true);
-
 		this._characterId = characterId;
 
 		this.btnReport.normalSprite = Main.Inst.gameManager.OthersMgr.IsBanUser(characterId) ? this.ReportCancelBtnSprite : this.ReportBtnSprite;
+		this.btnReport.GetComponentInChildren<UILabel>(true).text = Main.Inst.gameManager.OthersMgr.IsBanUser(characterId) ? LanguageTable.Inst.Get("profile:report02", "REPORT CANCEL") : LanguageTable.Inst.Get("profile:report01", "REPORT");
 
 		this.callbackLoadDone = callback;
 		UserProfileCacheManager.Inst.Load(characterId, this.Load, false);
@@ -53,6 +52,8 @@ public class COM_ProfileOtherInfo : GameBehaviour {
 		if (profile != null) 
 		{
 			this.profile = profile;
+
+			this.contents.SetActive(true);
 
 			Helper.LoadingAttacher.DEATTACH(this.gameObject);
 			ProfileInfoAttacher.ATTACH(this.gameObject, profile);
