@@ -108,7 +108,10 @@ public class ColliderChecker : MonoBehaviour
 			// OnPress(false) runs first.
 			if( buttonDown == false || Input.GetMouseButton( 0 ) == false )
 			{
+				bool released = buttonDown == false;
 				OnPress( false );
+				if( released )
+					_isClickOnceCheck = false;
 				buttonDown = false;
 				break;
 			}
