@@ -188,7 +188,7 @@ public class FakeServer
     public FakeData GetData(int type)
     {
         int randNum = 0;
-        if (type == 1) randNum = UnityEngine.Random.Range(0, listData.Count) + 1;
+        if (type == 1) randNum = UnityEngine.Random.Range(0, listData.Count - 1) + 1;
         else randNum = UnityEngine.Random.Range(0, 10);
         return listData[randNum];
     }
