@@ -158,7 +158,7 @@ public class FireEffectController : WinEffectController
             iTween.ScaleTo(listSprite[i].gameObject,
                             iTween.Hash("scale", scale,
                                         "time", scaleTime,
-                                        "easetype", easeTypeScale));
+                                        "easetype", easeTypeReScale));
             tk2dSpriteAnimator aniSprite = listSprite[i].GetComponent<tk2dSpriteAnimator>();
             aniSprite.ClipFps = OriginFps;
         }
