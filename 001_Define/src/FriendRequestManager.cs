@@ -74,8 +74,6 @@ public class FriendRequestManager
 				{
 					ignoreArray.Add(data.Key);
 				}
-				
-				listFriend.Remove(data.Key);
 			}
 		}
 		
@@ -89,6 +87,11 @@ public class FriendRequestManager
 			if (friendCountAfterAccept <= maxFriendNum)
 			{
 				NetSender.Inst.Request_FriendAcceptIgnore(acceptArray.ToArray(), ignoreArray.ToArray());
+				foreach (string key in acceptArray.Concat(ignoreArray))
+				{
+					listFriend.Remove(key);
+					listStatus.Remove(key);
+				}
 			}
 			else // 최대 친구 수 초과 방지용
 			{
