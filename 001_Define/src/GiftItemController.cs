@@ -48,7 +48,7 @@ public class GiftItemController : MonoBehaviour
 
         SetGiftItem();
 
-        if (sender == receiver && item.type != 6)
+        if (sender == receiver && (item == null || item.type != 6))
         {
             OnFinishMove();
         }
@@ -100,6 +100,7 @@ public class GiftItemController : MonoBehaviour
         if (item == null)
         {
             Debug.LogError("item data error!" + itemId);
+            return false;
         }
 
         UISprite currItemSprite = GiftItem.transform.Find("Item").GetComponent<UISprite>();
