@@ -129,7 +129,7 @@ namespace Helper
             UIWidget W2 = obj.GetComponent<UIWidget>();
             UIPanel panel = obj.GetComponent<UIPanel>();
 
-            // Center remains for TopLeft and any unlisted pivot; otherwise the pivot is swapped,
+            // Center remains for Center and any unlisted pivot; otherwise the pivot is swapped,
             // e.g. a Top target gives a Bottom overlay and TopRight gives BottomLeft.
             UIWidget.Pivot pivot = UIWidget.Pivot.Center;
             if (W2 != null)
@@ -141,7 +141,7 @@ namespace Helper
                 W = W2.width;
                 H = W2.height;
 
-                if (W2.pivot == UIWidget.Pivot.Center)
+                if (W2.pivot == UIWidget.Pivot.TopLeft)
                 {
                     pivot = UIWidget.Pivot.BottomRight;
                 }
