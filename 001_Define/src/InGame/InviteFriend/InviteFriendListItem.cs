@@ -35,7 +35,7 @@ namespace InGame.InviteFriend
             int level = charInfo.Level;
             this.chkBox.gameObject.SetActive(level >= slot.limitLevel);
             this.lockLayer.SetActive(level < slot.limitLevel);
-            this.lockLabel.text = string.Format("Lv{0} Lock",level);
+            this.lockLabel.text = string.Format("Lv{0} Lock",slot.limitLevel);
 
 
             this.transform.Find("Background").GetComponent<UISprite>().spriteName="popup_sroll_contents_list_bg"+((index%2)+1);
