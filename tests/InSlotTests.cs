@@ -44,6 +44,23 @@ namespace Tests
 			Assert.Equal("", bottom.chatInput.value);
 		}
 
+		// Leaving the chat input and coming back at once keeps the chat layout open.
+		[Fact]
+		public void ReselectingTheChatInputAtOnceKeepsTheChatOpen()
+		{
+			JoinSlotFromLobby();
+			var bottom = Object.FindObjectOfType<IngameBottomPanelController>();
+			foreach (bool selected in new[] { true, false, true })
+			{
+				bottom.chatInput.isSelected = selected;
+				EngineHost.Frame();
+				EngineHost.Frame();
+			}
+			float end = Time.time + 1f;
+			SdkServer.Until(() => Time.time >= end);
+			Assert.True(bottom.backgroundOpened.gameObject.activeSelf);
+		}
+
 		// The table poll (slottableinfo) seats a mate who joins in an OtherPlayer place with its name, shows its chat,
 		// keeps the social gauge the server's (none on this slot), and empties the place once the mate is gone.
 		[Fact]

@@ -145,6 +145,9 @@ public class IngameBottomPanelController : GameBehaviour
 
         yield return new WaitForSeconds(0.1f);
 
+        if (isSelected)
+            yield break;
+
         Transform trChat = this.gameObject.transform;
         Transform trCam = tkCamera.transform;
 
@@ -164,6 +167,8 @@ public class IngameBottomPanelController : GameBehaviour
 
         Util.DelayAction(this, sec, () =>
         {
+            if (isSelected)
+                return;
             Debug.Log("### _HideKeyboard() - restore");
             playerFrame.gameObject.SetActive(true);
             RestoreComponents();
