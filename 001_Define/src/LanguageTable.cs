@@ -140,8 +140,9 @@ public class LanguageTable : ISingleton<LanguageTable>
             bool isValid = false;
             // A saved code is kept only if it matches a code in the language table; otherwise it
             // is cleared so that the device language decides.
-            var dbLanguageArray = DBManager.Inst.GetTable("language").MappingArray<DB_Language>();
-            for (int i = 0, max = dbLanguageArray.Length; i < max; ++i)
+            var savedLanguageTable = DBManager.Inst.GetTable("language");
+            var dbLanguageArray = savedLanguageTable != null ? savedLanguageTable.MappingArray<DB_Language>() : null;
+            for (int i = 0, max = dbLanguageArray == null ? 0 : dbLanguageArray.Length; i < max; ++i)
             {
                 var item = dbLanguageArray[i];
 
