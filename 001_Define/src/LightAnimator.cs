@@ -113,6 +113,7 @@ public class LightAnimator : MonoBehaviour
 
 	public void StopAnimation()
 	{
+		StopAllCoroutines ();
 		int maxcount = listLight.Count;
 
 		for (int i = 0; i < maxcount; i++) {
