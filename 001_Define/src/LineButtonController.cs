@@ -11,6 +11,7 @@ public class LineButtonController : MonoBehaviour
 
     private float _longClickDuration = 1.0f;
     private float _lastPress = -1.0f;
+    private bool _longPressed = false;
 
     // Use this for initialization
     void Start()
@@ -52,7 +53,11 @@ public class LineButtonController : MonoBehaviour
         if (Time.realtimeSinceStartup - _lastPress > _longClickDuration)
         {
             if(Main.Inst.slotManager.slotState != Define.GameRule.SLOT_STATE.ROLLING)
+            {
                 Main.Inst.slotManager.SetMaxLine();
+                _lastPress = -1.0f;
+                _longPressed = true;
+            }
         }
 
     }
@@ -86,7 +91,10 @@ public class LineButtonController : MonoBehaviour
     public void OnPress(bool isPressed)
     {
         if (isPressed)
+        {
             _lastPress = Time.realtimeSinceStartup;
+            _longPressed = false;
+        }
 
         else
             _lastPress = -1.0f;
@@ -95,6 +103,8 @@ public class LineButtonController : MonoBehaviour
     public void OnClick()
     {
         Debug.Log("OnClickBTN");
+        if (_longPressed)
+            return;
         if (Main.Inst.slotManager.slotState != Define.GameRule.SLOT_STATE.ROLLING)
 		    Main.Inst.slotManager.ClickButton(Define.UIRule.INGAME_BUTTON_TYPE.LINE);
     }
