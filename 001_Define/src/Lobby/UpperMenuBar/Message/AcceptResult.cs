@@ -17,6 +17,7 @@ namespace Lobby.UpperMenuBar.Message {
             gameObject.SetActive(true);
             // The coroutine is started by its name as a string, so renaming AutoHide would break
             // this call without a compile error.
+            StopCoroutine("AutoHide");
             StartCoroutine("AutoHide");
         }
 
