@@ -415,15 +415,13 @@ namespace Lobby.UpperMenuBar.Mission {
 
             int userLevel = Main.Inst.gameManager.UserMgr.Get().level;
 
-            long serverTime = Main.Inst.serverTime.GetCurrentServerTime();
+            DateTime serverTime = Main.Inst.serverTime.GetCurrentServerDateTime();
 
             for(int i = 0; i < arr.Count; i++) {
                 DB_Mission mission = ISingleton<DBManager>.Inst.GetTable("mission").Mapping<DB_Mission>(arr[i].id);
                 if(mission.event_type == 3) {
-                    long startTime = 0;
-                    long.TryParse(mission.event_start_date, out startTime);
-                    long endTime = 0;
-                    long.TryParse(mission.event_end_date, out endTime);
+                    DateTime startTime = Util.YMDFormatStringToDateTime(mission.event_start_date);
+                    DateTime endTime = Util.YMDFormatStringToDateTime(mission.event_end_date);
 
                     if(serverTime < startTime || endTime < serverTime) {
                         continue;
