@@ -126,7 +126,7 @@ public class LobbyAllSlotController : ILobbyWindowController
         float scrollHeight = scrollView.panel.baseClipRegion.w;
         float cellHeight = GridContainer.cellHeight;
         float offset = (scrollHeight - cellHeight) / 2;
-        float y = Mathf.Min(cellHeight * cnt - scrollHeight, Mathf.Max(0, cellHeight * (focusNo - 1) - offset));
+        float y = Mathf.Max(0, Mathf.Min(cellHeight * cnt - scrollHeight, Mathf.Max(0, cellHeight * (focusNo - 1) - offset)));
         scrollView.MoveRelative(new Vector3(0, y, 0));
 
         Helper.LoadingAttacher.DEATTACH(scrollBackground);
