@@ -32,6 +32,7 @@ public class LobbyDailySpinResultController : MonoBehaviour
     {
         this.tableId = tableId;
         rouletteController = roulette;
+        isSkipAnimate = false;
 
         int ticketCount = ISingleton<DBManager>.Inst.GetTable("daily_bonus").Get<int>(tableId, "req_ticket");
 
@@ -111,7 +112,7 @@ public class LobbyDailySpinResultController : MonoBehaviour
 
             for (int i = 0; i <= 20; ++i)
             {
-                labelTotalWon.text = string.Format("{0:N0}", (int)Mathf.Round(Mathf.Lerp(spinChip, totalChip, i / 20f)));
+                labelTotalWon.text = string.Format("{0:N0}", (int)Mathf.Round(Mathf.Lerp(totalChipWithoutVipChip, totalChip, i / 20f)));
                 if (!isSkipAnimate)
                 {
                     yield return new WaitForSeconds(0.05f);
