@@ -27,6 +27,7 @@ public class LobbyDailySpinResultV2Controller : MonoBehaviour
     public void Open(RouletteController roulette, int tableId, int totalChip, int spinChip, int returnChip, int friendChip, int maxReturnChip, int maxFriendChip, int vipChip, int vipChipPer)
     {
         this.isSkipAnimate = false;
+        this.isPlayingAnimate = true;
 
         this.tableId = tableId;
         this.rouletteController = roulette;
