@@ -160,7 +160,7 @@ public class LobbyMainAllSlotBannerController : GameBehaviour
             return;
         }
 
-        if (string.IsNullOrEmpty(data.bannerBand))
+        if (data.jackpot <= 0)
         {
             trJackpot.gameObject.SetActive(false);
             return;
