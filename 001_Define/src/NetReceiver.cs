@@ -295,7 +295,7 @@ public class NetReceiver : GameBehaviour
             int eventThumb = N["characterSpinResult"]["event"]["eventThumb"].AsInt;
 
             //초기화
-            eventRewardAmount = eventReward["amount"].AsInt;
+            eventRewardAmount = eventReward["amount"].Value.toLong();
 
             var eventRewardType = eventReward["type"].Value;
             switch (eventRewardType)
