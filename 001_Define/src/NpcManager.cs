@@ -51,7 +51,7 @@ public class NpcManager : GameBehaviour
 
     private const string langFormat = "npc:{0}_{1}_{2}";
 
-    private System.Random rand = new System.Random((int)Time.time);
+    private System.Random rand = new System.Random();
 
     private GameObject npcPrefab;
     private Npc npcInstance;
