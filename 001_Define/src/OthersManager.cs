@@ -68,7 +68,7 @@ public class OthersManager
 		
 		banList.Remove(charId);
 		
-		strBanList = strBanList.Remove(index, charId.Length);
+		strBanList = string.Join("|", banList.ToArray());
 		strBanList = strBanList.Replace("||", "|");
 		EncryptedPlayerPrefs.SetString("banList", strBanList);
 	}
