@@ -50,17 +50,19 @@ public class PatchDataManager
         WWW www = new WWW(url);
         yield return www;
 
-        if (www.error != null)
+        if (www.error != null || www.text.Length == 0)
         {
+            Debug.LogWarning(string.Format("Retry: {0} ({1})w", url, retryCount));
+
             if (retryCount == 5)
             {
                 GameBehaviour.Trigger("OnNetworkError", 2);
             }
-
-            Debug.LogWarning(string.Format("Retry: {0} ({1})w", url, retryCount));
-
-            yield return new WaitForSeconds(0.8f);
-            LoadFromServer(com, url, callbackComplete, retryCount+1);
+            else
+            {
+                yield return new WaitForSeconds(0.8f);
+                LoadFromServer(com, url, callbackComplete, retryCount+1);
+            }
         }
         else
         {
@@ -82,7 +84,7 @@ public class PatchDataManager
 
         BestHTTP.HTTPResponse response = request.Response;
 
-        if (response == null)
+        if (response == null || !response.IsSuccess || response.DataAsText.Length == 0)
         {
             Debug.LogWarning(string.Format("Retry: {0} ({1})p", request.Uri, retryCount));
 

@@ -47,8 +47,10 @@ namespace BestHTTP
 	{
 		readonly byte[] data;
 
-		internal HTTPResponse(byte[] data) { this.data = data; }
+		internal HTTPResponse(int statusCode, byte[] data) { StatusCode = statusCode; this.data = data; }
 
+		public int StatusCode { get; private set; }
+		public bool IsSuccess { get { return (StatusCode >= 200 && StatusCode < 300) || StatusCode == 304; } }
 		public string DataAsText { get { return data == null ? "" : Encoding.UTF8.GetString(data); } }
 	}
 
@@ -88,7 +90,7 @@ namespace BestHTTP
 		static async Task<HTTPResponse> Fetch(HttpRequestMessage msg, CancellationToken token)
 		{
 			using (HttpResponseMessage res = await HTTPManager.Client.SendAsync(msg, token).ConfigureAwait(false))
-				return new HTTPResponse(await res.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false));
+				return new HTTPResponse((int)res.StatusCode, await res.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false));
 		}
 
 		// Stepped by the coroutine scheduler on the main thread: true while the answer is out, then the outcome is taken over.
