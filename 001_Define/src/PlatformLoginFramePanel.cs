@@ -43,7 +43,8 @@ public class PlatformLoginFramePanel : MonoBehaviour
 
 	void OnDestroy()
 	{
-		_inst = null;
+		if (_inst == this)
+			_inst = null;
 	}
 
 	public void OnClick_Panel()
@@ -104,9 +105,9 @@ public class PlatformLoginFramePanel : MonoBehaviour
 	{
 		Debug.Log ("### PlatformLoginFramePanel.SHOW()");
 
-		if (_inst == null)
+		if (_inst != null)
 		{
-            Destroy(_inst);
+            Destroy(_inst.gameObject);
         }
 
 		UIRoot uiRoot = UnityEngine.Object.FindObjectOfType<UIRoot>();
