@@ -14,6 +14,10 @@ public class PopupComingSoonController : MonoBehaviour {
 
     void OnDestroy() {
         BackButtonController.Inst.Unregister(this);
+        if (Inst == this) {
+            COUNT --;
+            Inst = null;
+        }
     }
 
     public void OnClick_Exit() {

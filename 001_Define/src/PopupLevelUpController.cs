@@ -136,6 +136,8 @@ public class PopupLevelUpController : MonoBehaviour
 
     void OnDestroy()
     {
+        COUNT = Mathf.Max ( 0, COUNT-1 );
+
         BackButtonController.Inst.Resume();
 
         BackButtonController.Inst.Unregister(this);
@@ -149,8 +151,6 @@ public class PopupLevelUpController : MonoBehaviour
 
     public void OnFinishCloseAnim()
     {
-        COUNT = Mathf.Max ( 0, COUNT-1 );
-
         Main.Inst.popupScheduler.ShowNext();
 
         BackButtonController.Inst.Unregister(this);
