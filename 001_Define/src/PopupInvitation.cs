@@ -20,6 +20,7 @@ public class PopupInvitation : MonoBehaviour
     private TweenScale tween;
 
     private EventDelegate onFinished;
+    private bool closing;
 
     static public bool Show(object param)
     {
@@ -67,18 +68,23 @@ public class PopupInvitation : MonoBehaviour
     
     public void OnClickAccept()
     {
+        if (closing)
+            return;
         NetSender.Inst.Request_InviteTableAcceptNDecline(friendId, slotId, tableId, true);
         Close();
     }
     
     public void OnClickDecline()
     {
+        if (closing)
+            return;
         NetSender.Inst.Request_InviteTableAcceptNDecline(friendId, slotId, tableId, false);
         Close();
     }
     
     private void Close()
     {
+        closing = true;
         Main.Inst.popupScheduler.ShowNext();
 
         tween.Play(false);
