@@ -224,6 +224,13 @@ namespace Tests
 			Assert.Equal("2", Label(popup, "lbLevel"));
 			Assert.Equal("+" + reward, Label(popup, "lbRewardCnt"));
 
+			// the close takes no click before the popup's close time (5 s from the slot scene)
+			float closable = Time.realtimeSinceStartup + 5f;
+			Click("PopupLevelUpController.OnClick_Exit");
+			EngineHost.Frame();
+			EngineHost.Frame();
+			Assert.NotNull(Object.FindObjectOfType<PopupLevelUpController>());
+			SdkServer.Until(() => Time.realtimeSinceStartup >= closable);
 			Click("PopupLevelUpController.OnClick_Exit");
 			SdkServer.Until(() => Object.FindObjectOfType<PopupLevelUpController>() == null && Slot.slotState == SLOT_STATE.READY);
 		}

@@ -20,6 +20,7 @@ public class PopupLevelUpController : MonoBehaviour
 
     private int level;
     private bool bClose;
+    private float closeAvailableTime;
 
     private string rewardValue1, rewardValue2;
 
@@ -61,6 +62,7 @@ public class PopupLevelUpController : MonoBehaviour
     public void Init(int level, Define.UIRule.LEVELUP_REWARD_TYPE rewardType, int rewardCnt, int itemId, int itemCount, int vipTier, float closeTime )
     {
         this.level = level;
+        closeAvailableTime = Time.realtimeSinceStartup + closeTime;
         lbLevel.text = level.ToString();
 
         if( rewardType == Define.UIRule.LEVELUP_REWARD_TYPE.CHIP )
@@ -114,6 +116,7 @@ public class PopupLevelUpController : MonoBehaviour
 
     public void OnClick_Exit()
     {
+      if( Time.realtimeSinceStartup < closeAvailableTime ) return;
       BackButtonController.Inst.Pause();
       StopAllCoroutines();
       if( !Helper.LockExecute.LOCK("popuplevelup", -1) ) return;
