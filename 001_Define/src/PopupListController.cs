@@ -94,7 +94,7 @@ public class PopupListController : MonoBehaviour
 			ResetItemValues(GetBetList());
 		}
 
-		SetValue(Main.GetInstance().slotManager.GetBetNum());
+		SetValue(uiType == UIRule.INGAME_BUTTON_TYPE.BET ? Main.GetInstance().slotManager.GetBetNum() : Main.GetInstance().slotManager.GetLineCount());
 	}
 
 	void SetDisableBtn()
@@ -317,7 +317,7 @@ public class PopupListController : MonoBehaviour
 			dicPopupItems.Add(listValue[i].id, listValue[i]);
 		}
 
-		bgMaxHeight = (int)(defaultItemPadding * 2.0f + itemTopPadding + padding + (defitem.localSize.y + padding) * itemCount);
+		bgMaxHeight = (int)(defaultItemPadding * 2.0f + itemTopPadding + padding + (defitem.localSize.y + padding) * listValue.Count);
 		UISprite sprt = popupItemRoot.GetComponent<UISprite>();
 		sprt.color = new Color(1,1,1,0);
 		defitem.gameObject.SetActive(false);
@@ -405,13 +405,13 @@ public class PopupListController : MonoBehaviour
 				item.Value.select.SetActive(false);
 
 
-				item.Value.itemLabel.color = originalColor;
+				item.Value.itemLabel.color = item.Value.originalColor;
 
 				if(item.Value.itemName !=null)
-					item.Value.itemName.color = originalColor;
+					item.Value.itemName.color = item.Value.originalColor;
 				
 				if(item.Value.spIcon !=null)
-					item.Value.spIcon.color = originalColor;
+					item.Value.spIcon.color = item.Value.originalColor;
 
 
 			}
