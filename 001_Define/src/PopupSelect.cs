@@ -108,7 +108,7 @@ public class PopupSelect : PopupBehaviour
         scale.PlayReverse();
     }
 
-    static EventDelegate.Callback callbackAfterCloseDelegate = null;
+    EventDelegate.Callback callbackAfterCloseDelegate = null;
     public void OnFinished()
     {
         if(callbackAfterCloseDelegate != null)
@@ -201,7 +201,7 @@ public class PopupSelect : PopupBehaviour
         titleLabel.text = data.strTitle;
         descriptionLabel.text = data.strDescription;
 
-        callbackAfterCloseDelegate = null;
+        popupSelect.callbackAfterCloseDelegate = null;
 
         if (data.type == Define.UIRule.SELECT_TYPE.YES_NO || data.type == Define.UIRule.SELECT_TYPE.YES_NO_IMPORTANT || data.type == Define.UIRule.SELECT_TYPE.YES_NO_REVERSE)
         {
@@ -231,7 +231,7 @@ public class PopupSelect : PopupBehaviour
 
             if (data.callbackAfterClose != null)
             {
-                callbackAfterCloseDelegate = data.callbackAfterClose;
+                popupSelect.callbackAfterCloseDelegate = data.callbackAfterClose;
             }
 
 
@@ -244,6 +244,7 @@ public class PopupSelect : PopupBehaviour
         {
             popupSelect.bReverse = true;
             confirmWideButton.transform.Find("Label").GetComponent<UILabel>().text = data.strBtnConfirm;
+            popupSelect.callbackAfterCloseDelegate = data.callbackAfterClose;
 
             if (data.callbackConfirm != null)
             {
@@ -258,6 +259,11 @@ public class PopupSelect : PopupBehaviour
             canclelButton.gameObject.SetActive(false);
             confirmButton.gameObject.SetActive(false);
             confirmWideButton.gameObject.SetActive(true);
+        }
+
+        if( data.callbackOpen != null )
+        {
+            data.callbackOpen(go);
         }
 
         return true;
@@ -302,7 +308,7 @@ public class PopupSelect : PopupBehaviour
         titleLabel.text = param.strTitle;
         descriptionLabel.text = param.strDescription;
 
-        callbackAfterCloseDelegate = null;
+        popupSelect.callbackAfterCloseDelegate = null;
 
         if (param.type == Define.UIRule.SELECT_TYPE.YES_NO || param.type == Define.UIRule.SELECT_TYPE.YES_NO_IMPORTANT || param.type == Define.UIRule.SELECT_TYPE.YES_NO_REVERSE)
         {
@@ -332,7 +338,7 @@ public class PopupSelect : PopupBehaviour
 
             if (param.callbackAfterClose != null)
             {
-                callbackAfterCloseDelegate = param.callbackAfterClose;
+                popupSelect.callbackAfterCloseDelegate = param.callbackAfterClose;
             }
 
 
@@ -345,6 +351,7 @@ public class PopupSelect : PopupBehaviour
         {
             popupSelect.bReverse = true;
             confirmWideButton.transform.Find("Label").GetComponent<UILabel>().text = param.strBtnConfirm;
+            popupSelect.callbackAfterCloseDelegate = param.callbackAfterClose;
 
             if (param.callbackConfirm != null)
             {
