@@ -233,7 +233,7 @@ public class ProfileController : GameBehaviour
 		BackButtonController.Inst.Unregister( ComEdit );
 		BackButtonController.Inst.Unregister( ComGiftHistory );
 
-		BackButtonController.Inst.Register( ComEdit, OnClick_Close, true );
+		BackButtonController.Inst.Register( ComGiftHistory, OnClick_Close, true );
 		
 		Helper.LockExecute.UNLOCK("profile_buttons");
 	}
