@@ -620,6 +620,7 @@ public class ProfileInfoAttacher : MonoBehaviour
 				}
 				else
 				{
+					sprite.enabled = true;
 					sprite.width = Mathf.RoundToInt( v * global::Util.toFloat( format ) );
 				}
 			}
