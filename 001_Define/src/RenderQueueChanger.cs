@@ -19,6 +19,7 @@ public class RenderQueueChanger : MonoBehaviour {
     }
 	
 	void Update () {
+		UpdateRenderQ();
 	}
 
 	void UpdateRenderQ()
