@@ -93,6 +93,7 @@ public class RouletteRotator : MonoBehaviour {
 		Debug.Log("Done");
         status = Status.STOP;
         tweenSpinHelper.gameObject.name = "NoUse";
+        Destroy(tweenSpinHelper.gameObject);
         tweenSpinHelper = null;
 		if(callbackComplete != null)
 		{
