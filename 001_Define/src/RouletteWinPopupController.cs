@@ -25,9 +25,9 @@ public class RouletteWinPopupController : MonoBehaviour {
 
 		var dbReward = ISingleton<DBManager>.Inst.GetTable("reward_center").Mapping<DB_RewardCenter>(tableId); 
 
-		LabelWin.text = chip.ToString("#,##");
-		LabelMyTicket.text = Main.Inst.gameManager.UserMgr.Get().ticket.ToString("#,##");
-		LabelUseTicket.text = dbReward.req_ticket.ToString("#,##");
+		LabelWin.text = chip.ToString("#,0");
+		LabelMyTicket.text = Main.Inst.gameManager.UserMgr.Get().ticket.ToString("#,0");
+		LabelUseTicket.text = dbReward.req_ticket.ToString("#,0");
 
 		gameObject.SetActive(true);
 
