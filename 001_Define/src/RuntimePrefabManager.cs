@@ -27,7 +27,7 @@ public class RuntimePrefabManager : MonoBehaviour {
 			return null;
 		}
 
-		return Util.Instantiate( Obj, null );
+		return Util.Instantiate( Obj, parent );
 	}
 
 	public GameObject Attach(string name, GameObject parent = null) {
