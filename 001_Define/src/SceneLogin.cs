@@ -146,6 +146,7 @@ public class SceneLogin : IBaseScene
 		}
 		if (Helper.LockExecute.LOCK ("facebookbutton", -1) == false)
 		{
+			Helper.LockExecute.UNLOCK ("buttons");
 			return;
 		}
 
