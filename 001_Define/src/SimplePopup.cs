@@ -21,6 +21,8 @@ public class SimplePopup : GameBehaviour
 	
 	private Option option;
 	private EventDelegate onFinished;
+	private bool isHidden;
+	private Action hideAfterClose;
 	
 	public class InitData
 	{
@@ -103,7 +105,8 @@ public class SimplePopup : GameBehaviour
 	
 	public void Hide (Action afterClose = null)
 	{
-		option.onAfterClose = afterClose;
+		isHidden = true;
+		hideAfterClose = afterClose;
 		OnClickClose (false);
 	}
 
@@ -135,9 +138,10 @@ public class SimplePopup : GameBehaviour
 		/// <summary>
 		/// Call after close delegate if exist.
 		/// </summary>
-		if (option.onAfterClose != null)
+		Action afterClose = isHidden ? hideAfterClose : option.onAfterClose;
+		if (afterClose != null)
 		{
-			option.onAfterClose ();
+			afterClose ();
 		}
 		
 		/// <summary>
