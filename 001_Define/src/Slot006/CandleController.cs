@@ -34,7 +34,7 @@ namespace Slot006
             {
                 if (SideGuns[i].Gun.gameObject.activeSelf)
                 {
-                    if (SideGuns[i].Gun.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Idle"))
+                    if (SideGuns[i].Gun.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Idle") == false)
                     {
                         return;
                     }
