@@ -28,7 +28,7 @@ namespace Slot010
             controller.OnPlay = () =>
             {
                 PlayHint1();
-                PlayAudio(controller.forecastId);
+                PlayAudio(1);
             };
 
             controller = gameObject.AddComponent<ForecastController>();
@@ -37,7 +37,7 @@ namespace Slot010
             {
                 PlayHint1();
                 PlayHint2();
-                PlayAudio(controller.forecastId);
+                PlayAudio(2);
             };
 
             controller = gameObject.AddComponent<ForecastController>();
@@ -45,7 +45,7 @@ namespace Slot010
             controller.OnPlay = () =>
             {
                 PlayAllHints();
-                PlayAudio(controller.forecastId);
+                PlayAudio(3);
             };
 
             StartCoroutine("CheckAnimationFinish");
@@ -58,6 +58,7 @@ namespace Slot010
                 if (base.isPlay == false)
                 {
                     yield return null;
+                    continue;
                 }
 
                 if (hint1Animator[0].GetCurrentAnimatorStateInfo(0).IsName(playState) == false)
@@ -71,7 +72,6 @@ namespace Slot010
                                 if (candleAnimator.GetCurrentAnimatorStateInfo(0).IsName("level1") == false)
                                 {
                                     StopEffect();
-                                    break;
                                 }
                             }
                         }
