@@ -154,6 +154,10 @@ namespace Tests
 			Click("AutoButtonController.OnClick");
 			SdkServer.Until(() => spins.Count >= 1);
 			GameSlot.SetNextGrid(sdk.Server.Game, LosingGrid);
+			SdkServer.Until(() => Slot.slotState == SLOT_STATE.READY);
+			float soon = Time.time + 1.5f;   // the next spin waits the auto interval (SlotController.AutoIntervalTime)
+			SdkServer.Until(() => Time.time >= soon);
+			Assert.Single(spins);
 			SdkServer.Until(() => spins.Count >= 2);
 			Click("AutoButtonController.OnClick");
 			SdkServer.Until(() => Slot.slotState == SLOT_STATE.READY);

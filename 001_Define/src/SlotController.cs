@@ -157,6 +157,10 @@ public class SlotController : MonoBehaviour
 			{
 				autoTime = AutoIntervalTime;
 			}
+			else if (autoTime > 0)
+			{
+				autoTime -= Time.deltaTime;
+			}
 			else if (spinCont != null)
 			{
 				spinCont.ClickingButton();
