@@ -798,13 +798,13 @@ public class SlotMachineManager
         if (_slotState == state)
             return;
 
-        GameBehaviour.Trigger("OnSlotState", state.ToString());
-
         if (state == SLOT_STATE.READY)
         {
 			if(bPopupMission || bPopupAchievement)
 			{
 				state = SLOT_STATE.MISSION_ACHIEVEMENT;
+				_slotState = state;
+				GameBehaviour.Trigger("OnSlotState", state.ToString());
 				
 				if(bPopupMission)
 				{
@@ -821,6 +821,7 @@ public class SlotMachineManager
         }
 
         _slotState = state;
+        GameBehaviour.Trigger("OnSlotState", state.ToString());
     }
 
 	bool ShowEventPopup(object param)
@@ -1457,6 +1458,7 @@ public class SlotMachineManager
 
 		bFreeSpin = false;
 		
+	    SetBetNum(nBetNumBeforeFreespin);
 	    SetAuto(false);
 	}
 
@@ -1472,12 +1474,12 @@ public class SlotMachineManager
     bool ShowWinTitle(object param) {
         // 타이틀 사운드 재생
         WinTitleController.InitData initData = (WinTitleController.InitData)param;
-        AudioCommonManager.Inst.OnSlotWin(grade);
+        AudioCommonManager.Inst.OnSlotWin(initData.grade);
         
         WinTitleController.Inst.Play(initData.grade, initData.isShare, initData.Won, delegate () {
             Main.GetInstance().uiManager.SetChip(Main.GetInstance().gameManager.UserMgr.GetCurrentChip());
             
-            AudioCommonManager.Inst.OnStopSlotWin(grade);
+            AudioCommonManager.Inst.OnStopSlotWin(initData.grade);
             Main.Inst.popupScheduler.ShowNext();
         });
 
