@@ -81,7 +81,7 @@ public class SocialFacebook : GameBehaviour {
 	
 
 	/// <summary>
-	/// Completion for GetFriendMemberList. It runs when the user is logged out, on a null result,
+	/// Completion for GetFriendMemberList. It runs when the user is logged out, on a null or failed result,
 	/// or after the short last page.
 	/// </summary>
 	private Action callbackFriendMemberList;
@@ -144,7 +144,7 @@ public class SocialFacebook : GameBehaviour {
 	/// </summary>
 	private void HandleFriendMemberResult(IResult result)
 	{
-		if(result == null)
+		if(result == null || !String.IsNullOrEmpty(result.Error))
 		{
 			callbackFriendMemberList();	
 			return;
@@ -159,7 +159,7 @@ public class SocialFacebook : GameBehaviour {
 		for(int index = 0; index < dataCount; ++index)
 		{
 			string id = data[index]["id"].Value;
-			friendMembers.Add(id, id);
+			friendMembers[id] = id;
 		}
 		
 		if(dataCount < 25)
@@ -379,5 +379,5 @@ public class SocialFacebook : GameBehaviour {
         Debug.Log("Facebook Log Event Response: " + www.text);
     }
 
-    private float oldTime = Time.realtimeSinceStartup;
+    private float oldTime;
 }
