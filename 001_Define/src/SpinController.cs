@@ -61,7 +61,7 @@ public class SpinController : MonoBehaviour
 		if (spinContType == Define.UIRule.SPINCONTROLLER_TYPE.NONE)
 		{
 			spinContType = Define.UIRule.SPINCONTROLLER_TYPE.STICK;
-			if (stick == null)
+			if (transform.FindChild("Stick") == null)
 			{
 				spinContType = Define.UIRule.SPINCONTROLLER_TYPE.BUTTON;
 			}
@@ -96,6 +96,7 @@ public class SpinController : MonoBehaviour
 		}
 		else if (spinContType == Define.UIRule.SPINCONTROLLER_TYPE.BUTTON)
 		{
+			originSpritePos = spinButton.transform.position;
 			checker.FuncOnTouch = DelegateOnTouch;
 		}
 
@@ -150,7 +151,10 @@ public class SpinController : MonoBehaviour
 			bRelease = true;
 		}
 
-		stick.scale = new Vector3(1, yScale, 1);
+		if (stick != null)
+		{
+			stick.scale = new Vector3(1, yScale, 1);
+		}
 
 		Vector3 spinPos = spinButton.transform.position;
 		spinPos.y += fReleaseSpeed;
@@ -305,7 +309,10 @@ public class SpinController : MonoBehaviour
 			yScale = 1;
 		}
 
-		stick.scale = new Vector3(1, yScale, 1);
+		if (stick != null)
+		{
+			stick.scale = new Vector3(1, yScale, 1);
+		}
 
 		bClick = true;
 		StartCoroutine(test());
