@@ -42,7 +42,7 @@ public class StoreBannerController : GameBehaviour
 		}
 
 		Define.InfoRule.StoreInfo storeData = Main.Inst.storeManager.GetStoreInfo();
-		if(storeData.isEvent == 0)
+		if(storeData.isEvent == 0 || storeData.eventEnd - Main.Inst.serverTime.GetCurrentServerTime() <= 0)
 		{
 			gameObject.SetActive(false);
 			return;

@@ -35,7 +35,7 @@ public class StoreButtonController : GameBehaviour
 	public void SetBannerData()
 	{
 		Define.InfoRule.StoreInfo storeData = Main.Inst.storeManager.GetStoreInfo();
-		if(storeData.isEvent == 0)
+		if(storeData.isEvent == 0 || storeData.eventEnd - Main.Inst.serverTime.GetCurrentServerTime() <= 0)
 		{
 			ChipButton.gameObject.SetActive(true);
 			EventButton.gameObject.SetActive(false);
