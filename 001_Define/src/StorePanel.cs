@@ -224,6 +224,7 @@ public class StorePanel : MonoBehaviour
 		{
 			this.untilTier.gameObject.SetActive(false);
 			this.nextTier.gameObject.SetActive(false);
+			this.maxLabel.gameObject.SetActive(true);
 			// Only 10 (the top tier) and 99 (VIP experience) are expected from this point on.
 			if (vip == 10)
 			{
