@@ -85,7 +85,7 @@ public class TextureCacheManager
                     }
                     else
                     {
-                        texture_data.status = Status_TextureData.IDLE;
+                        texture_data.status = Status_TextureData.WAIT;
                     }
                 }
                 else
@@ -133,6 +133,12 @@ public class TextureCacheManager
 		while( true )
 		{
 			yield return new WaitForSeconds(0.1f);
+			TextureData current = null;
+			if( !listCache.TryGetValue( textureData.url, out current ) || current != textureData )
+			{
+				Helper.LoadingAttacher.DEATTACH( com.gameObject );
+				break;
+			}
 			if( textureData.status == Status_TextureData.IDLE  )
 			{
 				try
