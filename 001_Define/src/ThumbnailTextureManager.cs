@@ -32,7 +32,10 @@ public class ThumbnailTextureManager
 
 		Util.LoadImageFromWeb(Main.GetInstance(), url, ( Texture2D _texture ) =>
 		{
-			AddTextureCache(url, _texture);
+			if( _texture != null )
+			{
+				AddTextureCache(url, _texture);
+			}
 			com.mainTexture = _texture;
 			Helper.LoadingAttacher.DEATTACH( com.gameObject );
 		}, AppConfig.useHttpPro );
