@@ -38,7 +38,7 @@ public class TileController : MonoBehaviour
 			DB_SymbolTable symbolTable = ISingleton<DBManager>.Inst.GetTable("symbol").Mapping<DB_SymbolTable>(iter.Key);
 			if (symbolTable == null) {
 				Debug.LogError("Can't found SymbolTable - Id :" + iter.Key);
-				return;
+				continue;
 			}
 
 			// scatter이고 현재 슬롯의 event_type이 1이 아니라면 무시.
@@ -54,7 +54,8 @@ public class TileController : MonoBehaviour
 			DB_Slot slot = ISingleton<DBManager>.Inst.GetTable("slot").Mapping<DB_Slot>(SceneInGame.SlotId);
 
 			string path = string.Format("AssetBundles/InGame_Slot{0:00}/Symbol/{1}", slot.theme_id, iter.Value);
-			GameObject gameobj = (GameObject)Object.Instantiate(AssetBundleManager.getAsset<GameObject>(path, iter.Value, "InGame_Slot"));
+			GameObject prefab = AssetBundleManager.getAsset<GameObject>(path, iter.Value, "InGame_Slot");
+			GameObject gameobj = prefab != null ? (GameObject)Object.Instantiate(prefab) : null;
 			if (gameobj != null)
 			{
 				gameobj.transform.parent = transform;
@@ -161,7 +162,8 @@ public class TileController : MonoBehaviour
 		else
 		{
 			string str = "symbol_" + id.ToString("000");
-			GameObject go = (GameObject)Object.Instantiate(AssetBundleManager.getAsset<GameObject>("AssetBundles/InGame_Common/Symbol/" + str, str, "InGame_Common"));
+			GameObject prefab = AssetBundleManager.getAsset<GameObject>("AssetBundles/InGame_Common/Symbol/" + str, str, "InGame_Common");
+			GameObject go = prefab != null ? (GameObject)Object.Instantiate(prefab) : null;
 			if (go != null)
 			{
 				// UI는 월드 포지션을 사용 안하고 로컬 포지션으로 세팅함.
@@ -207,7 +209,7 @@ public class TileController : MonoBehaviour
 
 	public void StopAnimation(GameObject obj)
 	{
-		Animation anim = gameObject.GetComponent<Animation>();
+		Animation anim = obj.GetComponent<Animation>();
 		if (anim != null)
 		{
 			anim[anim.clip.name].normalizedTime = 1f;
