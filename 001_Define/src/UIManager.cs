@@ -479,7 +479,7 @@ public class UIManager
 		
 		for (int i = 0, max = hit.Length; i < max; i++)
 		{
-			if (hit[i].collider.gameObject != uiRoot && hit[i].collider.gameObject != autoButton.gameObject)
+			if (hit[i].collider.gameObject != uiRoot && (autoButton == null || hit[i].collider.gameObject != autoButton.gameObject))
 				return true;
 		}
 		
