@@ -24,7 +24,7 @@ public class UserManager
 
 	public Type GetUserType()
 	{
-		if (User.lastAccess - User.currentAccess > 7 * 24 * 60 * 60)
+		if (User.currentAccess - User.lastAccess > 7 * 24 * 60 * 60)
 		{
 			return Type.DormancyUser;
 		}
@@ -147,7 +147,7 @@ public class UserManager
 
 	public void SetChipAndTicket(long chip, int ticket)
 	{
-		if (chip <= 0 && ticket <= 0) return;
+		if (chip < 0 && ticket < 0) return;
 
 		User.chip = chip;
 		User.ticket = ticket;
