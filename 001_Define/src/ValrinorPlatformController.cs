@@ -392,7 +392,8 @@ public class ValrinorPlatformController : GameBehaviour
             string oldPlayerId = GetPlayerId();
             string oldAccessType = GetAccessType();
 
-            Debug.Log("### Connect_Facebook - Device to Facebook");
+            Debug.Log("### Connect_Facebook - Not a device account");
+            if (callback != null) callback(false);
             return;
         }
 
@@ -992,6 +993,7 @@ public class ValrinorPlatformController : GameBehaviour
     {
         if (!AppConfig.useValrinorPlatform)
         {
+            if (callback != null) callback(false);
             return;
         }
 
