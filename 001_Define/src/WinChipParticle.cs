@@ -51,7 +51,8 @@ public class WinChipParticle : WinEffectController
 	{
 		yield return new WaitForSeconds(2f);
 		
-		StopEffect();
+		if (time < 0)
+			StopEffect();
 	}
 	
 	protected override void OnNormalEffect()
