@@ -206,6 +206,24 @@ namespace Tests
 			Assert.NotEqual(jackpot, Main.Inst.gameManager.UpdateJackpot());
 		}
 
+		// A big win's title counts its chips up; a tap during the count skips it, and the title with its share button
+		// stays (the count's end closes nothing) until its OK.
+		[Fact]
+		public void ABigWinsTitleStaysAfterATapUntilItsOk()
+		{
+			JoinSlotFromLobby();
+			GameSlot.SetNextGrid(sdk.Server.Game, new[] { 1, 1, 1, 1, 1, 2, 3, 4, 5, 6, 2, 3, 4, 5, 6 });
+			Click("IngameBottomPanelController.OnClick_Spin");
+			SdkServer.Until(() => WinTitleController.Inst.IsPlaying());
+			Click("WinTitleController.OnClickBg");
+			for (int i = 0; i < 10; i++)
+				EngineHost.Frame();
+			var title = Private<GameObject>(WinTitleController.Inst, "uiWinTitle");
+			Assert.True(title.activeSelf && Private<UIButton>(WinTitleController.Inst, "btnShare").gameObject.activeSelf);
+			Click("UIButton.OnClick", "@BTN_OK");
+			Assert.False(title.activeSelf);
+		}
+
 		// a popup's label (an inspector field of its own)
 		static string Label(Component popup, string field)
 		{

@@ -363,9 +363,9 @@ public class WinTitleController : MonoBehaviour
             GetShareStrings(grade, out shareGradeName, out shareTitle, out shareDesc, winMoney);
         }
 
-        // WinTitleStop is passed as the completion callback, so the price animation can move the
-        // state the same way a tap does.
-        priceCont.StartAni(winMoney, WinTitleStop);
+        // The completion callback calls WinTitleStop only before the stop state, so the price
+        // animation can move the state the same way a first tap does.
+        priceCont.StartAni(winMoney, () => { if (state < WINTITLE_STATE.stop) WinTitleStop(); });
 
         uiWinTitle.SetActive(true);
         Render2Tex.SetActive(true);
