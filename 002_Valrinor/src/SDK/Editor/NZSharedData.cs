@@ -600,6 +600,9 @@ namespace Valrinor.SDK.Editor
                 instance.facebook.permissions = ((object[])facebook["permissions"]).Select(x => (string)x).ToList();
                 instance.facebook.appKey = (string)facebook["appKey"];
                 instance.facebook.appTitle = (string)facebook["appTitle"];
+                object facebookUrlScheme;
+                if (facebook.TryGetValue("urlScheme", out facebookUrlScheme))
+                    instance.facebook.urlScheme = (string)facebookUrlScheme;
        
                 if (!Application.isEditor)
                 {
@@ -609,6 +612,7 @@ namespace Valrinor.SDK.Editor
             }
             catch (Exception e)
             {
+                instance = null;
                 NZDebug.Error("Failed to load NZSharedData");
                 NZDebug.Exception(e);
             }
