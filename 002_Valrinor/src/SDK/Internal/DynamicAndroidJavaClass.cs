@@ -63,7 +63,7 @@ namespace Valrinor.SDK.Internal{
 
         public object GetStatic(string name, Type type)
         {
-            System.Reflection.MethodInfo methodInfo = type.GetMethod("GetStatic")
+            System.Reflection.MethodInfo methodInfo = this.type.GetMethod("GetStatic")
                 .MakeGenericMethod(new[] { type });
             return methodInfo.Invoke(this.instance, new object[] { name });
         }
