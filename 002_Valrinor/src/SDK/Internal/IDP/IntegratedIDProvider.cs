@@ -24,9 +24,12 @@ namespace Valrinor.SDK.Internal.IDP
 			{
 				var fb = Create(NZIdpAccount.NZIdpCode.Facebook);
 
-				fb.Initialize((success) => {
-					NZDebug.Verbose("FB Initialized");
-				});
+				if (fb != null)
+				{
+					fb.Initialize((success) => {
+						NZDebug.Verbose("FB Initialized");
+					});
+				}
 			}
 		}
 
