@@ -228,16 +228,19 @@ namespace Valrinor.SDK.Internal
                 }
                 catch (Exception e)
                 {
-                    // Only when no exceptionHandler is given is the result rewritten to
-                    // ClientException, with the uri and the message joined by CRLF, and an error
-                    // log sent. Otherwise the copied code and description stay and content keeps
-                    // its default.
+                    // The result is rewritten to ClientException, with the uri and the message
+                    // joined by CRLF. Only when no exceptionHandler is given is an error log sent;
+                    // otherwise exceptionHandler receives the result.
+                    result.code = NZResult.NZResultCode.ClientException;
+                    result.description = uri + "\r\n" + e.Message;
                     if (exceptionHandler == null)
                     {
-                        result.code = NZResult.NZResultCode.ClientException;
-                        result.description = uri + "\r\n" + e.Message;
                         SendAPIErrorLog(uri, result);
                         UnityEngine.Debug.LogException(e);
+                    }
+                    else
+                    {
+                        exceptionHandler(result);
                     }
                 }
 
@@ -299,12 +302,16 @@ namespace Valrinor.SDK.Internal
                 }
                 catch (Exception e)
                 {
+                    result.code = NZResult.NZResultCode.ClientException;
+                    result.description = uri + "\r\n" + e.Message;
                     if (exceptionHandler == null)
                     {
-                        result.code = NZResult.NZResultCode.ClientException;
-                        result.description = uri + "\r\n" + e.Message;
                         SendAPIErrorLog(uri, result);
                         UnityEngine.Debug.LogException(e);
+                    }
+                    else
+                    {
+                        exceptionHandler(result);
                     }
                 }
 
