@@ -242,6 +242,8 @@ namespace Valrinor.SDK.Internal
                         {
                             var instance = Activator.CreateInstance(metod.DeclaringType);
                             Base.NZDebug.Verbose(instance.ToString());
+                            metod.Invoke(instance, parameters);
+                            return;
                         }
                     }
                 }
@@ -348,6 +350,7 @@ namespace Valrinor.SDK.Internal
         {
             return new Action<T1, T2>((x,y) =>
             {
+                NZRawResult raw = null;
                 try
                 {
                     var result = (GalraLin.SDK.NZResult)(object)x;
@@ -407,11 +410,13 @@ namespace Valrinor.SDK.Internal
 					}
 
 					Base.NZDebug.Verbose(Base.NZJson.ObjectToJson(response));
-                    callback(NZRawResult.CreateFromRawData(result.code, result.description, Base.NZJson.JsonToObject<Dictionary<string, object>>(Base.NZJson.ObjectToJson(response))));
+                    raw = NZRawResult.CreateFromRawData(result.code, result.description, Base.NZJson.JsonToObject<Dictionary<string, object>>(Base.NZJson.ObjectToJson(response)));
+                    callback(raw);
                 }
                 catch (Exception e)
                 {
                     Base.NZDebug.Exception(e);
+                    if (raw == null) callback(NZRawResult.CreateFromException(e));
                 }
             });
         }
