@@ -43,6 +43,7 @@ namespace Valrinor.SDK.Internal
         private NZNativeSession client { get; set; }
         private bool initialized = false;
         private AutoResetEvent initializedEvent { get; set; }
+        private WebSocketServer server;
 
         private static DynamicAndroidJavaClass unity;
         private static DynamicAndroidJavaClass plugin;
@@ -65,6 +66,7 @@ namespace Valrinor.SDK.Internal
             WebSocketServer wssv;
 
             websocketPath = CreateSessionPath();
+            retryCount = 0;
 
             while (true)
             {
@@ -92,6 +94,7 @@ namespace Valrinor.SDK.Internal
             }
 
             NZDebug.Verbose("InterfaceBrokerWebSocket::SetupServer - PORT " + wssv.Port + ", LISTENEING " + wssv.IsListening);
+            server = wssv;
             return true;
         }
 
@@ -109,7 +112,7 @@ namespace Valrinor.SDK.Internal
                 plugin = new DynamicAndroidJavaClass (targetKlassName);
                 activity = unity.GetStatic ("currentActivity", DynamicAndroidJavaClass.GetAndroidJavaObjectType());
 
-                SetupServer();
+                if (!SetupServer()) return false;
 
                 object[] param = {activity, "ws://localhost:" + websocketPort + websocketPath};
 
@@ -117,12 +120,13 @@ namespace Valrinor.SDK.Internal
                 bool rv = plugin.CallStatic<bool>("initialize", param);
                 NZDebug.Verbose("JNINative::Initialize - " + rv);
                 
-                if(!rv) return false;
+                if(!rv) { server.Stop(); return false; }
                 NZDebug.Verbose("InterfaceBrokerWebSocket::Initialize - Begin Wait");
                 bool result = initializedEvent.WaitOne(3000);
                 if (!result)
                 {
                     NZDebug.Verbose("InterfaceBrokerWebSocket::Initialize - Wait timeout");
+                    server.Stop();
                     return false;
                 }
 
@@ -134,6 +138,7 @@ namespace Valrinor.SDK.Internal
             }
             catch(Exception e) {
                 NZDebug.Exception(e);
+                if (server != null) server.Stop();
                 return false;
             }
 
