@@ -16,7 +16,7 @@ namespace Valrinor.SDK.Internal {
         #endregion
 
         #region Queries
-        public bool isNotiMessage { get { return scheme.StartsWith("Noti://"); } }
+        public bool isNotiMessage { get { return scheme != null && scheme.StartsWith("Noti://"); } }
         #endregion
 
         #region Static
@@ -69,17 +69,21 @@ namespace Valrinor.SDK.Internal {
             try {
                 var obj = NZJson.JsonToObject<List<object>>(json);
 
+                rv.scheme = (string)obj[0];
                 var txno = (Dictionary<string, object>)obj[1];
+                rv.txNo = (int)txno["txNo"];
                 var result = (Dictionary<string, object>)obj[2];
 
                 rv.code = (int)result["status"];
                 rv.description = (string)result["desc"];
                 rv.content = (Dictionary<string, object>)result["content"];
-                rv.txNo = (int)txno["txNo"];
-                rv.scheme = (string)obj[0];
             }
             catch (Exception e) {
+                var scheme = rv.scheme;
+                var txNo = rv.txNo;
                 rv = CreateFromException(e);
+                rv.scheme = scheme;
+                rv.txNo = txNo;
             }
 
             return rv;
