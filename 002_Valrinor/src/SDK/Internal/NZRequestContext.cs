@@ -36,7 +36,7 @@ namespace Valrinor.SDK.Internal
         /// Produce (Used by task thread. Notify value to waiting thread.)
         /// </summary>
         public void Produce(T value) {
-            NZDebug.Verbose("Future<" + typeof(T).Name + ">::Produce : " + value.ToString());
+            NZDebug.Verbose("Future<" + typeof(T).Name + ">::Produce : " + value);
 
             if (hasValue) {
                 throw new InvalidOperationException("already has value");
