@@ -256,15 +256,17 @@ namespace Valrinor.SDK
                 {
                     var result = new Future<NZResult>();
 
-                    unityAccount = IntegratedIDProvider.Create(idpCode);
+                    var accountCandidate = IntegratedIDProvider.Create(idpCode);
                     
-                    unityAccount.Login(delegate (bool loginResult){
+                    accountCandidate.Login(delegate (bool loginResult){
                         if (!loginResult){
                             var resultCode = NZResult.Create(NZResult.NZResultCode.UserCanceled);
                             if (callback != null) callback.Invoke(resultCode);
                             result.Produce(resultCode);
                             return;
                         }
+
+                        unityAccount = accountCandidate;
 
                         var account = new NZIdpAccount(new Dictionary<string, object>{
                             { "idpCode", unityAccount.idpCode },
