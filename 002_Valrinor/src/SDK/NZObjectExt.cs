@@ -13,7 +13,7 @@ namespace Valrinor.SDK
 	        object value;
 	        if (dictionary.TryGetValue(key, out value)) {
 	            try {
-	                return typeof(TReturn) == typeof(long) ? (TReturn)(object) Convert.ToInt64(value) : (TReturn) value;
+	                return typeof(TReturn) == typeof(long) ? (TReturn)(object) Convert.ToInt64(value) : typeof(TReturn) == typeof(int) ? (TReturn)(object) Convert.ToInt32(value) : (TReturn) value;
 	            }
 	            catch (InvalidCastException) {
 	                NZDebug.Debug("InvalidCasting : " + key + " / " + value.ToString() + " / " + value.GetType().Name + " -> " + typeof(TReturn).Name);
@@ -29,9 +29,9 @@ namespace Valrinor.SDK
 	    public static TReturn GetEnumValueOrDefault<TKey, TReturn>(this NZObject<TKey,object> dictionary, TKey key, TReturn defaultValue) {
 
 	    	string value = dictionary.GetValueOrDefault(key, string.Empty);
-	        foreach (TReturn e in Enum.GetValues(typeof(TReturn))) {
-	            if (e.ToString().ToLower() == value.ToLower())
-	            	return e;
+	        foreach (string name in Enum.GetNames(typeof(TReturn))) {
+	            if (name.ToLower() == value.ToLower())
+	            	return (TReturn) Enum.Parse(typeof(TReturn), name);
 	        }
 	        return defaultValue;
 	    }

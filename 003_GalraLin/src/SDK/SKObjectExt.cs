@@ -47,10 +47,10 @@ namespace GalraLin.SDK
         {
             string text = dictionary.GetValueOrDefault(key, String.Empty);
 
-            foreach (var value in Enum.GetValues(typeof(TReturn)))
+            foreach (var name in Enum.GetNames(typeof(TReturn)))
             {
-                if (value.ToString().ToLower() == text.ToLower())
-                    return (TReturn)value;
+                if (name.ToLower() == text.ToLower())
+                    return (TReturn)Enum.Parse(typeof(TReturn), name);
             }
 
             return defaultValue;
