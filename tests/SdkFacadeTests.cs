@@ -121,6 +121,8 @@ namespace Tests
 			var starting = Wait<NZResult<List<NZPromotion>>>(cb => NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.STARTING, cb));
 			var promotion = starting.content.Single();
 			Assert.Equal(NZPromotion.NZPromotionApplyType.Click, promotion.applyType);
+			// a refused load (ending promotions come through LoadEndingPromotion) answers with its own code
+			Assert.Equal(4000, Wait<NZResult<List<NZPromotion>>>(cb => NZPromotion.LoadPromotions(NZPromotion.NZPromotionType.Ending, cb)).code);
 			Assert.Equal(2, Wait<NZResult<NZPromotion>>(cb => NZPromotion.LoadEndingPromotion(cb)).content.sequence);
 			Assert.True(Wait<NZResult>(cb => promotion.Apply(cb)).isSuccess);
 

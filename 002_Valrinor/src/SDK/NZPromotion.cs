@@ -44,7 +44,7 @@ namespace Valrinor.SDK {
 					return request;
 				}, (code, description, contents) => {
 					List<NZPromotion> promotions = new List<NZPromotion>();
-					NZDebug.Verbose(contents["promotions"].GetType().Name);
+					if ( code == NZResult.NZResultCode.Success ) NZDebug.Verbose(contents["promotions"].GetType().Name);
 					if ( code == NZResult.NZResultCode.Success && ((System.Collections.IList)contents["promotions"]).Count > 0 ) {
 						System.Collections.IList promotionList = (System.Collections.IList)contents["promotions"];
 						foreach (Dictionary<string,object> promotionDict in promotionList)
