@@ -39,9 +39,6 @@ namespace Valrinor.SDK
             NZLockGuard.Lock(listeners, delegate() {
                 NZSession.listeners.Remove(listener);    
             });
-            
-            InterfaceBroker
-                .UnregisterNotiHandler("Noti://Session.notifyOnlinePushMessage");
         }
 
         internal static void UnregisterOnlinePushListeners()
