@@ -51,6 +51,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AResumeThatCannotReachTheSessionServerAnswersAFailure()
+		{
+			sdk.SignIn();
+			Assert.True(Wait<NZResult>(cb => NZApplication.Pause(cb)).isSuccess);
+			GalraLin.Internal.NZCore.instance.configuration.Override(new Dictionary<string, object> { { "sessionUrl", "ws://127.0.0.1:1/session" } });
+			Assert.False(Wait<NZResult>(cb => NZApplication.Resume(cb)).isSuccess);
+		}
+
+		[Fact]
 		public void AnIdpTokenAuthorizesAndUnauthorizeOrUnregisterSignsOut()
 		{
 			sdk.FreshDevice();

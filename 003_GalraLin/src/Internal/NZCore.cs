@@ -261,6 +261,11 @@ namespace GalraLin.Internal
             string url = (string)NZCore.instance.configuration["sessionUrl"];
             _sessionConnection.Open(url, (NZResult x) =>
             {
+                if (!x.isSuccess)
+                {
+                    if (callback != null) callback(x, x);
+                    return;
+                }
                 UpdateInfodesk((NZResult infodeskResult) =>
                 {
                     if (infodeskResult.isSuccess)
@@ -421,6 +426,7 @@ namespace GalraLin.Internal
                         _account = NZAccount.CreateDeviceAccount(userId, accessToken);
                         ConnectAndUpdateInfodeskAndLogin(account, _authData, (NZResult infodeskRes, NZResult result) =>
                         {
+                            if (result == null) result = infodeskRes;
                             if (result.isSuccess)
                                 NZDebug.Debug("NZCore::Resume result : " + result.ToString());
                             else
@@ -446,6 +452,7 @@ namespace GalraLin.Internal
             {
                 ConnectAndUpdateInfodeskAndLogin(account, _authData, (NZResult infodeskRes, NZResult result) =>
                 {
+                    if (result == null) result = infodeskRes;
                     if (result.isSuccess)
                         NZDebug.Debug("NZCore::Resume result : " + result.ToString());
                     else
@@ -479,7 +486,10 @@ namespace GalraLin.Internal
                             callback(result);
                     }
                     else
+                    {
                         NZDebug.Error("NZCore::UpdateLocalPlayer result : " + result.ToString());
+                        callback(result);
+                    }
                 }
                 catch (System.Exception e)
                 {
@@ -576,7 +586,7 @@ namespace GalraLin.Internal
             }
             else
             {
-                NZSessionRequest request = NZSessionRequest.HeartbeatRequest(_authData, _heartbeatSequence, (long)(_heartbeatInterval * 1000));
+                NZSessionRequest request = NZSessionRequest.HeartbeatRequest(_authData, _heartbeatSequence++, (long)(_heartbeatInterval * 1000));
                 SendRequest(request, null);
 
                 // 만료 20분 전 ZAT 갱신
@@ -731,7 +741,7 @@ namespace GalraLin.Internal
                         {
                             var infodeskDic = NZJson.JsonToObject<Dictionary<string, object>>(httpResponse);
                           
-                            if (infodeskDic["content"] != null)
+                            if (infodeskDic.ContainsKey("content") && infodeskDic["content"] != null)
                                 _infodesk = new NZInfodesk((Dictionary<string, object>)infodeskDic["content"]);
 
                             if (infodeskDic.ContainsKey("status"))
@@ -766,7 +776,7 @@ namespace GalraLin.Internal
                     {
                         var infodeskDic = NZJson.JsonToObject<Dictionary<string, object>>(text);
 
-                        if (infodeskDic["content"] != null)
+                        if (infodeskDic.ContainsKey("content") && infodeskDic["content"] != null)
                             _infodesk = new NZInfodesk((Dictionary<string, object>)infodeskDic["content"]);
 
                         if (infodeskDic.ContainsKey("status"))

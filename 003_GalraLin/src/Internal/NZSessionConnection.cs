@@ -76,6 +76,17 @@ namespace GalraLin.Internal
         private void OnClose(object sender, CloseEventArgs e)
         {
             NZDebug.Verbose("WebSocket::OnClose - " + e.WasClean + " / " + e.Reason);
+            // 연결 실패는 OnError 없이 OnClose 로만 온다
+            lock (this) {
+                if (openCallback != null && sender == ws)
+                {
+                    NZCore.instance.asyncManager.QueueOnMainThread(() =>
+                    {
+                        if (openCallback != null) openCallback(new NZResult((int)NZPlatformErrorCode.NetworkError, e.Reason));
+                        openCallback = null;
+                    });
+                }
+            }
         }
 
         public void Close()
