@@ -168,7 +168,12 @@ namespace GalraLin.Internal
                 if (uri.Equals(keyOnlinePushMessageUri_v1, StringComparison.OrdinalIgnoreCase) ||
                     uri.Equals(keyOnlinePushMessageUri_v2, StringComparison.OrdinalIgnoreCase))
                 {
-                    foreach (var listener in onlinePushListenerList)
+                    Action<string, Dictionary<string, object>>[] listeners;
+                    lock (onlinePushListenerList)
+                    {
+                        listeners = onlinePushListenerList.ToArray();
+                    }
+                    foreach (var listener in listeners)
                     {
                         NZCore.instance.RunOnMainThread(() =>
                         {
@@ -299,10 +304,10 @@ namespace GalraLin.Internal
 
                 var message = transaction.request.RequestString();
                 NZDebug.Debug("NZSessionConnection::Send(" + message + ")");
-                ws.Send(message);
                 if (callback != null) { 
                     transaction.StartTimeoutTimer((v) => OnTimeout(v)); 
                 }   
+                ws.Send(message);
             }
             catch (Exception e)
             {
@@ -346,7 +351,10 @@ namespace GalraLin.Internal
         {
             try
             {
-                onlinePushListenerList.Add(listener);
+                lock (onlinePushListenerList)
+                {
+                    onlinePushListenerList.Add(listener);
+                }
             }
             catch (Exception e)
             {
@@ -358,7 +366,10 @@ namespace GalraLin.Internal
         {
             try
             {
-                onlinePushListenerList.Remove(listener);
+                lock (onlinePushListenerList)
+                {
+                    onlinePushListenerList.Remove(listener);
+                }
             }
             catch (Exception e)
             {
