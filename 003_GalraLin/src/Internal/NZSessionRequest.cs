@@ -691,7 +691,7 @@ namespace GalraLin.Internal {
                 body.Add(NZSessionRequest.keyAppSecret, NZCore.instance.configuration.appSecret);
                 body.Add(NZSessionRequest.keyIdpId, account.userId);      // UserID
                 body.Add(NZSessionRequest.keyDeviceId, NZSystemInternal.instance.deviceId);
-                body.Add(NZSessionRequest.keySerialNo, NZSystemInternal.instance.os);
+                body.Add(NZSessionRequest.keySerialNo, NZSystemInternal.instance.serialNo);
                 body.Add(NZSessionRequest.keyAccessToken, account.accessToken);  // GSP - ServiceAuthCode
 
                 body.Add(NZSessionRequest.keyCountry, NZSystemInternal.instance.countryCode);
@@ -735,7 +735,7 @@ namespace GalraLin.Internal {
                 body.Add(NZSessionRequest.keyAppSecret, NZCore.instance.configuration.appSecret);
                 body.Add(NZSessionRequest.keyIdpId, account.userId);      // UserID
                 body.Add(NZSessionRequest.keyDeviceId, NZSystemInternal.instance.deviceId);
-                body.Add(NZSessionRequest.keySerialNo, NZSystemInternal.instance.os);
+                body.Add(NZSessionRequest.keySerialNo, NZSystemInternal.instance.serialNo);
                 body.Add(NZSessionRequest.keyAccessToken, account.accessToken);  // Steam - SteamID
 
                 body.Add(NZSessionRequest.keyCountry, NZSystemInternal.instance.countryCode);
