@@ -38,7 +38,9 @@ namespace GalraLin.Internal {
         var nics = NetworkInterface.GetAllNetworkInterfaces();
         for (int i = 0; i < nics.Length; i++) {
           var nic = nics[i];
-          return nic.GetPhysicalAddress().ToString();
+          var address = nic.GetPhysicalAddress().ToString();
+          if (!string.IsNullOrEmpty(address))
+            return address;
         }
       } catch (Exception e) {
         NZDebug.Exception(e);
