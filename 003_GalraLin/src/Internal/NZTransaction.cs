@@ -6,6 +6,9 @@ using GalraLin.Common;
 
 namespace GalraLin.Internal {
   public sealed class NZTransaction {
+    private static readonly Random _random = new Random();
+    private static readonly object _randomLock = new object();
+
     private int _transactionNo;
     private NZSessionRequest _request;
     private Action<NZResult, Dictionary<string, object>> _callback;
@@ -36,7 +39,9 @@ namespace GalraLin.Internal {
     }
 
     internal NZTransaction(NZSessionRequest request, Action<NZResult, Dictionary<string, object>> callback) {
-      _transactionNo = new Random(Convert.ToInt32(DateTime.Now.Ticks % int.MaxValue)).Next();
+      lock (_randomLock) {
+        _transactionNo = _random.Next();
+      }
       _transactionNo += 1;
 
       request.transactionNo = _transactionNo;
