@@ -163,9 +163,9 @@ namespace GalraLin.SDK
 
         public override string ToString()
         {
-            if (idpCode.Equals(NZIdpCode.AppleGameCenter))
+            if (NZIdpCode.AppleGameCenter.Equals(idpCode))
                 return "{" + string.Format("\"idpCode\":\"{0}\",\"userId\":\"{1}\",\"publicKeyUrl\":\"{2}\",\"signature\":\"{3}\",\"salt\":\"{4}\",\"timestamp\":{5}", idpCode, userId, publicKeyUrl, signature, salt, timestamp) + "}";
-            else if (idpCode.Equals(NZIdpCode.GSP))
+            else if (NZIdpCode.GSP.Equals(idpCode))
                 return "{" + string.Format("\"idpCode\":\"{0}\",\"userId\":\"{1}\",\"accessToken\":\"{2}\",\"gspAppId\":\"{3}\",\"gspAppSecret\":\"{4}\"", idpCode, userId, accessToken, gspAppId, gspAppSecret) + "}";
             else
                 return "{" + string.Format("\"idpCode\":\"{0}\",\"userId\":\"{1}\",\"accessToken\":\"{2}\"", idpCode, userId, accessToken) + "}";
