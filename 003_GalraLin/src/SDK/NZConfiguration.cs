@@ -94,6 +94,7 @@ namespace GalraLin.SDK
 		public string market {
 			get {
 				var market = this.GetValueOrDefault<string, string> (keyMarket, null);
+				if (string.IsNullOrEmpty (market)) return market;
 				return market.Substring (0, 1).ToLower () + market.Substring (1);
 			}
 		}
@@ -255,7 +256,7 @@ namespace GalraLin.SDK
 				this [keyInfodeskUrl] = infodeskUrl ?? InfodeskUrl (serverZone, serverType);
 				this [keySessionUrl] = sessionUrl ?? SessionUrl (serverZone, serverType);
 				this [keyOpenApiUrl] = openApiUrl ?? OpenApiUrl (serverZone, serverType);
-				NZDebug.logLevel = (NZDebugLevel)Enum.Parse (typeof(NZDebugLevel), (string)this [keyDebugLevel]);
+				NZDebug.logLevel = (NZDebugLevel)Enum.Parse (typeof(NZDebugLevel), (string)this [keyDebugLevel], true);
 			} catch (Exception e) {
 				NZDebug.Exception (e);
 			}
