@@ -18,7 +18,9 @@ namespace GalraLin.SDK
 		{
 			NZDebug.Verbose ("NZGameServer::Request : " + uri);
 			NZGameServerSession.instance.SendRequest (new NZSessionRequest (uri, header, body), (NZResult result, Dictionary<string, object> content) => {
-				callback (result, content);
+				if (callback != null) {
+					callback (result, content);
+				}
 			});
 		}
 
