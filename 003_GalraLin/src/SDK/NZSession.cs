@@ -59,6 +59,10 @@ namespace GalraLin.SDK
 				listener(message);
 			};
 
+			// A listener that is already registered keeps its existing wrapper.
+			if (listener != null && listenerPair.ContainsKey(listener))
+				return;
+
 			// A null listener makes this indexer throw ArgumentNullException before anything is
 			// added to the connection.
 			listenerPair[listener] = pair;
