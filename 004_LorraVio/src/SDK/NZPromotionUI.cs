@@ -50,9 +50,10 @@ namespace LorraVio.SDK
 
 			IEnumerator LoadImage(string url)
 			{
+				var index = cursor;
 				var www = new WWW(url);
 				yield return www;
-				if(www.error == null)
+				if(www.error == null && index == cursor)
 				{
 					image = www.texture;
 				}
