@@ -188,8 +188,7 @@ public class PopupScheduler : GameBehaviour
 
 	private void MoveAllToWaitingList()
 	{
-		int num = 11;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < (int)PopupScheduler.PopupType.MAX; i++)
 		{
 			this.RequestShow(new PopupScheduler.PopupType[]
 			{
@@ -264,12 +263,11 @@ public class PopupScheduler : GameBehaviour
 		{
 			return;
 		}
-		int num = 11;
 		if (this.waitingDic.Count == 0)
 		{
 			return;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < (int)PopupScheduler.PopupType.MAX; i++)
 		{
 			PopupScheduler.PopupType popupType = (PopupScheduler.PopupType)i;
 			if (this.waitingDic.ContainsKey(popupType))
