@@ -26,46 +26,46 @@ public class COM_ProfileGiftHistory : GameBehaviour {
 			this.contents.SetActive(false);
 		}
 		Helper.LoadingAttacher.ATTACH(this.gameObject);
-		global::UserProfileCacheManager.Inst.Load(characterId, new System.Action<InfoRule.UserProfile>(this.Load), false);
+		global::UserProfileCacheManager.Inst.Load(characterId, this.Load, false);
 	}
 
 	private void Load(InfoRule.UserProfile profile) {
 		if (profile == null) {
 			Helper.LoadingAttacher.DEATTACH(this.gameObject);
-			ProfileController component = UnityEngine.Object.FindObjectOfType<ProfileController>();
-			if (component != null) {
-				component.OnClick_Close();
+			ProfileController profileController = UnityEngine.Object.FindObjectOfType<ProfileController>();
+			if (profileController != null) {
+				profileController.OnClick_Close();
 			}
 			return;
 		}
 		this.contents.SetActive(true);
 		if (profile.characterItem != null) {
-			DBTable table = DBManager.Inst.GetTable("item");
-			int num = Mathf.Min(3, profile.characterItem.Length);
-			for (int i = 0; i < num; i++) {
+			DBTable itemTable = DBManager.Inst.GetTable("item");
+			int effectCount = Mathf.Min(3, profile.characterItem.Length);
+			for (int i = 0; i < effectCount; i++) {
 				this.labelEffectName[i].gameObject.SetActive(true);
 				this.labelEffectExpires[i].gameObject.SetActive(true);
-				int num2 = table.Get<int>(profile.characterItem[i].id, "type");
-				if (num2 == 1) {
+				int itemType = itemTable.Get<int>(profile.characterItem[i].id, "type");
+				if (itemType == 1) {
 					this.labelEffectName[i].text = string.Format(LanguageTable.Inst.Get("profile:boost01", null), 2);
 				}
-				else if (num2 == 2) {
+				else if (itemType == 2) {
 					this.labelEffectName[i].text = string.Format(LanguageTable.Inst.Get("profile:boost02", null), 2);
 				}
-				else if (num2 == 3) {
+				else if (itemType == 3) {
 					this.labelEffectName[i].text = string.Format(LanguageTable.Inst.Get("profile:boost03", null), 1);
 				}
 				else {
 					this.labelEffectName[i].text = "-";
 				}
-				int num3 = (int)Mathf.Max(0f, (float)(profile.characterItem[i].expire - Main.Inst.serverTime.GetCurrentServerTime()));
-				Debug.LogWarning(string.Format("### Gift Effects: {0}, {1}sec", num2, num3));
+				int remainSeconds = (int)Mathf.Max(0f, profile.characterItem[i].expire - Main.Inst.serverTime.GetCurrentServerTime());
+				Debug.LogWarning(string.Format("### Gift Effects: {0}, {1}sec", itemType, remainSeconds));
 				GameBehaviour monoBehaviour = base.gameObject.AddComponent<GameBehaviour>();
 				this.timerBehaviours.Add(monoBehaviour);
-				Helper.LabelTimer.ATTACH(monoBehaviour, this.labelEffectExpires[i], num3, Common.TimeDisplayType.HourMinSec, Common.TimerType.DAY_TYPE);
-				base.StartCoroutine(this.FinishTime(this.labelEffectName[i], this.labelEffectExpires[i], num3, monoBehaviour));
+				Helper.LabelTimer.ATTACH(monoBehaviour, this.labelEffectExpires[i], remainSeconds, Common.TimeDisplayType.HourMinSec, Common.TimerType.DAY_TYPE);
+				base.StartCoroutine(this.FinishTime(this.labelEffectName[i], this.labelEffectExpires[i], remainSeconds, monoBehaviour));
 			}
-			for (int j = num; j < 3; j++) {
+			for (int j = effectCount; j < 3; j++) {
 				this.labelEffectName[j].gameObject.SetActive(false);
 				this.labelEffectExpires[j].gameObject.SetActive(false);
 			}
@@ -79,34 +79,34 @@ public class COM_ProfileGiftHistory : GameBehaviour {
 			this.labelEmptyEffect.gameObject.SetActive(true);
 		}
 		if (profile.recentGift != null) {
-			DBTable table2 = DBManager.Inst.GetTable("item");
-			int num4 = profile.recentGift.Length;
-			int num5 = 0;
-			for (num5 = 0; num5 < num4; num5++) {
-				DB_Item dB_Item = table2.Mapping<DB_Item>(profile.recentGift[num5].itemId);
-				GameObject gameObject = Util.Instantiate(this.prefabRow, this.scrollGrid.gameObject);
-				gameObject.SetActive(true);
-				COM_GiftRecordRow component2 = gameObject.GetComponent<COM_GiftRecordRow>();
-				component2.sprItem.spriteName = dB_Item.resource;
-				component2.labelItemName.text = LanguageTable.Inst.Get(string.Format("item:{0}", dB_Item.resource), null);
-				if (dB_Item.chip_gift > 0) {
-					component2.labelItemDesc.text = string.Format(LanguageTable.Inst.Get(string.Format("item:desc_{0}", dB_Item.resource), null), dB_Item.chip_gift);
+			DBTable itemTable = DBManager.Inst.GetTable("item");
+			int giftCount = profile.recentGift.Length;
+			int row = 0;
+			for (row = 0; row < giftCount; row++) {
+				DB_Item item = itemTable.Mapping<DB_Item>(profile.recentGift[row].itemId);
+				GameObject rowObject = Util.Instantiate(this.prefabRow, this.scrollGrid.gameObject);
+				rowObject.SetActive(true);
+				COM_GiftRecordRow giftRow = rowObject.GetComponent<COM_GiftRecordRow>();
+				giftRow.sprItem.spriteName = item.resource;
+				giftRow.labelItemName.text = LanguageTable.Inst.Get(string.Format("item:{0}", item.resource), null);
+				if (item.chip_gift > 0) {
+					giftRow.labelItemDesc.text = string.Format(LanguageTable.Inst.Get(string.Format("item:desc_{0}", item.resource), null), item.chip_gift);
 				}
 				else {
-					component2.labelItemDesc.text = LanguageTable.Inst.Get(string.Format("item:desc_{0}", dB_Item.resource), null);
+					giftRow.labelItemDesc.text = LanguageTable.Inst.Get(string.Format("item:desc_{0}", item.resource), null);
 				}
-				component2.labelUserName.text = profile.recentGift[num5].characterName;
-				component2.characterId = profile.recentGift[num5].characterId;
-				TextureCacheManager.Inst.Attach(component2.textureUser, profile.recentGift[num5].characterThumb, 280, 280, FilterMode.Bilinear);
+				giftRow.labelUserName.text = profile.recentGift[row].characterName;
+				giftRow.characterId = profile.recentGift[row].characterId;
+				TextureCacheManager.Inst.Attach(giftRow.textureUser, profile.recentGift[row].characterThumb, 280, 280, FilterMode.Bilinear);
 			}
-			while (num5 < 4) {
-				GameObject gameObject2 = Util.Instantiate(this.prefabRowDummy, this.scrollGrid.gameObject);
-				gameObject2.SetActive(true);
-				num5++;
+			while (row < 4) {
+				GameObject dummyRow = Util.Instantiate(this.prefabRowDummy, this.scrollGrid.gameObject);
+				dummyRow.SetActive(true);
+				row++;
 			}
 			this.scrollGrid.Reposition();
 			this.scrollGrid.transform.parent.GetComponent<UIScrollView>().ResetPosition();
-			this.labelEmptyGift.gameObject.SetActive((num4 == 0) ? true : false);
+			this.labelEmptyGift.gameObject.SetActive(giftCount == 0);
 		}
 		else {
 			this.labelEmptyGift.gameObject.SetActive(true);
