@@ -68,50 +68,49 @@ public class PriceAniController : MonoBehaviour
 
 	private void UpdateWinMoney(long money)
 	{
-		double num = 0.0;
-		double num2 = (double)money;
-		int num3 = 60;
-		if (num2 < 120000.0)
+		double wonMoney = money;
+		int countSec = countMaxSec;
+		if (wonMoney < 120000.0)
 		{
-			num3 = (int)(money / 2000L) + 1;
-			if (num3 < 5)
+			countSec = (int)(money / countPerSec) + 1;
+			if (countSec < countMinSec)
 			{
-				num3 = 5;
+				countSec = countMinSec;
 			}
 		}
-		num = num2 / (double)num3;
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("onupdate", "ChangeValue");
-		hashtable.Add("from", num);
-		hashtable.Add("to", num2);
-		hashtable.Add("oncomplete", "Stop");
-		hashtable.Add("time", num3);
-		hashtable.Add("easetype", iTween.EaseType.linear);
-		this.label.text = ((long)num).ToString("###,###,###,##0");
-		iTween.ValueTo(base.gameObject, hashtable);
-		UISprite component = this.tfPriceBg.GetComponent<UISprite>();
-		float d = this.priceBgMinScaleX;
-		float num4 = (float)(this.label.localSize.x + (float)this.priceBgOffset * 2f) / component.localSize.x;
-		if (num4 > 1f)
+		double startValue = wonMoney / countSec;
+		Hashtable valueArgs = new Hashtable();
+		valueArgs.Add("onupdate", "ChangeValue");
+		valueArgs.Add("from", startValue);
+		valueArgs.Add("to", wonMoney);
+		valueArgs.Add("oncomplete", "Stop");
+		valueArgs.Add("time", countSec);
+		valueArgs.Add("easetype", iTween.EaseType.linear);
+		this.label.text = ((long)startValue).ToString("###,###,###,##0");
+		iTween.ValueTo(base.gameObject, valueArgs);
+		UISprite priceBg = this.tfPriceBg.GetComponent<UISprite>();
+		float scale = this.priceBgMinScaleX;
+		float fitScale = (this.label.localSize.x + this.priceBgOffset * 2f) / priceBg.localSize.x;
+		if (fitScale > 1f)
 		{
-			d = 1f;
+			scale = 1f;
 		}
-		else if (this.priceBgMinScaleX < num4)
+		else if (this.priceBgMinScaleX < fitScale)
 		{
-			d = num4;
+			scale = fitScale;
 		}
-		this.tfPriceBg.localScale = new Vector2(d, d);
-		Hashtable hashtable2 = new Hashtable();
-		hashtable2.Add("scale", new Vector3(1f, 1f, 1f));
-		hashtable2.Add("time", num3);
-		hashtable2.Add("easetype", iTween.EaseType.linear);
-		iTween.ScaleTo(this.tfPriceBg.gameObject, hashtable2);
-		this.label.transform.localScale = new Vector2(d, d);
-		Hashtable hashtable3 = new Hashtable();
-		hashtable3.Add("scale", new Vector3(1f, 1f, 1f));
-		hashtable3.Add("time", num3);
-		hashtable3.Add("easetype", iTween.EaseType.linear);
-		iTween.ScaleTo(this.label.gameObject, hashtable3);
+		this.tfPriceBg.localScale = new Vector2(scale, scale);
+		Hashtable bgScaleArgs = new Hashtable();
+		bgScaleArgs.Add("scale", new Vector3(1f, 1f, 1f));
+		bgScaleArgs.Add("time", countSec);
+		bgScaleArgs.Add("easetype", iTween.EaseType.linear);
+		iTween.ScaleTo(this.tfPriceBg.gameObject, bgScaleArgs);
+		this.label.transform.localScale = new Vector2(scale, scale);
+		Hashtable labelScaleArgs = new Hashtable();
+		labelScaleArgs.Add("scale", new Vector3(1f, 1f, 1f));
+		labelScaleArgs.Add("time", countSec);
+		labelScaleArgs.Add("easetype", iTween.EaseType.linear);
+		iTween.ScaleTo(this.label.gameObject, labelScaleArgs);
 	}
 
 	public void TweenStop()
