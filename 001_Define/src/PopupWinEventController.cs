@@ -21,14 +21,13 @@ public class PopupWinEventController : MonoBehaviour
 
 	private void Start()
 	{
-		Transform transform = this.transform;
-		UILabel component = transform.Find("Window/ScatterLabel").GetComponent<UILabel>();
-		UITexture component2 = transform.Find("Window/ScatterIcon").GetComponent<UITexture>();
-		DB_Slot dB_Slot = ISingleton<DBManager>.Inst.GetTable("slot").Mapping<DB_Slot>(this.slotId);
-		string text = string.Format("event_icon_{0}", this.eventThumb);
-		component.text = ISingleton<LanguageTable>.Inst.Get(string.Format("scatter:complete_{0}10", dB_Slot.theme_id), null);
-		component2.mainTexture = AssetBundleManager.getAsset<Texture2D>(string.Format("AssetBundles/InGame_Slot{0:00}/EventIcons/{1}", dB_Slot.theme_id, text), text, "InGame_Slot");
-		this.priceAni = transform.Find("Window/Price").GetComponent<PriceAniController>();
+		UILabel scatterLabel = this.transform.Find("Window/ScatterLabel").GetComponent<UILabel>();
+		UITexture scatterIcon = this.transform.Find("Window/ScatterIcon").GetComponent<UITexture>();
+		DB_Slot slot = ISingleton<DBManager>.Inst.GetTable("slot").Mapping<DB_Slot>(this.slotId);
+		string iconName = string.Format("event_icon_{0}", this.eventThumb);
+		scatterLabel.text = ISingleton<LanguageTable>.Inst.Get(string.Format("scatter:complete_{0}10", slot.theme_id), null);
+		scatterIcon.mainTexture = AssetBundleManager.getAsset<Texture2D>(string.Format("AssetBundles/InGame_Slot{0:00}/EventIcons/{1}", slot.theme_id, iconName), iconName, "InGame_Slot");
+		this.priceAni = this.transform.Find("Window/Price").GetComponent<PriceAniController>();
 		this.priceAni.Init();
 		this.priceAni.StartAni(this.won, null);
 		BackButtonController.Inst.Register(this, new Action(this.OnClick_Exit), true);
