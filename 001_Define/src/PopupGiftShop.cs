@@ -347,11 +347,11 @@ public class PopupGiftShop : MonoBehaviour
 
     private bool IsEnoughGoods(bool isSingle)
     {
-        int value2 = isSingle ? value : value * (otherCount + 1);
+        int cost = isSingle ? value : value * (otherCount + 1);
         if( isChip )
-            return Main.Inst.gameManager.UserMgr.AvailableUseChip( value2 );
+            return Main.Inst.gameManager.UserMgr.AvailableUseChip( cost );
         else 
-            return Main.Inst.gameManager.UserMgr.AvailableUseTicket( value2 );
+            return Main.Inst.gameManager.UserMgr.AvailableUseTicket( cost );
     }
     
     private bool CheckNpcCondition(bool isSingle)
