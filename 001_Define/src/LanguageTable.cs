@@ -140,8 +140,8 @@ public class LanguageTable : ISingleton<LanguageTable>
             bool isValid = false;
             // A saved code is kept only if it matches a code in the language table; otherwise it
             // is cleared so that the device language decides.
-            var savedLanguageTable = DBManager.Inst.GetTable("language");
-            var dbLanguageArray = savedLanguageTable != null ? savedLanguageTable.MappingArray<DB_Language>() : null;
+            var languageTable = DBManager.Inst.GetTable("language");
+            var dbLanguageArray = languageTable != null ? languageTable.MappingArray<DB_Language>() : null;
             for (int i = 0, max = dbLanguageArray == null ? 0 : dbLanguageArray.Length; i < max; ++i)
             {
                 var item = dbLanguageArray[i];
