@@ -85,6 +85,9 @@ public static partial class Scenes
 		{
 			var other = Field(go.GetComponent<ProfileController>(), "ComOtherInfo") as COM_ProfileOtherInfo;
 			Parts(Sized(Sized(Sized(other, "btnLike", 2), "btnJoin", 2), "btnFriend", 3), 0);
+			// the gift history shows up to three gift effects, each a name and its time left
+			var gifts = Field(go.GetComponent<ProfileController>(), "ComGiftHistory") as COM_ProfileGiftHistory;
+			Parts(Sized(Sized(gifts, "labelEffectName", 3), "labelEffectExpires", 3), 0);
 			// the edit window's text boxes show their values on their labels
 			var edit = (COM_ProfileEdit)Field(go.GetComponent<ProfileController>(), "ComEdit");
 			Labelled(edit.inputUserName, edit.inputAge, edit.inputLocation, edit.inputGreeting);

@@ -213,6 +213,10 @@ namespace Tests
 
 			Click("ProfileController.SHOW", ProfileController.Type.MyInfo);
 			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
+			Click("ProfileController.OnClick_GiftHistory");   // no gift effects: their three rows are hidden
+			SdkServer.Until(() => Find<COM_ProfileGiftHistory>() != null && !Find<COM_ProfileGiftHistory>().labelEffectExpires[2].gameObject.activeSelf);
+			Click("ProfileController.OnClick_Back");
+			SdkServer.Until(() => Find<COM_ProfileMyInfo>() != null);
 			Click("ProfileController.OnClick_Close");
 			SdkServer.Until(() => Find<ProfileController>() == null);
 
