@@ -51,6 +51,13 @@ namespace Tests
 			SdkServer.Until(() => LoginButtons() == true);
 		}
 
+		// frames for `seconds` of game time
+		protected static void Wait(float seconds)
+		{
+			float end = Time.time + seconds;
+			SdkServer.Until(() => Time.time >= end);
+		}
+
 		protected static void WaitLobby()
 		{
 			SdkServer.Until(() => Scene == "Lobby" && SceneLobbyV2.Inst != null);

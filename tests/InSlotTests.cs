@@ -56,8 +56,7 @@ namespace Tests
 				EngineHost.Frame();
 				EngineHost.Frame();
 			}
-			float end = Time.time + 1f;
-			SdkServer.Until(() => Time.time >= end);
+			Wait(1f);
 			Assert.True(bottom.backgroundOpened.gameObject.activeSelf);
 		}
 

@@ -28,13 +28,6 @@ namespace Tests
 			Wait(1.5f);
 		}
 
-		// frames for `seconds` of game time
-		static void Wait(float seconds)
-		{
-			float end = Time.time + seconds;
-			SdkServer.Until(() => Time.time >= end);
-		}
-
 		// answers the yes/no popup once it shows (its buttons are wired in its Start)
 		static void Answer(bool yes)
 		{

@@ -155,8 +155,7 @@ namespace Tests
 			SdkServer.Until(() => spins.Count >= 1);
 			GameSlot.SetNextGrid(sdk.Server.Game, LosingGrid);
 			SdkServer.Until(() => Slot.slotState == SLOT_STATE.READY);
-			float soon = Time.time + 1.5f;   // the next spin waits the auto interval (SlotController.AutoIntervalTime)
-			SdkServer.Until(() => Time.time >= soon);
+			Wait(1.5f);   // the next spin waits the auto interval (SlotController.AutoIntervalTime)
 			Assert.Single(spins);
 			SdkServer.Until(() => spins.Count >= 2);
 			Click("AutoButtonController.OnClick");
@@ -297,8 +296,7 @@ namespace Tests
 
 			JoinSlotFromLobby(Object.FindObjectsOfType<LobbyMainAllSlotBannerController>().First(b => b.GetSlotData() != null));
 			BackToLobby(() => true);   // the notices were seen today
-			float end = Time.time + 3;
-			SdkServer.Until(() => Time.time >= end);
+			Wait(3);
 			Assert.Null(Object.FindObjectOfType<PackagePopupData>());
 		}
 	

@@ -20,13 +20,6 @@ namespace Tests
 		static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 		static string Text(string key) { return ISingleton<LanguageTable>.Inst.Get(key); }
 
-		// frames for `seconds` of game time
-		static void Wait(float seconds)
-		{
-			float end = Time.time + seconds;
-			SdkServer.Until(() => Time.time >= end);
-		}
-
 		// a friend's profile, opened from the friends list
 		void OpenFriendsProfile(Account friend)
 		{
