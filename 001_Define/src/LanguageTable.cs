@@ -141,8 +141,8 @@ public class LanguageTable : ISingleton<LanguageTable>
             // A saved code is kept only if it matches a code in the language table; otherwise it
             // is cleared so that the device language decides.
             var languageTable = DBManager.Inst.GetTable("language");
-            var dbLanguageArray = languageTable != null ? languageTable.MappingArray<DB_Language>() : null;
-            for (int i = 0, max = dbLanguageArray == null ? 0 : dbLanguageArray.Length; i < max; ++i)
+            var dbLanguageArray = languageTable != null ? languageTable.MappingArray<DB_Language>() : new DB_Language[0];
+            for (int i = 0, max = dbLanguageArray.Length; i < max; ++i)
             {
                 var item = dbLanguageArray[i];
 
