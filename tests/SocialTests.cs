@@ -107,8 +107,13 @@ namespace Tests
 			lock (sdk.Server.Game.Sync)
 				Account.InviteRequests.AddRange(new[] { asker.CharacterId, pest.CharacterId });
 			OpenFriends();
+			Click("LobbyFriendsController.OnClick_Exit");   // closed and opened again, the window's request badge keeps up
+			SdkServer.Until(() => Find<LobbyFriendsController>() == null);
+			OpenFriends();
+			var badge = Find<LobbyFriendsController>().newIcon;
 			Click("LobbyFriendsController.OnClick_FriendRequests");
 			SdkServer.Until(() => Object.FindObjectsOfType<COM_FriendListSlot>().Length == 2);
+			SdkServer.Until(() => badge.activeSelf);
 			var rows = Object.FindObjectsOfType<COM_FriendListSlot>();
 			EngineHost.Frame();   // the rows' Start shows their buttons
 			rows.Single(r => r.FriendSlot.characterId == asker.CharacterId.ToString()).OnClick_Accept();
@@ -121,6 +126,7 @@ namespace Tests
 			Assert.Equal(new[] { Account.CharacterId }, asker.Friends);
 			Assert.Empty(Account.InviteRequests);
 			Assert.Empty(pest.Friends);
+			SdkServer.Until(() => !badge.activeSelf);
 		}
 
 		[Fact]
@@ -147,8 +153,7 @@ namespace Tests
 		public void AReportedPlayersProfileOpensWithTheReportCancelButton()
 		{
 			Lobby();
-			var friend = Other();
-			MakeFriends(Account, friend);
+			var friend = SeatedFriend();
 			OpenFriendsProfile(friend);
 			Click("COM_ProfileOtherInfo.OnClickReport");
 			Click("ProfileController.OnClick_Close");
@@ -157,6 +162,10 @@ namespace Tests
 			OpenFriendsProfile(friend);   // opened anew: the button's text agrees with its cancel sprite
 			var report = Private<UIButton>(Find<COM_ProfileOtherInfo>(), "btnReport");
 			Assert.Equal(ISingleton<LanguageTable>.Inst.Get("profile:report02", "REPORT CANCEL"), report.GetComponentInChildren<UILabel>(true).text);
+
+			Click("ProfileController.OnClick_Join");   // a table's players are read anew; the report stays
+			SeatedWith(friend);
+			Assert.True(Game.OthersMgr.IsBanUser(friend.CharacterId.ToString()));
 		}
 
 		[Fact]
@@ -273,6 +282,7 @@ namespace Tests
 			SdkServer.Until(() => Find<PopupSelect>() != null
 				&& Find<PopupSelect>().transform.Find("Window/DescLabel").GetComponent<UILabel>().text == ISingleton<LanguageTable>.Inst.Get("popup:err_invalid_argument"));
 			Assert.Equal("Neo", Account.Name);
+			Assert.Equal("Neo", User.name);   // the refused name is not kept as mine
 		}
 
 		// my profile's edit window, its fields filled (its Start)

@@ -32,6 +32,7 @@ public class COM_ProfileEdit : GameBehaviour {
 	private bool useUltimatePlugin = true;
 	
 	private bool[] isChangedField = new bool[6];
+	private InfoRule.UserInfo infoBeforeSave;
 
 	// 초기값 None.
 	private InfoRule.SEX_TYPE sexType = InfoRule.SEX_TYPE.None;
@@ -97,6 +98,7 @@ public class COM_ProfileEdit : GameBehaviour {
 		{
 			InfoRule.UserInfo myInfo = new InfoRule.UserInfo ();
 			myInfo = Main.Inst.gameManager.UserMgr.User;
+			infoBeforeSave = Util.CloneObject<InfoRule.UserInfo>(myInfo);
 			myInfo.name = inputUserName.value;
 			myInfo.message = inputGreeting.value;
 			myInfo.location = inputLocation.value;
@@ -121,6 +123,7 @@ public class COM_ProfileEdit : GameBehaviour {
 		{
 			if (param.netData.N != null && !string.IsNullOrEmpty (param.netData.N["errorCode"].Value))
 			{
+				Util.CloneObject<InfoRule.UserInfo>(infoBeforeSave, Main.Inst.gameManager.UserMgr.User);
 				Main.Inst.errorHandler.ErrorHandling(param.netData.N["errorCode"].Value);
 			}
 			else if (param.netData.N != null)

@@ -37,8 +37,6 @@ public class LobbyFriendsController : ILobbyWindowController
     void Start()
     {
         isOpened = true;
-        // Started once here; the loop inside Tick has no exit condition of its own.
-        StartCoroutine(Tick());
         BackButtonController.Inst.Register(this, OnClick_Exit, true);
     }
 
@@ -51,6 +49,8 @@ public class LobbyFriendsController : ILobbyWindowController
 
     void OnEnable()
     {
+        // Started on each open, as closing the window stops it; the loop inside Tick has no exit condition of its own.
+        StartCoroutine(Tick());
         SceneLobbyV2.Inst.Show(SceneLobbyV2.LOBBYSCREEN.FRIENDS);
     }
 

@@ -33,7 +33,6 @@ public class OthersManager
 		count = 0;
 		
 		banList.Clear();
-		EncryptedPlayerPrefs.DeleteKey("banList");
 		strBanList = EncryptedPlayerPrefs.GetString("banList");
 
 		if(!string.IsNullOrEmpty(strBanList))
