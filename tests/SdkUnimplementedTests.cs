@@ -63,6 +63,8 @@ namespace Tests
 				NZMock.Method(() => NZApplication.RequestPermission("android.permission.CAMERA")).Code(200).Description("refused").Should(false);
 				var permission = Wait<NZResult<bool>>(cb => NZApplication.RequestPermission("android.permission.CAMERA", cb));
 				Assert.True(permission.isSuccess && !permission.content);   // the desktop SDK itself grants it
+				NZMock.Method(() => NZApplication.RequestPermission("android.permission.CAMERA")).Should(true);   // no code given: a success
+				Assert.True(Wait<NZResult<bool>>(cb => NZApplication.RequestPermission("android.permission.CAMERA", cb)).isSuccess);
 
 				NZMock.Select<NZLocalPlayer>().Property(x => NZLocalPlayer.currentPlayer).Should(new NZLocalPlayer(new Dictionary<string, object> { { "playerId", "mock-1" } }));
 				Assert.Equal("mock-1", NZLocalPlayer.currentPlayer.playerId);
