@@ -92,6 +92,9 @@ namespace Valrinor.SDK.Internal
                 try {
                     result = task();
                 }
+                catch (Exception e) {
+                    result = new NZResult<T>(NZResult.NZResultCode.ClientException, e.ToString());
+                }
                 finally {
                     TestEnv.safeRelease();
                 }
@@ -113,6 +116,9 @@ namespace Valrinor.SDK.Internal
                 try {
                     result = task();
                 }
+                catch (Exception e) {
+                    result = new NZResult<T>(NZResult.NZResultCode.ClientException, e.ToString());
+                }
                 finally {
                     TestEnv.safeRelease();
                 }
@@ -132,6 +138,9 @@ namespace Valrinor.SDK.Internal
                 NZResult result;
                 try {
                     result = task();
+                }
+                catch (Exception e) {
+                    result = new NZResult(NZResult.NZResultCode.ClientException, e.ToString());
                 }
                 finally {
                     TestEnv.safeRelease();
@@ -170,6 +179,9 @@ namespace Valrinor.SDK.Internal
                 try {
                     result = task();
                 }
+                catch (Exception e) {
+                    result = new NZResult<T>(NZResult.NZResultCode.ClientException, e.ToString());
+                }
                 finally {
                     TestEnv.safeRelease();
                 }
@@ -188,6 +200,9 @@ namespace Valrinor.SDK.Internal
                 NZResult result;
                 try {
                     result = task();
+                }
+                catch (Exception e) {
+                    result = new NZResult(NZResult.NZResultCode.ClientException, e.ToString());
                 }
                 finally {
                     TestEnv.safeRelease();
