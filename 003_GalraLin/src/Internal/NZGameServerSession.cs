@@ -119,7 +119,7 @@ namespace GalraLin.Internal
             {
                 NZCore.instance.asyncManager.RunAsync(() =>
                 {
-                    if (session.IsOpen())
+                    if (session != null && session.IsOpen())
                     {
                         session.Send(request, callback);
                     }
@@ -132,7 +132,7 @@ namespace GalraLin.Internal
                             {
                                 if (Environment.TickCount - startTick < 5000)
                                 {
-                                    if (!session.IsOpen()) NZCore.instance.RunOnMainThread(runOnMainThread);
+                                    if (session == null || !session.IsOpen()) NZCore.instance.RunOnMainThread(runOnMainThread);
                                     else session.Send(request, callback);
                                 }
                                 else
@@ -146,6 +146,10 @@ namespace GalraLin.Internal
                     }
                 });
             }
+            else
+            {
+                callback(new NZResult(NZResult.Code.Unauthorized), new Dictionary<string, object>());
+            }
         }
 
         public void RegisterGameServerMessageListener(Action<string, Dictionary<string, object>> listener)
@@ -157,7 +161,7 @@ namespace GalraLin.Internal
         public void UnregisterGameServerMessageListener(Action<string, Dictionary<string, object>> listener)
         {
             NZDebug.Verbose("NZGameServerSession::UnregisterGameServerMessageListener");
-            session.RemoveOnlinePushListener(listener);
+            if (session != null) session.RemoveOnlinePushListener(listener);
         }
 
         public void RegisterGameServerConnectionListener(Action<NZGameServerConnectionState, NZResult> listener)
@@ -177,7 +181,7 @@ namespace GalraLin.Internal
             NZCore.instance.asyncManager.RunAsync(new Action(() =>
             {
                 NZDebug.Verbose("NZGameServerSession::SendPing");
-                if (session.IsOpen()) session.SendPing();
+                if (session != null && session.IsOpen()) session.SendPing();
             }));
         }
     }
