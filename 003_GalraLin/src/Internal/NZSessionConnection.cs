@@ -106,8 +106,12 @@ namespace GalraLin.Internal
         /// </summary>
         public void ResetTransactions()
         {
-            var oldTransactions = transactions;
-            transactions = new Dictionary<int, NZTransaction>();
+            Dictionary<int, NZTransaction> oldTransactions;
+            lock (this)
+            {
+                oldTransactions = transactions;
+                transactions = new Dictionary<int, NZTransaction>();
+            }
 
             foreach (var kvp in oldTransactions)
             {
@@ -216,16 +220,21 @@ namespace GalraLin.Internal
                             int transactionNo = (int)(long)header["txNo"];
                             body.Add("txNo", transactionNo);
 
-                            if (transactions.ContainsKey(transactionNo))
+                            NZTransaction transaction;
+                            bool pending;
+                            lock (this)
+                            {
+                                pending = transactions.TryGetValue(transactionNo, out transaction);
+                                transactions.Remove(transactionNo);
+                            }
+                            if (pending)
                             {
                               
-                                NZTransaction transaction = transactions[transactionNo];
                                     
                                 if (transaction != null)
                                 {
                                     var callback = transaction.callback;
                                     transaction.StopTimeoutTimer();
-                                    transactions.Remove(transactionNo);
                                     if (callback != null) {
                                         if (body.ContainsKey("status") && body.ContainsKey("desc")) {
                                             int status = (int)(long)body["status"];
@@ -298,7 +307,10 @@ namespace GalraLin.Internal
                 NZTransaction transaction = new NZTransaction(request, callback);
                 if (callback != null)
                 {
-                    transactions[transaction.transactionNo] = transaction;
+                    lock (this)
+                    {
+                        transactions[transaction.transactionNo] = transaction;
+                    }
                     NZDebug.Verbose("transaction registered : " + transaction.ToString());
                 }
 
@@ -323,7 +335,12 @@ namespace GalraLin.Internal
                 NZCore.instance.RunOnMainThread(() =>
                 {
                     var transactionNo = transaction.transactionNo;
-                    if (transactions.ContainsKey(transactionNo))
+                    bool pending;
+                    lock (this)
+                    {
+                        pending = transactions.Remove(transactionNo);
+                    }
+                    if (pending)
                     {
                         var callback = transaction.callback;
                         if (callback != null)
@@ -338,7 +355,6 @@ namespace GalraLin.Internal
                             }
                         }
                     }
-                    transactions.Remove(transactionNo);
                 });
             }
             catch (Exception e)
